@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class SpawnClass : MonoBehaviour {
+    public eSpawnType type;
+}

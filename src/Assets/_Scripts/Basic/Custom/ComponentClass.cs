@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ComponentClass {
+    public eCompType type;
+    public int value;
+}

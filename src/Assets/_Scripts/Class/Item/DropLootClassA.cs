@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class DropLootClassA {
+    public TreasureClass TC;
+    public int lvl;
+    public int count;
+}

@@ -1,0 +1,5 @@
+public enum eAttackEffectPosType
+{
+    onTargetPos,
+    onPlayerPos
+}

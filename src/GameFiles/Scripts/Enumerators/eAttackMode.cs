@@ -1,0 +1,7 @@
+public enum eAttackMode
+{
+    fist,
+    melee,
+    ranged,
+    auto
+}

@@ -1,0 +1,13 @@
+public enum eAuraType
+{
+    none,
+    heal,
+    speed,
+    damage,
+    defense,
+    fire,
+    poison,
+    immortal,
+    thorns,
+    ice
+}

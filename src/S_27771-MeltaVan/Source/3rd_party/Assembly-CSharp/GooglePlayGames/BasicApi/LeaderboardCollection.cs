@@ -1,0 +1,8 @@
+namespace GooglePlayGames.BasicApi
+{
+	public enum LeaderboardCollection
+	{
+		Public = 1,
+		Social
+	}
+}

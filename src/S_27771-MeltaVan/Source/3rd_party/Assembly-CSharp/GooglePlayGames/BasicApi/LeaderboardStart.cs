@@ -1,0 +1,8 @@
+namespace GooglePlayGames.BasicApi
+{
+	public enum LeaderboardStart
+	{
+		TopScores = 1,
+		PlayerCentered
+	}
+}

@@ -1,0 +1,9 @@
+namespace GooglePlayGames.BasicApi
+{
+	public enum LeaderboardTimeSpan
+	{
+		Daily = 1,
+		Weekly,
+		AllTime
+	}
+}

@@ -1,0 +1,10 @@
+public enum eCount
+{
+	none,
+	one,
+	few,
+	normal,
+	many,
+	crowded,
+	all
+}

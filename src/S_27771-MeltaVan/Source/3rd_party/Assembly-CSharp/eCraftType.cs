@@ -1,0 +1,9 @@
+public enum eCraftType
+{
+	ruby,
+	emerald,
+	onyx,
+	curse,
+	rune,
+	essence
+}

@@ -1,0 +1,9 @@
+public enum eDamageType
+{
+	physic,
+	fire,
+	poison,
+	bleeding,
+	magic,
+	ice
+}

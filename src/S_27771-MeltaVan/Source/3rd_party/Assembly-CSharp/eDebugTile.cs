@@ -1,0 +1,8 @@
+public enum eDebugTile
+{
+	none,
+	floor,
+	wall,
+	obstacle,
+	trigger
+}

@@ -1,0 +1,6 @@
+public enum eDotColor
+{
+	standard,
+	poison,
+	freeze
+}

@@ -1,0 +1,9 @@
+public enum eEnemyAttackMode
+{
+	melee,
+	ranged,
+	spray,
+	grenade,
+	rammer,
+	none
+}

@@ -1,0 +1,7 @@
+internal enum eEnemyBuffFX
+{
+	blinded,
+	stunned,
+	enraged,
+	flee
+}

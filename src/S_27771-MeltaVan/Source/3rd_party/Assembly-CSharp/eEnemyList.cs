@@ -1,0 +1,6 @@
+public enum eEnemyList
+{
+	active,
+	targetable,
+	inFight
+}

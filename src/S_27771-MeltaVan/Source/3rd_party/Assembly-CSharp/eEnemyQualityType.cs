@@ -1,0 +1,8 @@
+public enum eEnemyQualityType
+{
+	normal,
+	champion,
+	rare,
+	unique,
+	super
+}

@@ -1,0 +1,5 @@
+public enum eEnemySkillType
+{
+	none,
+	resurrect
+}

@@ -1,0 +1,13 @@
+public enum eEnemySoundType
+{
+	idle,
+	taunt,
+	hit,
+	die,
+	attack,
+	impact,
+	block,
+	step,
+	skill,
+	stunned
+}

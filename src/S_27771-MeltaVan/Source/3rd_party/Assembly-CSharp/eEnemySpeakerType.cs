@@ -1,0 +1,7 @@
+public enum eEnemySpeakerType
+{
+	voice,
+	weapon,
+	body,
+	fx
+}

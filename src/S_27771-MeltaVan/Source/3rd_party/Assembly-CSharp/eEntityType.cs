@@ -1,0 +1,7 @@
+public enum eEntityType
+{
+	enemy,
+	triggerPortal,
+	triggerChest,
+	triggerUnique
+}

@@ -1,0 +1,9 @@
+public enum eEquipType
+{
+	oneHand,
+	twoHand,
+	spear,
+	bow,
+	shield,
+	helmet
+}

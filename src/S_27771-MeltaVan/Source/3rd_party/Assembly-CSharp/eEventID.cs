@@ -1,0 +1,23 @@
+public enum eEventID
+{
+	dungeonLoaded,
+	dungeonExitUsed,
+	dungeonEntryUsed,
+	dungeonKilledAllEnemies,
+	dungeonOpenedAllChest,
+	dungeonFloorNoLootOnUnload,
+	dungeonExploreAll,
+	dungeonEntityTriggered,
+	dungeonEntitySpawned,
+	dungeonEntityFound,
+	dungeonEntityAttacked,
+	dungeonEntityKilled,
+	dungeonNPCTriggered,
+	triggerTriggered,
+	enemySpawned,
+	enemyFound,
+	enemyAttacked,
+	enemyKilled,
+	portalUsed,
+	hellgateUsed
+}

@@ -1,0 +1,5 @@
+public enum eExecMode
+{
+	onPlayer,
+	onItem
+}

@@ -1,0 +1,6 @@
+public enum eGameDifficulty
+{
+	Atrium,
+	Purgatory,
+	Inferno
+}

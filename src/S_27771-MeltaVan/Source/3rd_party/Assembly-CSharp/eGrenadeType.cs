@@ -1,0 +1,8 @@
+public enum eGrenadeType
+{
+	spit,
+	fire,
+	poison,
+	bait,
+	magic
+}

@@ -1,0 +1,6 @@
+public enum eHandType
+{
+	none,
+	oneHand,
+	twoHand
+}

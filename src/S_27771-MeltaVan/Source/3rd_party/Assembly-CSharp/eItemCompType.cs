@@ -1,0 +1,20 @@
+public enum eItemCompType
+{
+	Item_damMinAdd,
+	Item_damMaxAdd,
+	Item_damAdd,
+	Item_damProc,
+	Item_aSpeed,
+	Item_damFire,
+	Item_DamPoison,
+	Item_defProc,
+	Item_defAdd,
+	Item_blockChance,
+	Item_blockRate,
+	Item_durability,
+	Item_potionMax,
+	Item_PotionReg,
+	Item_PotionPort,
+	Item_bleedChance,
+	Item_damIce
+}

@@ -1,0 +1,9 @@
+public enum eItemFrom
+{
+	inventory,
+	body,
+	stash,
+	loot,
+	merchant,
+	gambler
+}

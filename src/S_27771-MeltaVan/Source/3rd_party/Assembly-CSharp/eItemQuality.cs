@@ -1,0 +1,11 @@
+public enum eItemQuality
+{
+	none,
+	unique,
+	set,
+	rare,
+	magic,
+	highQ,
+	normalQ,
+	lowQ
+}

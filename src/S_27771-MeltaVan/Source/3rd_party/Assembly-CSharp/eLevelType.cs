@@ -1,0 +1,6 @@
+public enum eLevelType
+{
+	standard,
+	hub,
+	hell
+}

@@ -1,0 +1,25 @@
+public enum eLoadLevelStage
+{
+	save_dungeon,
+	clean_dungeon,
+	check_hellgateConnections,
+	init_dungeon,
+	load_dungeon,
+	create_sectors,
+	create_placeholder,
+	create_triggerActions,
+	create_nodes,
+	create_spawns,
+	create_minimap,
+	set_portals,
+	cleanUp,
+	spawn_player,
+	setup_camera,
+	create_enemies,
+	setup_PVS,
+	setup_player,
+	update_quests,
+	init_NPCs,
+	init_sound,
+	finishing
+}

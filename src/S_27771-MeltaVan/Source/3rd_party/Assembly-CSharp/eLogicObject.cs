@@ -1,0 +1,20 @@
+public enum eLogicObject
+{
+	chestRandom,
+	chestEnd,
+	chestUnique,
+	entry,
+	exit,
+	playerSpawn,
+	stash,
+	hellgate,
+	shrine,
+	crafting,
+	portal,
+	exitToHubFromD2,
+	exitToHubFromD3,
+	exitD2,
+	exitD3,
+	breakable,
+	triggerUnique
+}

@@ -1,0 +1,28 @@
+public enum eLootType
+{
+	monStandard,
+	monChampion,
+	monRare,
+	monSuper,
+	chestStandard,
+	chestGood,
+	magicJeweler,
+	chestUnique,
+	rareMelee,
+	rareRanged,
+	rareHelm,
+	rareArmor,
+	rareBoots,
+	rareGloves,
+	rareShield,
+	rareJewelry,
+	rarePotion,
+	merchantArmor,
+	merchantHelm,
+	merchantGloves,
+	merchantBoots,
+	merchantShield,
+	merchantMelee,
+	merchantRanged,
+	merchantPotion
+}

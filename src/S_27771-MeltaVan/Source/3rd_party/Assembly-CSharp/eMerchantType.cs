@@ -1,0 +1,9 @@
+public enum eMerchantType
+{
+	support,
+	blacksmith,
+	gambler,
+	healer,
+	sheep,
+	identifier
+}

@@ -1,0 +1,6 @@
+public enum eMessagePos
+{
+	up,
+	center,
+	down
+}

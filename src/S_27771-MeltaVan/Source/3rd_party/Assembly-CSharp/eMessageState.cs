@@ -1,0 +1,6 @@
+public enum eMessageState
+{
+	fadeIn,
+	stay,
+	fadeOut
+}

@@ -1,0 +1,10 @@
+public enum eMessageType
+{
+	center,
+	enterStage,
+	finishStage,
+	revive,
+	lvlUp,
+	backToHub,
+	gotoHell
+}

@@ -1,0 +1,8 @@
+public enum eMissFX
+{
+	physic,
+	fire,
+	poison,
+	magic,
+	ice
+}

@@ -1,0 +1,5 @@
+public enum eNPCFunction
+{
+	merchant,
+	crafter
+}

@@ -1,0 +1,7 @@
+public enum eNPCState
+{
+	idle,
+	walk,
+	activity,
+	talkWithPlayer
+}

@@ -1,0 +1,6 @@
+public enum eOptionsMenu
+{
+	Game,
+	Audio,
+	Video
+}

@@ -1,0 +1,6 @@
+public enum eParticleFX
+{
+	respawn,
+	respawnPrepare,
+	evilShrineFog
+}

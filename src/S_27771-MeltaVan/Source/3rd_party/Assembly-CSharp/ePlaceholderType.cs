@@ -1,0 +1,23 @@
+public enum ePlaceholderType
+{
+	chestRandom,
+	chestUnique,
+	NPC,
+	entry,
+	exit,
+	playerSpawn,
+	enemySpawn,
+	stash,
+	hellgate,
+	shrine,
+	crafting,
+	exitToD2,
+	exitToD3,
+	breakable,
+	trigger,
+	door,
+	doorUnique,
+	checkpoint,
+	arcadeExit,
+	arcadeEntry
+}

@@ -1,0 +1,20 @@
+public enum ePlayerSkillType
+{
+	defaultRanged,
+	fireArrow,
+	heartseeker,
+	multishot,
+	poisonArrow,
+	pyre,
+	defaultMelee,
+	bash,
+	sweep,
+	assault,
+	diligence,
+	wildBlow,
+	holocaustum,
+	iceBolt,
+	blizzard,
+	impale,
+	none
+}

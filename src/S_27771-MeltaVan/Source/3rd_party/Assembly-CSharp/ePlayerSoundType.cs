@@ -1,0 +1,20 @@
+public enum ePlayerSoundType
+{
+	walk,
+	idle,
+	taunt,
+	getHit,
+	getSeriousHit,
+	die,
+	weapon,
+	impact,
+	block,
+	skill,
+	poisoned,
+	crit,
+	wildBlow,
+	multiBlade,
+	multiBlunt,
+	multiStab,
+	multiArrow
+}

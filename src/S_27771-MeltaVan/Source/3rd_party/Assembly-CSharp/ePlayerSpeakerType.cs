@@ -1,0 +1,8 @@
+public enum ePlayerSpeakerType
+{
+	voice,
+	weapon,
+	body,
+	skill,
+	loop
+}

@@ -1,0 +1,6 @@
+public enum eProductType
+{
+	VIP,
+	UpgradeLevelCap,
+	ShowAd
+}

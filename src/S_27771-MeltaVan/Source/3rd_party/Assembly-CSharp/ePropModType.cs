@@ -1,0 +1,6 @@
+public enum ePropModType
+{
+	add,
+	multiply,
+	assign
+}

@@ -1,0 +1,7 @@
+public enum eQuestEnemyAction
+{
+	spawned,
+	find,
+	attack,
+	kill
+}

@@ -1,0 +1,12 @@
+public enum eQuestLevelAction
+{
+	loaded,
+	useExit,
+	useEntry,
+	killAll,
+	lootAll,
+	openAllChest,
+	exploreAll,
+	entity,
+	npc
+}

@@ -1,0 +1,6 @@
+public enum eQuestLink
+{
+	level,
+	trigger,
+	enemy
+}

@@ -1,0 +1,5 @@
+public enum eQuestList
+{
+	open,
+	closed
+}

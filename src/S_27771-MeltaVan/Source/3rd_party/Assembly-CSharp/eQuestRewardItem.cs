@@ -1,0 +1,13 @@
+public enum eQuestRewardItem
+{
+	none,
+	armor,
+	boots,
+	ranged,
+	gloves,
+	helmet,
+	melee,
+	jewelry,
+	shield,
+	potion
+}

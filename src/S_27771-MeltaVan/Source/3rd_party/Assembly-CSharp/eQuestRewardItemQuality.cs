@@ -1,0 +1,8 @@
+public enum eQuestRewardItemQuality
+{
+	normal,
+	magic,
+	rare,
+	set,
+	unique
+}

@@ -1,0 +1,7 @@
+public enum eQuestRewardType
+{
+	XP,
+	Statpoints,
+	Skillpoints,
+	Gold
+}

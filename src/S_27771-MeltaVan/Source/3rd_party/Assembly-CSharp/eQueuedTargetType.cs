@@ -1,0 +1,7 @@
+public enum eQueuedTargetType
+{
+	position,
+	trigger,
+	npc,
+	portal
+}

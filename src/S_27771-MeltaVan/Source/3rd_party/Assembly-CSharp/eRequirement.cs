@@ -1,0 +1,6 @@
+public enum eRequirement
+{
+	strength,
+	dexterity,
+	vitality
+}

@@ -1,0 +1,22 @@
+public enum eSectorPos
+{
+	random,
+	atStart,
+	atGoal,
+	close2Goal,
+	far2Goal,
+	midRange,
+	onDeadEnd,
+	on180,
+	on90,
+	onT,
+	on4,
+	entity1,
+	entity2,
+	entity3,
+	entity4,
+	special1,
+	special2,
+	special3,
+	special4
+}

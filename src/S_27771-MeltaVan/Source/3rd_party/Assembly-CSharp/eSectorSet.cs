@@ -1,0 +1,8 @@
+public enum eSectorSet
+{
+	courtyard,
+	winery,
+	abbey,
+	apocalypse,
+	mines
+}

@@ -1,0 +1,10 @@
+public enum eSectorTileType
+{
+	empty,
+	blocked,
+	deadEnd,
+	two90,
+	two180,
+	three,
+	four
+}

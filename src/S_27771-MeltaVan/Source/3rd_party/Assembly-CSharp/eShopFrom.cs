@@ -1,0 +1,7 @@
+public enum eShopFrom
+{
+	death,
+	reward,
+	menue,
+	startMenue
+}

@@ -1,0 +1,6 @@
+public enum eShopState
+{
+	none,
+	showBonus,
+	addBonus
+}

@@ -1,0 +1,12 @@
+public enum eShrineType
+{
+	heal,
+	attack,
+	defend,
+	repair,
+	identify,
+	mastery,
+	monster,
+	resistance,
+	walkspeed
+}

@@ -1,0 +1,8 @@
+public enum eSkillEffect
+{
+	none,
+	Components,
+	AttackEffect,
+	TileEffect,
+	Grenade
+}

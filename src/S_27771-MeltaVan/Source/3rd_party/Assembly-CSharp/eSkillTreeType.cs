@@ -1,0 +1,6 @@
+public enum eSkillTreeType
+{
+	Warrior,
+	Hunter,
+	Exorcist
+}

@@ -1,0 +1,6 @@
+public enum eSkillType
+{
+	active,
+	passive,
+	booster
+}

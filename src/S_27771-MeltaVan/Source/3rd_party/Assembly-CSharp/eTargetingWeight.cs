@@ -1,0 +1,8 @@
+public enum eTargetingWeight
+{
+	min,
+	low,
+	med,
+	high,
+	max
+}

@@ -1,0 +1,11 @@
+public enum eTierupType
+{
+	playtime,
+	killNorm,
+	killChamp,
+	killRare,
+	killBoss,
+	damage,
+	openShop,
+	prepare
+}

@@ -1,0 +1,8 @@
+public enum eTileEntity
+{
+	none,
+	player,
+	enemy,
+	trigger,
+	npc
+}

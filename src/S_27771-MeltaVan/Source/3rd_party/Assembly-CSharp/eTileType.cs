@@ -1,0 +1,7 @@
+public enum eTileType
+{
+	none,
+	empty,
+	wall,
+	obstacle
+}

@@ -1,0 +1,12 @@
+public enum eTriggerFunction
+{
+	getTriggered,
+	showOutline,
+	hideOutline,
+	activatedState,
+	showMarker,
+	hideMarker,
+	inactive,
+	open,
+	close
+}

@@ -1,0 +1,22 @@
+public enum eTriggerType
+{
+	chest,
+	entry,
+	exit,
+	door,
+	stash,
+	merchant,
+	hellgate,
+	shrine,
+	checkpoint,
+	exitToHubFromD2,
+	exitToHubFromD3,
+	exitToD2,
+	exitToD3,
+	breakable,
+	trigger,
+	multifunctional,
+	doorUnique,
+	arcadeExit,
+	arcadeEntry
+}

@@ -1,0 +1,14 @@
+public enum eUIspeakerType
+{
+	window,
+	select,
+	item,
+	effect,
+	speak,
+	ambient,
+	music,
+	buff,
+	unique,
+	musicEvent,
+	skillBoost
+}

@@ -1,0 +1,12 @@
+public enum eWeaponType
+{
+	axe,
+	bow,
+	xbow,
+	dagger,
+	mace,
+	polearm,
+	spear,
+	sword,
+	all
+}

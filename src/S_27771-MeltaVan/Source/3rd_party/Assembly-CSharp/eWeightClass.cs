@@ -1,0 +1,9 @@
+public enum eWeightClass
+{
+	all,
+	dexterity,
+	mix,
+	strength,
+	potion,
+	misc
+}

@@ -1,0 +1,8 @@
+public enum eAudioMixerType
+{
+    Master,
+    Music,
+    Ambient,
+    Interface,
+    Action
+}

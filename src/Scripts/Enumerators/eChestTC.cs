@@ -1,0 +1,8 @@
+public enum eChestTC
+{
+    normal,
+    treasure,
+    unique,
+    barrel,
+    arcade
+}
