@@ -985,7 +985,7 @@ public class Enemy_Control : MonoBehaviour {
 				attack.toHit = 0.95f;
 			}
 			if (Random.value < attack.toHit) {
-				if (remote.playerControl.AI.hasShield == true && remote.playerControl.AI.attackMode == eAttackMode.melee && remote.playerControl.attEquip[(int)eEquipCat.weapon1].twoHand == false && Time.time - remote.playerControl.defense.blockLastTime > remote.playerControl.defense.blockDelay && Random.value < remote.playerControl.defense.blockChance / 100f) {
+				if (remote.playerControl.AI.hasShield == true && remote.playerControl.AI.attackMode == eAttackMode.melee && remote.playerControl.attEquip[(int)eAttackMode.melee].twoHand == false && Time.time - remote.playerControl.defense.blockLastTime > remote.playerControl.defense.blockDelay && Random.value < remote.playerControl.defense.blockChance / 100f) {
 					// drop attack
 					remote.playerControl.defense.blockLastTime = Time.time;
 					sfxPlay(eEnemySoundType.block);
@@ -1038,8 +1038,8 @@ public class Enemy_Control : MonoBehaviour {
 			AI.state = eEnemyState.rush;
 			AI.doInit = true;
 		} else if (modType == eEnemyMod.lifeReg) {
-			float totalDamPlayer1hand = remote.playerControl.attack[(int)eEquipCat.weapon1].damMin / remote.playerControl.attack[(int)eEquipCat.weapon1].speed;
-			float totalDamPlayer2hand = remote.playerControl.attack[(int)eEquipCat.weapon2].damMin / remote.playerControl.attack[(int)eEquipCat.weapon2].speed;
+			float totalDamPlayer1hand = remote.playerControl.attack[(int)eAttackMode.melee].damMin / remote.playerControl.attack[(int)eAttackMode.melee].speed;
+			float totalDamPlayer2hand = remote.playerControl.attack[(int)eAttackMode.ranged].damMin / remote.playerControl.attack[(int)eAttackMode.ranged].speed;
 			modValue = Mathf.Min(modValue, Mathf.Max(totalDamPlayer1hand, totalDamPlayer2hand) * 0.4f);
 		}
 		newMoT.type = modType;

@@ -1478,7 +1478,7 @@ public class Game_Control : MonoBehaviour
         startEventMusic = false;
     }
 
-    public void SetupAudioSource(AudioSource newAudioSource, eAudioMixerType mixer, bool mode3D)
+    public void SetupAudioSource(AudioSource newAudioSource, eAudioMixerType mixer, bool mode3D = true)
     {
         newAudioSource.playOnAwake = false;
         newAudioSource.rolloffMode = AudioRolloffMode.Linear;
@@ -1600,17 +1600,17 @@ public class Game_Control : MonoBehaviour
 
         item = remote.itemControl.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 0, false);
         item.priceSell = 1;
-        remote.inventoryControl.body[(int)eInventorySlot.ranged] = item;
+        remote.inventoryControl.body[(int)eInvBodyItem.ranged] = item;
         remote.playerControl.AddItem(item, true);
 
         item = remote.itemControl.GetItem(eItemType.melee, eItemQuality.lowQ, 1, eWeaponType.mace, false, 0, false);
         item.priceSell = 1;
-        remote.inventoryControl.body[(int)eInventorySlot.melee] = item;
+        remote.inventoryControl.body[(int)eInvBodyItem.melee] = item;
         remote.playerControl.AddItem(item, true);
 
         item = remote.itemControl.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 0, false);
         item.priceSell = 1;
-        remote.inventoryControl.body[(int)eInventorySlot.potion] = item;
+        remote.inventoryControl.body[(int)eInvBodyItem.potion] = item;
         remote.playerControl.AddItem(item, true);
 
         remote.playerControl.potion.life = remote.playerControl.potion.lifeMax;
@@ -1887,7 +1887,7 @@ public class Game_Control : MonoBehaviour
         {
             controlsHUD.SetActive(false);
             SfxPlay(eUIsoundType.windowOpen);
-            guiInfo[(int)eGuiMode.character].on = false;
+            guiInfo[(int)eGuiMode.none].on = false;
         }
         else
         {
@@ -1903,7 +1903,7 @@ public class Game_Control : MonoBehaviour
                 && !guiInfo[(int)eGuiMode.crafting].on
                 && !guiInfo[(int)eGuiMode.stats].on)
             {
-                guiInfo[(int)eGuiMode.character].on = true;
+                guiInfo[(int)eGuiMode.none].on = true;
                 remote.inputControl.waitMouseUp = true;
                 controlsHUD.SetActive(true);
             }
@@ -2445,7 +2445,7 @@ public class Game_Control : MonoBehaviour
 
                             txt.Add("You mastered all Stages on " + arcade.difficulty.ToString());
 
-                            if (arcade.difficulty == eGameDifficulty.Normal && gameSettings.difficultyLimit == eGameDifficulty.Normal)
+                            if (arcade.difficulty == eGameDifficulty.Atrium && gameSettings.difficultyLimit == eGameDifficulty.Atrium)
                             {
                                 gameSettings.difficultyLimit = eGameDifficulty.Purgatory;
                                 txt.Add("Now you can play on Difficulty Purgatory");

@@ -165,50 +165,50 @@ public class item_info : MonoBehaviour
         switch (infoItem[0].type)
         {
             case eItemType.amulet:
-                checkSlot = (int)BodySlot.Amulet;
+                checkSlot = (int)eInvBodyItem.amulet;
                 break;
 
             case eItemType.helm:
-                checkSlot = (int)BodySlot.Helm;
+                checkSlot = (int)eInvBodyItem.helm;
                 break;
 
             case eItemType.melee:
-                checkSlot = (int)BodySlot.Melee;
+                checkSlot = (int)eInvBodyItem.melee;
                 break;
 
             case eItemType.ranged:
-                checkSlot = (int)BodySlot.Ranged;
+                checkSlot = (int)eInvBodyItem.ranged;
                 break;
 
             case eItemType.relic:
-                checkSlot = (int)BodySlot.Relic;
+                checkSlot = (int)eInvBodyItem.relic;
                 break;
 
             case eItemType.ring:
-                checkSlot = (int)BodySlot.RingRight;
+                checkSlot = (int)eInvBodyItem.ring2;
                 break;
 
             case eItemType.gloves:
-                checkSlot = (int)BodySlot.Gloves;
+                checkSlot = (int)eInvBodyItem.gloves;
                 break;
 
             case eItemType.armor:
-                checkSlot = (int)BodySlot.Main;
+                checkSlot = (int)eInvBodyItem.armor;
                 break;
 
             case eItemType.potion:
-                checkSlot = (int)BodySlot.Potion;
+                checkSlot = (int)eInvBodyItem.potion;
                 break;
 
             case eItemType.shield:
-                checkSlot = (int)BodySlot.Shield;
+                checkSlot = (int)eInvBodyItem.shield;
                 break;
 
             case eItemType.boots:
-                checkSlot = (int)BodySlot.Boots;
+                checkSlot = (int)eInvBodyItem.boots;
                 break;
         }
-        if ((checkSlot >= 0) && (checkSlot <= (int)BodySlot.Artifact))
+        if ((checkSlot >= 0) && (checkSlot <= (int)eInvBodyItem.ring2))
         {
             if (inventoryControl.body[checkSlot] != null)
                 return inventoryControl.body[checkSlot];

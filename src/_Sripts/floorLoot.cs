@@ -163,7 +163,7 @@ public class floorLoot : MonoBehaviour {
 
     void InitLootButtonGlow(eItemQuality itemQuality)
     {
-        if (itemQuality > eItemQuality.normal && itemQuality < eItemQuality.lowQ && itemQuality < typeButtonGlow)
+        if (itemQuality > eItemQuality.none && itemQuality < eItemQuality.lowQ && itemQuality < typeButtonGlow)
         {
             typeButtonGlow = itemQuality;
 

@@ -286,7 +286,7 @@ public class GUI_stash : MonoBehaviour {
 		return new Vector2( Input.mousePosition.x, Screen.height-Input.mousePosition.y);
 	}
 
-	public bool Drop2Bag(ItemClass newItem, Vector2 pos) { //based on a position
+	public bool Drop2Bag(ItemClass newItem, Vector2 pos = new Vector2()) { //based on a position
 		if(newItem==null){
 			return false;
 		}

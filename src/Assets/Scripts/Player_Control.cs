@@ -954,7 +954,7 @@ public class Player_Control : MonoBehaviour
         newEvent.npc = AI.targetNPC;
         newEvent.dungeon = remote.gameControl.dungeon;
         remote.questControl.EventListener(newEvent);
-        if (remote.gameControl.guiInfo[0].on && AI.targetNPC.npcFunction == eNPCFunction.merchent) {
+        if (remote.gameControl.guiInfo[0].on && AI.targetNPC.npcFunction == eNPCFunction.merchant) {
             AI.targetNPC.animator.SetTrigger("idle");
             AI.targetNPC.AI.state = eNPCState.talkWithPlayer;
             AI.targetNPC.AI.idleStart = Time.time;
@@ -1343,7 +1343,7 @@ public class Player_Control : MonoBehaviour
     void PlayerDead() {
         
 		lifebarColor = new Color(1f,0f,0f,1f);
-		remote.gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select,remote.gameControl.sfxDungeonEvent[(int) eDungeonEventSound.heroDeath]);
+		remote.gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select,remote.gameControl.sfxDungeonEvent[(int) eDungeonEventSound.playerDied]);
         AI.dead = true;
         // Enemy Sleep
         foreach (Enemy_Control enemy in remote.spawnControl.enemies[(int) eFaction.bad]) {
@@ -1886,7 +1886,7 @@ public class Player_Control : MonoBehaviour
                 }
 
                 if (newUserAttack.range > 0f) {
-                    if (newUserAttack.posType == eAttackEffectPosType.onEnemyPos) {
+                    if (newUserAttack.posType == eAttackEffectPosType.onTargetPos) {
                         for (int i = 0; i < remote.spawnControl.enemies[(int) eFaction.bad].Count; i++) {
                             if (remote.spawnControl.enemies[(int) eFaction.bad][i] != enemyToAttack && Vector3.Distance(enemyToAttack.transform.position,remote.spawnControl.enemies[(int) eFaction.bad][i].transform.position) <= newUserAttack.range) {
                                 if (newUserAttack.activeSkill == ePlayerSkillType.iceBolt) {
@@ -2464,7 +2464,7 @@ public class Player_Control : MonoBehaviour
         if (addedProp != null && addedProp.Count > 0) {
             foreach (PropertyClassNew prop in addedProp) {
 
-                if (prop.execMode == ePropExecMode.equip) {
+                if (prop.execMode == eExecMode.onPlayer) {
                     if (prop.modType == ePropModType.translate) {
                         for (int i = 0; i < prop.totalComponent.Count; i++) {
                             for (int j = 0; j < component.Length; j++) {
@@ -2512,7 +2512,7 @@ public class Player_Control : MonoBehaviour
 		List<PropertyClassNew> proper = remote.inventoryControl.GetSetProperties();
 		if (proper != null && proper.Count > 0) {
 			foreach (PropertyClassNew newProperty in proper) {
-                if (newProperty.execMode == ePropExecMode.equip) {
+                if (newProperty.execMode == eExecMode.onPlayer) {
                     if (newProperty.modType == ePropModType.translate) {
                         for (int i = 0; i < newProperty.totalComponent.Count; i++) {
                             for (int j = 0; j < component.Length; j++) {
@@ -2592,7 +2592,7 @@ public class Player_Control : MonoBehaviour
 		List<PropertyClassNew> proper = remote.inventoryControl.GetSetProperties();
 		if (proper != null && proper.Count > 0) {
 			foreach (PropertyClassNew newProperty in proper) {
-                if (newProperty.execMode == ePropExecMode.equip) {
+                if (newProperty.execMode == eExecMode.onPlayer) {
                     if (newProperty.modType == ePropModType.translate) {
                         for (int i = 0; i < newProperty.totalComponent.Count; i++) {
                             for (int j = 0; j < component.Length; j++) {
@@ -2874,7 +2874,7 @@ public class Player_Control : MonoBehaviour
         if (removedItem.property != null && removedItem.property.Count > 0) {
             foreach (PropertyClassNew newProperty in removedItem.property) {
 
-                if (newProperty.execMode == ePropExecMode.equip) {
+                if (newProperty.execMode == eExecMode.onPlayer) {
                     if (newProperty.modType == ePropModType.translate) {
                         for (int i = 0; i < newProperty.totalComponent.Count; i++) {
                             for (int j = 0; j < component.Length; j++) {

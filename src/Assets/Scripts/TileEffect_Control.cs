@@ -96,7 +96,7 @@ public class TileEffect_Control : MonoBehaviour
         }
     }
 
-    public void AddTileEffect(Vector2Int tilePos, eDamageType damageType, float damage, float duration, bool invisible, bool fromEnemy)
+    public void AddTileEffect(Vector2Int tilePos, eDamageType damageType, float damage, float duration, bool invisible, bool fromEnemy = false)
     {
         newTileEffect = new TileEffectClass();
         newTileEffect.tile = tilePos;

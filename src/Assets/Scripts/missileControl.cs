@@ -70,7 +70,7 @@ public class missileControl : MonoBehaviour
         missileStack[(int)eMissFX.physic] = new List<MissileClass>();
         missileStack[(int)eMissFX.fire] = new List<MissileClass>();
         missileStack[(int)eMissFX.ice] = new List<MissileClass>();
-        missileStack[(int)eMissFX.lightning] = new List<MissileClass>();
+        missileStack[(int)eMissFX.poison] = new List<MissileClass>();
         missileStack[(int)eMissFX.magic] = new List<MissileClass>();
     }
 
@@ -157,7 +157,7 @@ public class missileControl : MonoBehaviour
                         playerControl.HitEnemy(missilesPlayer[m].impactEnemy, missilesPlayer[m].userAttack);
 
                         // SPLINTER?
-                        if (UnityEngine.Random.value < playerControl.attack[(int)eActiveCodexAbility.bone_spirit].splinterChance / 100)
+                        if (UnityEngine.Random.value < playerControl.attack[(int)eAttackMode.ranged].splinterChance / 100)
                         {
                             playerControl.SplinterDamage(missilesPlayer[m].impactEnemy);
                             // remove missile

@@ -289,8 +289,8 @@ public class GUI_GameSettings : MonoBehaviour
 		thisAudio[(int)eAudioMixerType.Master].outputAudioMixerGroup = gameControl.mixerMaster;
 		thisAudio[(int)eAudioMixerType.Music].outputAudioMixerGroup = gameControl.mixerMusic;
 		thisAudio[(int)eAudioMixerType.Ambient].outputAudioMixerGroup = gameControl.mixerAmbient;
-		thisAudio[(int)eAudioMixerType.UI].outputAudioMixerGroup = gameControl.mixerUI;
-		thisAudio[(int)eAudioMixerType.Game].outputAudioMixerGroup = gameControl.mixerGame;
+		thisAudio[(int)eAudioMixerType.Interface].outputAudioMixerGroup = gameControl.mixerUI;
+		thisAudio[(int)eAudioMixerType.Action].outputAudioMixerGroup = gameControl.mixerGame;
 
 		mixerName = new string[]{"VolumeMaster", "VolumeMusic", "VolumeAmbient", "VolumeUI", "VolumeGame"};
 

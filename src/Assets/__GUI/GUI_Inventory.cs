@@ -378,21 +378,21 @@ public class GUI_Inventory : MonoBehaviour {
 											if(tempMouseItem.type == eItemType.ring){
 												Vector2 t = mousePosGUI();
 												t.x -= Screen.width-5*boxSide;
-												if(rectBody[(int)eInvBodyItem.ringRight].Contains(t)){
-													if(body[(int)eInvBodyItem.ringRight] != null){
-														Drop2Bag(body[(int)eInvBodyItem.ringRight], initMousePos);
-														playerControl.RemoveItem(body[(int)eInvBodyItem.ringRight]);
+												if(rectBody[(int)eInvBodyItem.ring2].Contains(t)){
+													if(body[(int)eInvBodyItem.ring2] != null){
+														Drop2Bag(body[(int)eInvBodyItem.ring2], initMousePos);
+														playerControl.RemoveItem(body[(int)eInvBodyItem.ring2]);
 													}
-													body[(int)eInvBodyItem.ringRight] = tempMouseItem;
+													body[(int)eInvBodyItem.ring2] = tempMouseItem;
 													playerControl.AddItem(tempMouseItem, true);
 												}
 												else{
-													if(rectBody[(int)eInvBodyItem.ringLeft].Contains(t)){
-														if(body[(int)eInvBodyItem.ringLeft] != null){
-															Drop2Bag(body[(int)eInvBodyItem.ringLeft], initMousePos);
-															playerControl.RemoveItem(body[(int)eInvBodyItem.ringLeft]);
+													if(rectBody[(int)eInvBodyItem.ring1].Contains(t)){
+														if(body[(int)eInvBodyItem.ring1] != null){
+															Drop2Bag(body[(int)eInvBodyItem.ring1], initMousePos);
+															playerControl.RemoveItem(body[(int)eInvBodyItem.ring1]);
 														}
-														body[(int)eInvBodyItem.ringLeft] = tempMouseItem;
+														body[(int)eInvBodyItem.ring1] = tempMouseItem;
 														playerControl.AddItem(tempMouseItem, true);
 													}
 													else{
@@ -429,14 +429,14 @@ public class GUI_Inventory : MonoBehaviour {
 									}
 									else{
 										if(tempMouseItem.type == eItemType.ring){
-											if(mouseFromBodyPos == (int)eInvBodyItem.ringLeft){
-												body[(int)eInvBodyItem.ringLeft] = body[(int)eInvBodyItem.ringRight];
-												body[(int)eInvBodyItem.ringRight] = tempMouseItem;
+											if(mouseFromBodyPos == (int)eInvBodyItem.ring1){
+												body[(int)eInvBodyItem.ring1] = body[(int)eInvBodyItem.ring2];
+												body[(int)eInvBodyItem.ring2] = tempMouseItem;
 												playerControl.AddItem(tempMouseItem, true);
 											}
 											else{
-												body[(int)eInvBodyItem.ringRight] = body[(int)eInvBodyItem.ringLeft];
-												body[(int)eInvBodyItem.ringLeft] = tempMouseItem;
+												body[(int)eInvBodyItem.ring2] = body[(int)eInvBodyItem.ring1];
+												body[(int)eInvBodyItem.ring1] = tempMouseItem;
 												playerControl.AddItem(tempMouseItem, true);
 											}
 										}
@@ -653,17 +653,17 @@ public class GUI_Inventory : MonoBehaviour {
 	public ItemClass Drop2Body(ItemClass newItem){
 		ItemClass dropped = null;
 		if(newItem.type == eItemType.ring){
-			if(body[(int)eInvBodyItem.ringLeft] != null){
-				if(body[(int)eInvBodyItem.ringRight] != null){
-					dropped = body[(int)eInvBodyItem.ringLeft];
-					body[(int)eInvBodyItem.ringLeft] = newItem;
+			if(body[(int)eInvBodyItem.ring1] != null){
+				if(body[(int)eInvBodyItem.ring2] != null){
+					dropped = body[(int)eInvBodyItem.ring1];
+					body[(int)eInvBodyItem.ring1] = newItem;
 				}
 				else{
-					body[(int)eInvBodyItem.ringRight] = newItem;
+					body[(int)eInvBodyItem.ring2] = newItem;
 				}
 			}
 			else{
-				body[(int)eInvBodyItem.ringLeft] = newItem;
+				body[(int)eInvBodyItem.ring1] = newItem;
 			}
 		}
 		else{
@@ -1119,9 +1119,9 @@ public class GUI_Inventory : MonoBehaviour {
 		rectBody[(int)eInvBodyItem.armor] = new Rect( 	posArmor.x * boxSide, posArmor.y * boxSide, posArmor.width * boxSide, posArmor.height * boxSide);
 		rectBody[(int)eInvBodyItem.shield] = new Rect( 	posShield.x * boxSide, posShield.y * boxSide, posShield.width * boxSide, posShield.height * boxSide);
 		rectBody[(int)eInvBodyItem.gloves] = new Rect( 	posGloves.x * boxSide, posGloves.y * boxSide, posGloves.width * boxSide, posGloves.height * boxSide);
-		rectBody[(int)eInvBodyItem.ringLeft] = new Rect( posRingLeft.x * boxSide, posRingLeft.y * boxSide, posRingLeft.width * boxSide, posRingLeft.height * boxSide);
+		rectBody[(int)eInvBodyItem.ring1] = new Rect( posRingLeft.x * boxSide, posRingLeft.y * boxSide, posRingLeft.width * boxSide, posRingLeft.height * boxSide);
 		rectBody[(int)eInvBodyItem.boots] = new Rect( 	posBoots.x * boxSide, posBoots.y * boxSide, posBoots.width * boxSide, posBoots.height * boxSide);
-		rectBody[(int)eInvBodyItem.ringRight] = new Rect(posRingRight.x * boxSide, posRingRight.y * boxSide, posRingRight.width * boxSide, posRingRight.height * boxSide);
+		rectBody[(int)eInvBodyItem.ring2] = new Rect(posRingRight.x * boxSide, posRingRight.y * boxSide, posRingRight.width * boxSide, posRingRight.height * boxSide);
 		rectBody[(int)eInvBodyItem.gold] = new Rect( 	posGold.x * boxSide, posGold.y * boxSide, boxSide*posGold.width, boxSide*posGold.height);
 	}
 }

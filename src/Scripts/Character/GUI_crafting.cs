@@ -281,7 +281,7 @@ public class GUI_crafting : MonoBehaviour
         }
     }
 
-    public bool drop2Bag(ItemClass newItem, Vector2 pos) {
+    public bool drop2Bag(ItemClass newItem, Vector2 pos = new Vector2()) {
         if (newItem == null) {
             return false;
         }

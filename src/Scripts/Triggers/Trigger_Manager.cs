@@ -263,13 +263,13 @@ public class Trigger_Manager : MonoBehaviour
                         componentList[(int)eTriggerComponent.removableCol].Add(key.gameObject);
                         break;
                     case "triggerOpenClose":
-                        componentList[(int)eTriggerComponent.openCloseObject].Add(key.gameObject);
+                        componentList[(int)eTriggerComponent.triggerOpenClose].Add(key.gameObject);
                         break;
                 }
 
                 if (key.gameObject.layer == LayerMask.NameToLayer("TriggerCol"))
                 {
-                    componentList[(int)eTriggerComponent.triggerCol].Add(key.gameObject);
+                    componentList[(int)eTriggerComponent.TriggerCol].Add(key.gameObject);
                 }
             }
 
@@ -278,7 +278,7 @@ public class Trigger_Manager : MonoBehaviour
                 case eTriggerFunction.getTriggered:
                 {
                     //Play the effects of all open/close objects
-                    foreach (GameObject key in componentList[(int)eTriggerComponent.openCloseObject])
+                    foreach (GameObject key in componentList[(int)eTriggerComponent.triggerOpenClose])
                     {
                         bool matSysCond = this.gameControl.gameSettings.showHints;
 
@@ -387,7 +387,7 @@ public class Trigger_Manager : MonoBehaviour
                     }
 
                     //Check for all trigger col and switch them on for certain triggers
-                    foreach (GameObject key in componentList[(int)eTriggerComponent.triggerCol])
+                    foreach (GameObject key in componentList[(int)eTriggerComponent.TriggerCol])
                     {
                         if (trigger.type == eTriggerType.checkpoint || trigger.type == eTriggerType.entry ||
                             trigger.type == eTriggerType.exit || trigger.type == eTriggerType.arcadeEntry ||
@@ -471,7 +471,7 @@ public class Trigger_Manager : MonoBehaviour
                     }
 
                     //Check for all trigger col and switch them on for certain triggers
-                    foreach (GameObject key in componentList[(int)eTriggerComponent.triggerCol])
+                    foreach (GameObject key in componentList[(int)eTriggerComponent.TriggerCol])
                     {
                         if (trigger.type == eTriggerType.checkpoint || trigger.type == eTriggerType.entry ||
                             trigger.type == eTriggerType.exit || trigger.type == eTriggerType.arcadeEntry ||
@@ -778,7 +778,7 @@ public class Trigger_Manager : MonoBehaviour
             case eTriggerType.arcadeExit:
             {
                 //Display respective entry messages
-                if (this.gameControl.dungeon.type == eLevelType.dungeon)
+                if (this.gameControl.dungeon.type == eLevelType.standard)
                 {
                     this.gameControl.InitOnScreenMessage(eMessageType.finishStage, null, eMessagePos.up, 2f);
                 }

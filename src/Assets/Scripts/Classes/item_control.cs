@@ -1059,7 +1059,7 @@ public class item_control : MonoBehaviour {
 						addToCheck=false;
 					}
 				}
-				if(checkAffix.incWeightClass!=eWeightClass.none) {
+				if(checkAffix.incWeightClass!=eWeightClass.all) {
 					if(checkAffix.incWeightClass==eWeightClass.strength && newItem.weight!=eWeightClass.strength) {
 						addToCheck=false;
 					} else if(checkAffix.incWeightClass==eWeightClass.dexterity && newItem.weight!=eWeightClass.dexterity) {

@@ -3,5 +3,6 @@ public enum eAttackMode
     fist,
     melee,
     ranged,
-    auto
+    auto,
+    none
 }

@@ -26,27 +26,3 @@ public class MissileClass
     public float traveled;
     public Enemy_Control impactEnemy;
 }
-
-/////////////////////////////////////////////////////
-//// CLASS: Grenade: Thrown objects with area effect
-/////////////////////////////////////////////////////
-
-public class GrenadeClass
-{
-    public GameObject body;
-    public Vector2 step;
-    public float speed;
-    public eGrenadeType type;
-
-    // Flight
-    public float distanceFull;
-    public Vector2 endPos;
-    public float endHeight;
-
-    // Effect
-    public float damage;
-    public float life;
-    public float duration;
-    public float range;
-    public bool fromEnemy;
-}

@@ -1,3 +1,4 @@
+using UnityEngine;
 public class EnemySpawn {
     public string nameID;
     public MonsterClass monClass;

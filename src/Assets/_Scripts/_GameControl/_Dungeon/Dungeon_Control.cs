@@ -560,7 +560,7 @@ public class Dungeon_Control : MonoBehaviour
             for (int y = 0; y < sectorRange.y; y++)
             {
                 int arrayIndex = x + y * sectorRange.x;
-                if (vertices[x, y].type > eSectorTileType.none)
+                if (vertices[x, y].type > eSectorTileType.blocked)
                 {
                     switch (vertices[x, y].type)
                     {
@@ -921,7 +921,7 @@ public class Dungeon_Control : MonoBehaviour
                 if(plhBreakable != null && plhBreakable.Count > 0)
                 {
                     int destroyCount = 0;
-                    if(gameControl.dungeon.maxBreakableCount == eCount.zero)
+                    if(gameControl.dungeon.maxBreakableCount == eCount.none)
                     {
                         destroyCount = plhBreakable.Count;
                     }
@@ -980,7 +980,7 @@ public class Dungeon_Control : MonoBehaviour
                 if (plhChestRandom != null && plhChestRandom.Count > 0)
                 {
                     int destroyCount = 0;
-                    if(gameControl.dungeon.maxChestCount == eCount.zero)
+                    if(gameControl.dungeon.maxChestCount == eCount.none)
                     {
                         destroyCount = plhChestRandom.Count;
                     }
@@ -1192,7 +1192,7 @@ public class Dungeon_Control : MonoBehaviour
         {
             foreach (LevelClass.strEntities entity in gameControl.dungeon.entities)
             {
-                if (entity.entity.type == eEntityType.monster)
+                if (entity.entity.type == eEntityType.enemy)
                 {
                     for (int i = 0; i < plhEnemySpawn.Count; i++)
                     {
@@ -2457,7 +2457,7 @@ public class Dungeon_Control : MonoBehaviour
         {
             return false;
         }
-        if (tileMap[pos.x, pos.y].type == eTileType.empty && tileMap[pos.x, pos.y].entity == eTileEntity.nothing)
+        if (tileMap[pos.x, pos.y].type == eTileType.empty && tileMap[pos.x, pos.y].entity == eTileEntity.none)
         {
             return true;
         }

@@ -2,5 +2,6 @@ public enum eEnemyList
 {
 	active,
 	targetable,
-	inFight
+	inFight,
+	roaming
 }

@@ -4,5 +4,6 @@ public enum eEnemyQualityType
 	champion,
 	rare,
 	unique,
-	super
+	super,
+	god
 }

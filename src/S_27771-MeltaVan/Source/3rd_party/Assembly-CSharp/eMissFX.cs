@@ -4,5 +4,6 @@ public enum eMissFX
 	fire,
 	poison,
 	magic,
-	ice
+	ice,
+	none
 }

@@ -1,5 +1,6 @@
 public enum eNPCFunction
 {
 	merchant,
-	crafter
+	crafter,
+	traveler
 }

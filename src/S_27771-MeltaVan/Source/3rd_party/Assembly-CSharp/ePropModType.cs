@@ -2,5 +2,6 @@ public enum ePropModType
 {
 	add,
 	multiply,
-	assign
+	assign,
+	translate
 }

@@ -18,5 +18,6 @@ public enum eTriggerType
 	multifunctional,
 	doorUnique,
 	arcadeExit,
-	arcadeEntry
+	arcadeEntry,
+	gateway
 }

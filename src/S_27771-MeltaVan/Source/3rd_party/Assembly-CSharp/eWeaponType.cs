@@ -8,5 +8,7 @@ public enum eWeaponType
 	polearm,
 	spear,
 	sword,
-	all
+	all,
+	staff,
+	wand
 }

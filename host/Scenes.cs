@@ -1,0 +1,30 @@
+// The scene builders. Each scene is a JSON tree in host/Scenes (the Resources format of stubs/UnityEngine/Resources.cs,
+// copied beside the program as Resources/scenes/), holding the scene's objects with their inspector values. Inspector
+// art that the project does not ship is a blank placeholder named after its field.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	public static void Start()
+	{
+		Engine.RegisterScene("startGame", () => Build("scenes/startGame"));
+		Engine.RegisterScene("game", () => Build("scenes/game"));
+		Engine.LoadFirstScene("startGame");
+	}
+
+	static void Build(string path)
+	{
+		GameObject scene = Resources.Load<GameObject>(path);
+		foreach (Component c in scene.GetComponentsInChildren<Component>(true)) PlaceholderArt(c);
+		foreach (Transform root in scene.transform) UnityEngine.Object.Instantiate(root.gameObject).name = root.name;
+	}
+
+	static void PlaceholderArt(object target)
+	{
+		foreach (FieldInfo f in Serializer.Fields(target.GetType()))
+			if (f.GetValue(target) == null && (typeof(Texture).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(AudioClip) || f.FieldType == typeof(Material)))
+				f.SetValue(target, Resources.Placeholder(f.FieldType, f.Name));
+	}
+}

@@ -1,0 +1,8 @@
+public enum eDungeonEventSound
+{
+	killCount,
+	playerDied,
+	door,
+	loot,
+	portal
+}

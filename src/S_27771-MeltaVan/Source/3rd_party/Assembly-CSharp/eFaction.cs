@@ -1,0 +1,5 @@
+public enum eFaction
+{
+	good,
+	bad
+}
