@@ -18,7 +18,9 @@ public static class Scenes
 	{
 		GameObject scene = Resources.Load<GameObject>(path);
 		foreach (Component c in scene.GetComponentsInChildren<Component>(true)) PlaceholderArt(c);
-		foreach (Transform root in scene.transform) UnityEngine.Object.Instantiate(root.gameObject).name = root.name;
+		GameObject copy = UnityEngine.Object.Instantiate(scene);
+		foreach (Transform root in copy.transform) root.SetParent(null);
+		UnityEngine.Object.Destroy(copy);
 	}
 
 	static void PlaceholderArt(object target)

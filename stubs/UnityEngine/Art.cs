@@ -19,8 +19,8 @@ namespace UnityEngine
 	{
 		internal Color[] pixels;
 		internal int w, h;
-		public int width { get { return w; } }
-		public int height { get { return h; } }
+		public int width { get { return w; } internal set { Resize(value, h); } }
+		public int height { get { return h; } internal set { Resize(w, value); } }
 		public TextureWrapMode wrapMode;
 		internal void Resize(int width, int height)
 		{
@@ -252,8 +252,8 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		public static string[] names = { "Low", "Medium", "High" };
-		static int level = 2;
+		public static string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+		static int level = 3;
 		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, names.Length - 1); }
 	}

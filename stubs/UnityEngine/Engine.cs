@@ -233,8 +233,9 @@ namespace UnityEngine
 		{
 			if (!typeCache.TryGetValue(typeName, out Type type))
 			{
-				type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
-					?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("UnityEngine." + typeName)).FirstOrDefault(t => t != null);
+				foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+					try { Assembly.Load(AssemblyName.GetAssemblyName(dll)); } catch (Exception) { }
+				type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName) ?? a.GetTypes().FirstOrDefault(t => t.Name == typeName && t.Namespace?.StartsWith("UnityEngine") == true)).FirstOrDefault(t => t != null);
 				typeCache[typeName] = type;
 			}
 			return type;

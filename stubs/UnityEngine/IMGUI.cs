@@ -134,9 +134,11 @@ namespace UnityEngine
 			string controlName = nextControlName ?? "field@" + Screenwise(position);
 			nextControlName = null;
 			if (Clicked(position)) focused = controlName;
-			if (focused == controlName && Event.current.type == EventType.Repaint && Input.typed.Length > 0)
+			if (focused == controlName && Event.current.type == EventType.Repaint && (Input.typed.Length > 0 || Input.GetKeyDown(KeyCode.Backspace)))
 			{
-				text = (text ?? "") + Input.typed;
+				text = text ?? "";
+				if (Input.GetKeyDown(KeyCode.Backspace) && text.Length > 0) text = text.Substring(0, text.Length - 1);
+				text += Input.typed;
 				Input.typed = "";
 				if (text.Length > maxLength) text = text.Substring(0, maxLength);
 			}

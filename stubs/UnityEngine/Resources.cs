@@ -4,7 +4,8 @@
 //   a prefab              {"type": "GameObject", "name", "tag", "layer", "active", "position", "rotation" (Euler),
 //                          "scale", "components": [{"type": "BoxCollider", "size": [1, 2, 1]}, ...], "children": [...]}
 // A field that holds an asset names its Resources path ("models/trigger/chest"); inside a prefab "#" names its
-// root and "#a/b" a child. Vectors, colours and rects are arrays of numbers, enums their member names.
+// root and "#a/b" a child. Vectors, colours and rects are arrays of numbers, enums their member names. An asset's or
+// component's own field named "type" is written "_type", "type" naming its class.
 // The same path gives the same instance. Art with no file (Texture2D, AudioClip, Material...) is a blank
 // placeholder named after its path; a .png file is loaded as a real texture.
 using System;
@@ -123,9 +124,10 @@ namespace UnityEngine
 			foreach (JsonProperty p in e.EnumerateObject())
 			{
 				if (p.Name == "type" && target is Object) continue;
-				FieldInfo f = Serializer.Fields(type).FirstOrDefault(x => x.Name == p.Name);
-				PropertyInfo prop = f == null ? type.GetProperty(p.Name) : null;
-				if (f == null && (prop == null || !prop.CanWrite)) throw new InvalidDataException(type.Name + " has no field " + p.Name);
+				string name = p.Name == "_type" && target is Object ? "type" : p.Name;
+				FieldInfo f = Serializer.Fields(type).FirstOrDefault(x => x.Name == name);
+				PropertyInfo prop = f == null ? type.GetProperty(name) : null;
+				if (f == null && (prop == null || !prop.CanWrite)) throw new InvalidDataException(type.Name + " has no field " + name);
 				if (f != null) f.SetValue(target, Value(f.FieldType, p.Value, prefabRoot));
 				else prop.SetValue(target, Value(prop.PropertyType, p.Value, prefabRoot));
 			}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the host does, in a data folder of the test's own, and plays host commands.
+public class Play
+{
+	public readonly List<string> log = new List<string>();
+	public readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
+
+	public Play(Action<string> prepare = null)
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		Engine.log = line => log.Add(line);
+		prepare?.Invoke(dataPath);
+		Scenes.Start();
+	}
+	public Play Run(params string[] commands)
+	{
+		foreach (string c in commands) Program.Run(c);
+		return this;
+	}
+	// Runs frames until the text is on the screen, at most a minute of game time.
+	public Play Until(string text)
+	{
+		for (int i = 0; i < 1800 && (i == 0 || !Shows(text)); i++) Program.Frames(1);
+		Assert.True(Shows(text), text + " never shown");
+		return this;
+	}
+	public IEnumerable<string> Screen() { return GUI.drawn.Select(c => c.text); }
+	public bool Shows(string text) { return Screen().Contains(text); }
+	public string Path(string file) { return System.IO.Path.Combine(dataPath, file); }
+}
