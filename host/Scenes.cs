@@ -1,6 +1,7 @@
 // The scene builders. Each scene is a JSON tree in host/Scenes (the Resources format of stubs/UnityEngine/Resources.cs,
-// copied beside the program as Resources/scenes/), holding the scene's objects with their inspector values. Inspector
-// art that the project does not ship is a blank placeholder named after its field.
+// copied beside the program as Resources/scenes/ with the prefabs that the scenes' objects hold), holding the scene's
+// objects with their inspector values. Inspector art that the project does not ship is a blank placeholder named after
+// its field.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -16,8 +17,9 @@ public static class Scenes
 
 	static void Build(string path)
 	{
+		foreach (GameObject prefab in Resources.LoadAll<GameObject>("scenes"))
+			foreach (Component c in prefab.GetComponentsInChildren<Component>(true)) PlaceholderArt(c);
 		GameObject scene = Resources.Load<GameObject>(path);
-		foreach (Component c in scene.GetComponentsInChildren<Component>(true)) PlaceholderArt(c);
 		GameObject copy = UnityEngine.Object.Instantiate(scene);
 		foreach (Transform root in copy.transform) root.SetParent(null);
 		UnityEngine.Object.Destroy(copy);

@@ -104,7 +104,7 @@ namespace UnityEngine
 		}
 		static void Record(string kind, Rect r, string text)
 		{
-			if (Event.current != null && Event.current.type == EventType.Repaint && color.a > 0f)
+			if (Event.current != null && Event.current.type == EventType.Repaint)
 				recording.Add(new Control { kind = kind, rect = Screenwise(r), text = text ?? "" });
 		}
 		static bool Clicked(Rect r)

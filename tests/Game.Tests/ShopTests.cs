@@ -1,0 +1,38 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class ShopTests
+{
+	public static void Played(string dir)
+	{
+		FileIO.SaveGameSettings(new GameSettings { alreadyPlayed = true, graphicsQuality = 3, audioVolume = new float[5], pidPurchased = new bool[10],
+			spEarned = new GUI_shop.SpEarned { vid1 = new(), vid2 = new(), game = new() }, showAdLastTime = new System.DateTime[4] });
+	}
+	static Play TitleShop()
+	{
+		return new Play(Played).Run("seconds 4", "press texBtSkipIntro").Until("texBtAgree").Run("press texBtAgree", "press texBtShop", "seconds 2");
+	}
+
+	[Fact]
+	public void APurchaseFromTheTitleShopFailsUnpaidAndGrantsNothing()
+	{
+		Play play = TitleShop();
+		Assert.True(play.Shows("Raise Your LevelCap") && play.Shows("8"));
+		play.Run("press up1atrium", "seconds 1");
+		Assert.True(play.Shows("InAppPurchase ERROR"));
+		Assert.False(FileIO.LoadGameSettings().pidPurchased[(int)eProductID.upgrade_1_atrium_android]);
+	}
+
+	[Fact]
+	public void AProductThatTheStoreReportsBoughtRaisesTheLevelCap()
+	{
+		Play play = TitleShop();
+		UnityPurchasing.MarkBoughtForTest(eProductID.upgrade_1_atrium_android.ToString());
+		play.Run("press up1atrium", "seconds 1");
+		Assert.True(play.Shows("Your LevelCap increased to 25"));
+		Assert.True(FileIO.LoadGameSettings().pidPurchased[(int)eProductID.upgrade_1_atrium_android]);
+		Assert.Equal(25, InstanceFinder.Find<GUI_shop>().GetLevelCap());
+	}
+}
