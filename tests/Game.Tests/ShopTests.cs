@@ -35,4 +35,15 @@ public class ShopTests
 		Assert.True(FileIO.LoadGameSettings().pidPurchased[(int)eProductID.upgrade_1_atrium_android]);
 		Assert.Equal(25, InstanceFinder.Find<GUI_shop>().GetLevelCap());
 	}
+
+	[Fact]
+	public void AWatchedVideoGivesSoulpointsAndWaitsItsCooldown()
+	{
+		Play play = TitleShop().Run("press vid1sp", "seconds 6");
+		Assert.Contains(play.log, l => l.Contains("rewarded video shown"));
+		Assert.True(play.Shows("200") && play.Shows("10"));
+		Assert.Contains(play.Screen(), t => t.StartsWith("avaliable\nin 9:"));
+		Assert.DoesNotContain(GUI.drawn, c => c.kind == "button" && c.text == "vid1sp");
+		Assert.Equal(200, FileIO.LoadGameSettings().spEarned.spOffset);
+	}
 }
