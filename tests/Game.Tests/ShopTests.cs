@@ -46,4 +46,16 @@ public class ShopTests
 		Assert.DoesNotContain(GUI.drawn, c => c.kind == "button" && c.text == "vid1sp");
 		Assert.Equal(200, FileIO.LoadGameSettings().spEarned.spOffset);
 	}
+
+	[Fact]
+	public void RestoreTakesBackWhatTheStoreHoldsAndNothingElse()
+	{
+		Play play = TitleShop();
+		UnityPurchasing.MarkBoughtForTest(eProductID.upgrade_1_purgatory_android.ToString());
+		play.Run("press texBtRestore", "seconds 4");
+		Assert.True(play.Shows("Restore successful!"));
+		bool[] purchased = FileIO.LoadGameSettings().pidPurchased;
+		Assert.True(purchased[(int)eProductID.upgrade_1_purgatory_android]);
+		Assert.False(purchased[(int)eProductID.vip_android]);
+	}
 }

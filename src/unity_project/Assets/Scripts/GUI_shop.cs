@@ -332,7 +332,7 @@ public class GUI_shop : MonoBehaviour {
 
     IEnumerator RestorePurchases() {
         ShowWaitPanel();
-        bool online = false;
+        bool online = InstanceFinder.Find<Iap>().IsInitialized();
         if (!Advertisement.isInitialized) {
             Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID");
             if (Advertisement.isInitialized) {
