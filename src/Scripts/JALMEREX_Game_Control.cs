@@ -1276,7 +1276,7 @@ public class Game_Control : MonoBehaviour
                 newEntity.pos = entityList[i].pos;
                 newEntity.entity = new EntityClass();
                 newEntity.entity.uniqueID = source.uniqueID;
-                newEntity.entity.nameID = source.name;
+                newEntity.entity.nameID = source.nameID;
                 newEntity.entity.type = source.type;
                 newEntity.entity.monClass = source.monClass;
                 newEntity.entity.enemy = null;
@@ -1311,6 +1311,7 @@ public class Game_Control : MonoBehaviour
             level.spawnLvl = editor.spawnLvl;
             level.type = editor.type;
             level.pathToHub = editor.pathToHub;
+            level.pathToLevelAsset = editor.pathToThisLevelAsset;
             level.tierIndex = 0;
             if (editor.tier != null)
             {

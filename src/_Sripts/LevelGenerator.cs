@@ -38,6 +38,7 @@ public class LevelGenerator : MonoBehaviour
     public SectorTile[,] CreateLevelMap(LevelClass newLevel)
     {
         dungeon = newLevel;
+        maxG = maxH = maxConnG = 0;
 
         int randBlueprint = UnityEngine.Random.Range(0, dungeon.blueprints.Length);
 
