@@ -31,6 +31,7 @@ namespace UnityEngine
 		{
 			Time.BeginFrame();
 			foreach (MonoBehaviour b in Behaviours()) if (!b.started) { b.started = true; Call(b, "Start"); }
+			Physics.StepTriggers();
 			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "Update");
 			StepCoroutines();
 			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "LateUpdate");
@@ -119,6 +120,7 @@ namespace UnityEngine
 					Call(b, "OnDestroy");
 				}
 				comp.gameObject.components.Remove(comp);
+				if (comp is Collider col) Physics.all.Remove(col);
 				coroutines.RemoveAll(c => c.owner == b);
 			}
 			o.destroyed = true;
@@ -220,6 +222,7 @@ namespace UnityEngine
 				copy.gameObjectRef = go;
 				if (c is Behaviour b) ((Behaviour)copy).enabledRaw = b.enabledRaw;
 				go.components.Add(copy);
+				if (copy is Collider col) Physics.all.Add(col);
 				map[c] = copy;
 			}
 			foreach (Transform child in src.transform) CloneTree(child.gameObject, go.transform, map);

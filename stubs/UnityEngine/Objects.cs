@@ -95,6 +95,7 @@ namespace UnityEngine
 			c.gameObjectRef = this;
 			Serializer.FillDefaults(c);
 			components.Add(c);
+			if (!isAsset && c is Collider col) Physics.all.Add(col);
 			if (!isAsset && activeInHierarchy) Engine.Awaken(c);
 			return c;
 		}
@@ -198,9 +199,26 @@ namespace UnityEngine
 	{
 		Transform parentRef;
 		internal readonly List<Transform> children = new List<Transform>();
-		public Vector3 localPosition;
-		public Quaternion localRotation = Quaternion.identity;
-		public Vector3 localScale = Vector3.one;
+		Vector3 pos;
+		Quaternion rot = Quaternion.identity;
+		Vector3 scale = Vector3.one;
+		// World values are kept until any transform changes.
+		static int changes;
+		int cachedAt = -1;
+		Vector3 worldPos, worldScale;
+		Quaternion worldRot;
+
+		public Vector3 localPosition { get { return pos; } set { pos = value; changes++; } }
+		public Quaternion localRotation { get { return rot; } set { rot = value; changes++; } }
+		public Vector3 localScale { get { return scale; } set { scale = value; changes++; } }
+		void Cache()
+		{
+			if (cachedAt == changes) return;
+			worldScale = parentRef == null ? scale : Vector3.Scale(parentRef.lossyScale, scale);
+			worldRot = parentRef == null ? rot : parentRef.rotation * rot;
+			worldPos = parentRef == null ? pos : parentRef.TransformPoint(pos);
+			cachedAt = changes;
+		}
 
 		public Transform parent
 		{
@@ -213,6 +231,7 @@ namespace UnityEngine
 			Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
 			parentRef?.children.Remove(this);
 			parentRef = p;
+			changes++;
 			p?.children.Add(this);
 			if (!worldPositionStays) return;
 			position = pos; rotation = rot;
@@ -225,18 +244,15 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
-		public Vector3 lossyScale
-		{
-			get { return parentRef == null ? localScale : Vector3.Scale(parentRef.lossyScale, localScale); }
-		}
+		public Vector3 lossyScale { get { Cache(); return worldScale; } }
 		public Vector3 position
 		{
-			get { return parentRef == null ? localPosition : parentRef.TransformPoint(localPosition); }
+			get { Cache(); return worldPos; }
 			set { localPosition = parentRef == null ? value : parentRef.InverseTransformPoint(value); }
 		}
 		public Quaternion rotation
 		{
-			get { return parentRef == null ? localRotation : parentRef.rotation * localRotation; }
+			get { Cache(); return worldRot; }
 			set { localRotation = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }

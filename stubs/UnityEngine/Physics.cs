@@ -43,9 +43,15 @@ namespace UnityEngine
 		internal abstract float LocalHit(Vector3 origin, Vector3 dir);
 		internal abstract bool LocalContains(Vector3 p);
 
+		// Half the extent of the shape in its own space, for a quick miss test.
+		internal abstract Vector3 LocalHalfExtent { get; }
+
 		internal bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
 		{
 			hit = new RaycastHit();
+			Vector3 c = transform.TransformPoint(center);
+			Vector3 closest = ray.origin + ray.direction * Mathf.Clamp(Vector3.Dot(c - ray.origin, ray.direction), 0f, maxDistance);
+			if ((closest - c).magnitude > Vector3.Scale(LocalHalfExtent, transform.lossyScale).magnitude) return false;
 			Vector3 o = transform.InverseTransformPoint(ray.origin);
 			Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
 			float t = LocalHit(o - center, d);
@@ -63,6 +69,7 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 size = Vector3.one;
+		internal override Vector3 LocalHalfExtent { get { return size / 2; } }
 		internal override bool LocalContains(Vector3 p) { return Math.Abs(p.x) <= size.x / 2 && Math.Abs(p.y) <= size.y / 2 && Math.Abs(p.z) <= size.z / 2; }
 		internal override float LocalHit(Vector3 o, Vector3 d)
 		{
@@ -83,6 +90,7 @@ namespace UnityEngine
 	public class SphereCollider : Collider
 	{
 		public float radius = 0.5f;
+		internal override Vector3 LocalHalfExtent { get { return Vector3.one * radius; } }
 		internal override bool LocalContains(Vector3 p) { return p.magnitude <= radius; }
 		internal override float LocalHit(Vector3 o, Vector3 d)
 		{
@@ -100,6 +108,7 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float height = 2f;
 		public int direction = 1;
+		internal override Vector3 LocalHalfExtent { get { return Vector3.one * Math.Max(radius, height / 2); } }
 		float Distance(Vector3 p)
 		{
 			float half = Math.Max(0f, height / 2 - radius);
@@ -123,16 +132,18 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		// The colliders of the scene, kept as they are added and destroyed.
+		internal static readonly List<Collider> all = new List<Collider>();
 		static IEnumerable<Collider> Colliders(int mask)
 		{
-			return Engine.SceneObjects().Where(g => (mask & (1 << g.layer)) != 0).SelectMany(g => g.components).OfType<Collider>().Where(c => c.Live);
+			return all.Where(c => (mask & (1 << c.gameObject.layer)) != 0 && c.Live).ToList();
 		}
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
 		{
 			Ray ray = new Ray(origin, direction);
 			List<RaycastHit> hits = new List<RaycastHit>();
-			foreach (Collider c in Colliders(layerMask))
-				if (c.Raycast(ray, maxDistance, out RaycastHit hit)) hits.Add(hit);
+			foreach (Collider c in all)
+				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, maxDistance, out RaycastHit hit) && c.Live) hits.Add(hit);
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -152,11 +163,11 @@ namespace UnityEngine
 		static readonly Dictionary<Collider, HashSet<Collider>> inside = new Dictionary<Collider, HashSet<Collider>>();
 		internal static void StepTriggers()
 		{
-			List<Collider> all = Colliders(~0).ToList();
-			foreach (Collider trigger in all.Where(c => c.isTrigger && c.GetComponent<MonoBehaviour>() != null))
+			List<Collider> live = Colliders(~0).ToList();
+			foreach (Collider trigger in live.Where(c => c.isTrigger && c.GetComponent<MonoBehaviour>() != null))
 			{
 				if (!inside.TryGetValue(trigger, out HashSet<Collider> was)) inside[trigger] = was = new HashSet<Collider>();
-				HashSet<Collider> now = new HashSet<Collider>(all.Where(c => c != trigger && trigger.Contains(c.transform.position + c.center)));
+				HashSet<Collider> now = new HashSet<Collider>(live.Where(c => c != trigger && trigger.Contains(c.transform.position + c.center)));
 				foreach (MonoBehaviour b in trigger.gameObject.components.OfType<MonoBehaviour>())
 				{
 					foreach (Collider c in now) Engine.Call(b, "OnTriggerStay", c);

@@ -31,4 +31,15 @@ public class GameSceneTests
 		Assert.NotNull(Object.FindObjectOfType<Player_Control>());
 		Assert.True(play.Shows("Village (Atrium)"));
 	}
+
+	[Fact]
+	public void TheHubExitLeadsIntoAGeneratedDungeonWithEnemies()
+	{
+		Play play = Continue().TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2");
+		Assert.True(play.Shows("Crypt 2 ?"));
+		play.Run("press btContinue");
+		for (int i = 0; i < 600 && !(Game().dungeon.type == eLevelType.standard && Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		Assert.Equal(eLevelType.standard, Game().dungeon.type);
+		Assert.True(Object.FindObjectsOfType<Enemy_Control>().Length > 0);
+	}
 }

@@ -32,6 +32,12 @@ public class Play
 		Assert.True(Shows(text), text + " never shown");
 		return this;
 	}
+	// Taps the floor at a world position, through the game camera.
+	public Play TapWorld(float x, float z)
+	{
+		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(new Vector3(x, 0, z));
+		return Run("tap " + (int)p.x + " " + (int)p.y);
+	}
 	public IEnumerable<string> Screen() { return GUI.drawn.Select(c => c.text); }
 	public bool Shows(string text) { return Screen().Contains(text); }
 	public string Path(string file) { return System.IO.Path.Combine(dataPath, file); }
