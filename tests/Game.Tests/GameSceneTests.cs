@@ -8,15 +8,15 @@ public class GameSceneTests
 	// A character saved in the hub, as GUI_GameSettings.SaveArcadeGame writes it.
 	public static void Saved(string dir)
 	{
-		ArcadeData save = new ArcadeData { player_name = "Hero", player_lvl = 1, deflowered = true, gold = 50, bodyItem = new List<StoryData.ItemSave>(),
+		ArcadeData save = new ArcadeData { player_name = "Hero", player_lvl = 1, player_skillPointsAvaliable = 3, deflowered = true, gold = 50, bodyItem = new List<StoryData.ItemSave>(),
 			inventoryItem = new List<List<StoryData.ItemSave>> { new List<StoryData.ItemSave>() }, skillLevel = new List<int>[3], skillPoints = new List<int>[3],
 			tierLvl = new int[3], skillsEquip = Enumerable.Repeat(new Vector2Int(-99, -99), 5).ToArray() };
 		for (int i = 0; i < 3; i++) { save.skillLevel[i] = new List<int>(new int[20]); save.skillPoints[i] = new List<int>(new int[20]); }
 		FileIO.SaveArcadeGame(save);
 	}
-	public static Play Continue()
+	public static Play Continue(bool keep = false)
 	{
-		Play play = new Play(Saved).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		Play play = (keep ? new Play(dataPath: Play.last.dataPath) : new Play(Saved)).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
 		for (int i = 0; i < 600 && !Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
 		return play;
 	}

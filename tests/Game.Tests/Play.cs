@@ -11,13 +11,17 @@ using Xunit;
 public class Play
 {
 	public readonly List<string> log = new List<string>();
-	public readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
+	public readonly string dataPath;
+	public static Play last;
 
-	public Play(Action<string> prepare = null)
+	// Starts afresh in a new data folder, or again in the one given.
+	public Play(Action<string> prepare = null, string dataPath = null)
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		last = this;
+		this.dataPath = dataPath ?? Directory.CreateTempSubdirectory().FullName;
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", this.dataPath);
 		Engine.log = line => log.Add(line);
-		prepare?.Invoke(dataPath);
+		prepare?.Invoke(this.dataPath);
 		Scenes.Start();
 	}
 	public Play Run(params string[] commands)
@@ -36,6 +40,12 @@ public class Play
 	public Play TapWorld(float x, float z)
 	{
 		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(new Vector3(x, 0, z));
+		return Run("tap " + (int)p.x + " " + (int)p.y);
+	}
+	// Taps a scene object (a HUD button) where the game camera shows it.
+	public Play TapObject(string name)
+	{
+		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(GameObject.Find(name).transform.position);
 		return Run("tap " + (int)p.x + " " + (int)p.y);
 	}
 	public IEnumerable<string> Screen() { return GUI.drawn.Select(c => c.text); }

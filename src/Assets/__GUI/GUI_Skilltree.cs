@@ -141,12 +141,6 @@ public class GUI_Skilltree : MonoBehaviour {
 		}
 	}
 
-	void Update(){
-		if (guiActive && waitMouseUp && Input.GetMouseButtonUp(0)) {
-			waitMouseUp = false;
-		}
-	}
-
 	#region skills
 	public int GetSkillLevelByName(string nameID){
 		for (int tI = 0; tI < skills.Length; tI++) {
@@ -392,6 +386,9 @@ public class GUI_Skilltree : MonoBehaviour {
 			selected = noSkill;
 			remote.gameControl.setGUI(eGuiMode.skills, false);
 			remote.gameControl.goSkillButton.SetActive(player.skillPointsAvaliable > 0);
+		}
+		if (Event.current.type == EventType.MouseUp) {
+			waitMouseUp = false;		//the tap that opened the screen ends after its buttons
 		}
 	}
 
