@@ -139,11 +139,23 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
+		public Material(Shader shader) { this.shader = shader; }
+		// A copy with the source's values, as Renderer.material makes on first use.
+		public Material(Material source)
+		{
+			name = source.name;
+			shader = source.shader;
+			mainTexture = source.mainTexture;
+			mainTextureOffset = source.mainTextureOffset;
+			mainTextureScale = source.mainTextureScale;
+			properties = new Dictionary<string, object>(source.properties);
+		}
 		public Shader shader;
 		public Texture mainTexture;
 		public Vector2 mainTextureOffset;
 		public Vector2 mainTextureScale = new Vector2(1, 1);
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+		internal Material() { }
 		public void SetFloat(string property, float value) { properties[property] = value; }
 		public float GetFloat(string property) { return properties.TryGetValue(property, out object v) ? (float)v : 0f; }
 		public void SetColor(string property, Color value) { properties[property] = value; }
@@ -155,7 +167,19 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material;
+		[SerializeField] Material sharedMaterial;
+		bool ownMaterial;
+		// Each renderer gets its own copy of the shared material the first time the code asks for it.
+		public Material material
+		{
+			get
+			{
+				if (!ownMaterial && sharedMaterial != null) sharedMaterial = new Material(sharedMaterial);
+				ownMaterial = true;
+				return sharedMaterial;
+			}
+			set { sharedMaterial = value; ownMaterial = true; }
+		}
 		public Material[] materials = new Material[0];
 		public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
 	}

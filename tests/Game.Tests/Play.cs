@@ -51,4 +51,27 @@ public class Play
 	public IEnumerable<string> Screen() { return GUI.drawn.Select(c => c.text); }
 	public bool Shows(string text) { return Screen().Contains(text); }
 	public string Path(string file) { return System.IO.Path.Combine(dataPath, file); }
+
+	// Settings of a player who has played before.
+	public static void Played(string dir)
+	{
+		FileIO.SaveGameSettings(new GameSettings { alreadyPlayed = true, graphicsQuality = 3, audioVolume = new float[5], pidPurchased = new bool[10],
+			spEarned = new GUI_shop.SpEarned { vid1 = new(), vid2 = new(), game = new() }, showAdLastTime = new System.DateTime[4] });
+	}
+	// A character saved in the hub, as GUI_GameSettings.SaveArcadeGame writes it.
+	public static void Saved(string dir)
+	{
+		ArcadeData save = new ArcadeData { player_name = "Hero", player_lvl = 1, player_skillPointsAvaliable = 3, deflowered = true, gold = 50, bodyItem = new List<StoryData.ItemSave>(),
+			inventoryItem = new List<List<StoryData.ItemSave>> { new List<StoryData.ItemSave>() }, skillLevel = new List<int>[3], skillPoints = new List<int>[3],
+			tierLvl = new int[3], skillsEquip = Enumerable.Repeat(new Vector2Int(-99, -99), 5).ToArray() };
+		for (int i = 0; i < 3; i++) { save.skillLevel[i] = new List<int>(new int[20]); save.skillPoints[i] = new List<int>(new int[20]); }
+		FileIO.SaveArcadeGame(save);
+	}
+	public static Play Continue(bool keep = false)
+	{
+		Play play = (keep ? new Play(dataPath: Play.last.dataPath) : new Play(Saved)).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		for (int i = 0; i < 600 && !Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		return play;
+	}
+	public static Game_Control Game() { return UnityEngine.Object.FindObjectOfType<Game_Control>(); }
 }

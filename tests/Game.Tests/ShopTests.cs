@@ -5,14 +5,9 @@ using Xunit;
 
 public class ShopTests
 {
-	public static void Played(string dir)
-	{
-		FileIO.SaveGameSettings(new GameSettings { alreadyPlayed = true, graphicsQuality = 3, audioVolume = new float[5], pidPurchased = new bool[10],
-			spEarned = new GUI_shop.SpEarned { vid1 = new(), vid2 = new(), game = new() }, showAdLastTime = new System.DateTime[4] });
-	}
 	static Play TitleShop()
 	{
-		return new Play(Played).Run("seconds 4", "press texBtSkipIntro").Until("texBtAgree").Run("press texBtAgree", "press texBtShop", "seconds 2");
+		return new Play(Play.Played).Run("seconds 4", "press texBtSkipIntro").Until("texBtAgree").Run("press texBtAgree", "press texBtShop", "seconds 2");
 	}
 
 	[Fact]

@@ -11,7 +11,7 @@ public class SkillTreeTests
 	[Fact]
 	public void SkillPointsRaiseASkillWithinTheRulesAndItStaysEquippedAfterASave()
 	{
-		Play play = GameSceneTests.Continue().TapObject("SkillButton");
+		Play play = Play.Continue().TapObject("SkillButton");
 		Assert.True(play.Shows("Skill points: 3"));
 		Assert.True(play.Shows("0/5"));
 		Assert.Equal(6, GUI.drawn.Count(c => c.text == "texButtonPlus"));
@@ -28,7 +28,7 @@ public class SkillTreeTests
 		Assert.False(play.Shows("Skill points: 0"));
 
 		Engine.SendToAll("OnApplicationPause", true);
-		play = GameSceneTests.Continue(keep: true).TapObject("SkillButton");
+		play = Play.Continue(keep: true).TapObject("SkillButton");
 		Assert.True(play.Shows("2/5") && play.Shows("multishot_button"));
 	}
 }
