@@ -299,19 +299,19 @@ public class startManager : MonoBehaviour {
         if(gameSettings == null) {
             gameSettings = new GameSettings();
             gameSettings.lastGamePlayed = string.Empty;
-            gameSettings.audioVolume = new float[5];        //0:music, 1:ambient, 2:fx 3:ui 4:master
+            gameSettings.audioVolume = new float[5];        //0:master, 1:music, 2:ambient 3:ui 4:fx (eAudioMixerType)
             gameSettings.audioVolumeSave = new float[5];
             gameSettings.audioMute = new bool[5];
             //set the volume to about 2/3
-            gameSettings.audioVolume[0] = 0.8f;             //music
+            gameSettings.audioVolume[0] = 0.67f;            //master
             gameSettings.audioVolumeSave[0] = 0.0f;
             gameSettings.audioMute[0] = false;
 
-            gameSettings.audioVolume[1] = 0.58f;            //ambient
+            gameSettings.audioVolume[1] = 0.8f;             //music
             gameSettings.audioVolumeSave[1] = 0.0f;
             gameSettings.audioMute[1] = false;
 
-            gameSettings.audioVolume[2] = 0.61f;            //fx
+            gameSettings.audioVolume[2] = 0.58f;            //ambient
             gameSettings.audioVolumeSave[2] = 0.0f;
             gameSettings.audioMute[2] = false;
 
@@ -319,7 +319,7 @@ public class startManager : MonoBehaviour {
             gameSettings.audioVolumeSave[3] = 0.0f;
             gameSettings.audioMute[3] = false;
 
-            gameSettings.audioVolume[4] = 0.67f;            //master
+            gameSettings.audioVolume[4] = 0.61f;            //fx
             gameSettings.audioVolumeSave[4] = 0.0f;
             gameSettings.audioMute[4] = false;
 

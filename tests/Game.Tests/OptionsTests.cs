@@ -1,0 +1,133 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class OptionsTests
+{
+	static Rect RectOf(string text, int nth = 0) { return GUI.drawn.Where(c => c.text == text && c.kind == "button").ElementAt(nth).rect; }
+	static Rect Right(Rect r) { return new Rect(r.x + r.width, r.y, 1, r.height); }
+	static void Tap(Play play, Rect r, float at = 0.5f) { play.Run("tap " + (int)(r.x + r.width * at) + " " + (int)(Screen.height - r.y - r.height / 2)); }
+	static void Tab(Play play, string name) { Tap(play, GUI.drawn.Where(c => c.text == "texMarker").ElementAt((int)System.Enum.Parse<eOptionsMenu>(name)).rect); }
+	static float Mixer(string name) { Play.Game().mixerMaster.audioMixer.GetFloat(name, out float v); return v; }
+
+	[Fact]
+	public void TheMenuButtonOpensTheOptionsWhoseChangesTakeEffectAndAreSavedOnClose()
+	{
+		Play play = Play.Continue().TapObject("MenuButton");
+		GUI_GameSettings options = Object.FindObjectOfType<GUI_GameSettings>();
+		Assert.True(options.guiActive);
+		Assert.True(play.Shows("Minimap") && play.Shows("Auto Heal") && play.Shows("Show Hints"));
+		Tap(play, RectOf("texCheckBoxOff", 0));     // auto heal on
+		Tap(play, RectOf("texCheckBoxOff", 0));     // auto open chests on
+
+		Tab(play, "Audio");
+		Assert.True(play.Shows("Master") && play.Shows("Action"));
+		Assert.Equal(0.67f * 100f - 80f, Mixer("VolumeMaster"), 3);
+		Rect music = RectOf("texButtonMuteOff", 1);
+		Tap(play, music);
+		Assert.Equal(-80f, Mixer("VolumeMusic"));
+		Assert.Equal(music, RectOf("texButtonMuteOn"));
+		Rect master = GUI.drawn.First(c => c.text == "texBarFrame").rect;
+		Tap(play, master, 0.5f);                    // the middle of the master bar: half volume
+		Assert.Equal(-30f, Mixer("VolumeMaster"), 0);
+		Assert.Contains(options.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && a.clip == options.testClip[1]);    // the demo clips
+
+		Tab(play, "Video");
+		Assert.True(play.Shows("Graphics Quality") && play.Shows("Fog"));
+		Rect fog = GUI.drawn.Last(c => c.text == "Fog").rect;
+		Tap(play, GUI.drawn.Where(c => c.kind == "button").Last(c => c.rect.y == fog.y).rect);
+
+		play.Run("press texButtonCancel");
+		Assert.False(options.guiActive);
+		Assert.DoesNotContain(options.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && options.testClip.Contains(a.clip));
+		Player_Control hero = Object.FindObjectOfType<Player_Control>();
+		Assert.True(hero.AI.autoHealActive && hero.AI.autoOpenChests);
+		GameSettings saved = FileIO.LoadGameSettings();
+		Assert.True(saved.autoheal && saved.autoOpenChests && saved.audioMute[(int)eAudioMixerType.Music]);
+		Assert.False(saved.showFogMesh);
+		Assert.Equal(0.5f, saved.audioVolume[(int)eAudioMixerType.Master], 1);
+		Assert.True(File.Exists(play.Path("settings.bak")));
+	}
+
+	[Fact]
+	public void ExitToTitleInTheHubSavesThePinupAndTheHeroAndSkipsTheIntro()
+	{
+		Play play = Play.Continue();
+		Object.FindObjectOfType<GUI_Inventory>().gold = 321;
+		play.Run("key Escape", "press texButtonExit", "seconds 2");
+		Assert.Equal("startGame", Engine.activeScene);
+		Assert.True(File.Exists(play.Path("Hero_pinup.png")));
+		Assert.Equal(321, FileIO.LoadArcadeGame("Hero").gold);
+		Assert.Equal("Hero", FileIO.LoadGameSettings().lastGamePlayed);
+		Assert.True(play.Shows("PLAY") && play.Shows("Hero"));
+		Assert.False(play.Shows("texBtAgree"));
+	}
+
+	[Fact]
+	public void ExitToTitleInADungeonDropsWhatWasNotSavedInTheHub()
+	{
+		Play play = Play.Continue().TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2", "press btContinue");
+		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		Object.FindObjectOfType<GUI_Inventory>().gold = 999;
+		play.Run("key Escape", "press texButtonExit", "seconds 2");
+		Assert.Equal("startGame", Engine.activeScene);
+		Assert.Equal(50, FileIO.LoadArcadeGame("Hero").gold);
+	}
+
+	[Fact]
+	public void ThePauseSavesTheHeroTheStashAndTheSettingsAndContinueRestoresThem()
+	{
+		Play.Continue();
+		Game_Control game = Play.Game();
+		GUI_Inventory inventory = Object.FindObjectOfType<GUI_Inventory>();
+		item_control items = Object.FindObjectOfType<item_control>();
+		Player_Control hero = Object.FindObjectOfType<Player_Control>();
+		ItemClass bow = items.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 0, false);
+		inventory.body[(int)eInvBodyItem.ranged] = bow;
+		inventory.bag[0][3] = items.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 0, false);
+		ItemClass mace = items.GetItem(eItemType.melee, eItemQuality.lowQ, 1, eWeaponType.mace, false, 0, false);
+		Object.FindObjectOfType<GUI_stash>().bag[0][7] = Object.FindObjectOfType<GUI_stash>().bag[0][12] = mace;    // a big item fills two slots
+		inventory.gold = 1234;
+		hero.statPoints.str = 7;
+		Object.FindObjectOfType<GUI_Skilltree>().skills[0][1].lvl = 2;
+		game.arcade.score = 99;
+		game.arcade.difficulty = eGameDifficulty.Purgatory;
+		game.gameSettings.minimapValue = 0.25f;
+		Engine.SendToAll("OnApplicationPause", true);
+		foreach (string f in new[] { "Hero.agd", "Hero.bak", "Stash.igd", "Stash.bak", "settings.igd", "settings.bak" })
+			Assert.True(File.Exists(Play.last.Path(f)), f);
+
+		Play.Continue(keep: true);
+		inventory = Object.FindObjectOfType<GUI_Inventory>();
+		Assert.Equal(1234, inventory.gold);
+		Assert.Equal(bow.nameID, inventory.body[(int)eInvBodyItem.ranged].nameID);
+		Assert.Equal(eItemType.potion, inventory.bag[0][3].type);
+		Assert.Equal(eWeaponType.mace, Object.FindObjectOfType<GUI_stash>().bag[0][7].wType);
+		Assert.Equal(7, Object.FindObjectOfType<Player_Control>().statPoints.str);
+		Assert.Equal(2, Object.FindObjectOfType<GUI_Skilltree>().skills[0][1].lvl);
+		Assert.Equal(99, Play.Game().arcade.score);
+		Assert.Equal(eGameDifficulty.Purgatory, Play.Game().arcade.difficulty);
+		Assert.Equal(0.25f, Play.Game().gameSettings.minimapValue);
+	}
+
+	[Fact]
+	public void ADamagedSaveFallsBackToItsBackup()
+	{
+		Play play = new Play(Play.Saved);
+		FileIO.SaveStash(new StoryData { inventoryItem = new() { new() } });
+		FileIO.SaveStash(new StoryData { inventoryItem = new() { new(), new() } });
+		ArcadeData hero = FileIO.LoadArcadeGame("Hero");
+		hero.gold = 70;
+		FileIO.SaveArcadeGame(hero);
+		File.WriteAllText(play.Path("Hero.agd"), "damaged");
+		File.WriteAllText(play.Path("Stash.igd"), "damaged");
+		Assert.Equal(50, FileIO.LoadArcadeGame("Hero").gold);
+		Assert.Single(FileIO.LoadStash().inventoryItem);
+		File.WriteAllText(play.Path("Hero.bak"), "damaged");
+		Assert.Null(FileIO.LoadArcadeGame("Hero"));
+		File.Delete(play.Path("Hero.agd"));
+		File.Delete(play.Path("Hero.bak"));
+		Assert.Null(FileIO.LoadArcadeGame("Hero"));
+	}
+}
