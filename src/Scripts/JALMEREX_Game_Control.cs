@@ -1325,6 +1325,7 @@ public class Game_Control : MonoBehaviour
             level.blueprints = editor.blueprints;
             level.hasCheckpoint = editor.hasCheckpoint;
 
+            level.quest = editor.quest.ToArray();
             level.entities = new List<LevelClass.strEntities>();
             if (editor.entities.Count > 0)
             {
@@ -2343,8 +2344,17 @@ public class Game_Control : MonoBehaviour
                     StartParticleFX(remote.playerControl.transform.position, eParticleFX.respawn);
                     LevelLoadingEvent.respawnStartTime = Time.time;
                 }
-                LevelLoadingEvent.stage = eLoadLevelStage.init_NPCs;
+                LevelLoadingEvent.stage = eLoadLevelStage.update_quests;
                 LevelLoadingEvent.progress = 0.94f;
+                break;
+
+            case eLoadLevelStage.update_quests:
+                foreach (QuestEditor quest in dungeon.quest)
+                {
+                    remote.questControl.CreateQuest(quest);
+                }
+                remote.questControl.UpdateDungeonLinkedQuests(dungeon);
+                LevelLoadingEvent.stage = eLoadLevelStage.init_NPCs;
                 break;
 
             case eLoadLevelStage.init_NPCs:

@@ -1348,6 +1348,17 @@ public class GUI_GameSettings : MonoBehaviour
 
 			}
 		}
+		saveData.questListOpen = new List<string>();
+		saveData.questActionCounter = new List<int>();
+		foreach (QuestClass quest in questControl.questList[(int)eQuestList.open])
+		{
+			saveData.questListOpen.Add(quest.questID);
+			saveData.questActionCounter.Add(quest.counter);
+		}
+		saveData.questListClosed = new List<string>();
+		foreach (QuestClass quest in questControl.questList[(int)eQuestList.closed])
+			saveData.questListClosed.Add(quest.questID);
+		saveData.questIds = questControl.questIDList;
 		FileIO.SaveStash(saveData);
 	}
 
@@ -1371,6 +1382,7 @@ public class GUI_GameSettings : MonoBehaviour
 
 				}
 			}
+			questControl.LoadQuests(loadedData.questListOpen, loadedData.questListClosed, loadedData.questIds, loadedData.questActionCounter);
 			return true;
 		} else
 		{

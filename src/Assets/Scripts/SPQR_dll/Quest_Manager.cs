@@ -138,6 +138,69 @@ public class Quest_Manager : MonoBehaviour {
         }
     } }
 
+    //the journal: the open or closed list on the left, the selected line (3) in the quest window on the right; a popped up quest gets the accept button
+    void OnGUI() { if (guiActive) {
+        GUI.skin = guiSkinIblis;
+        GUI.depth = 5;
+        GUI.color = Color.white;
+        List<QuestClass> list = guiQuestList[(int)journalMode];
+        int selected = selectedQuest[(int)journalMode];
+
+        GUI.DrawTexture(rectWindowJournal, texWindowJournal);
+        GUI.skin.customStyles[1].fontSize = (int)(boxSide * editFontSizeHeader);
+        GUI.Label(rectJournalHeader, journalMode == eQuestList.open ? "Open Quests" : "Closed Quests", "header_center");
+        if (GUI.Button(rectButtonToggleMode, texButtonJournalMode, "button")) {
+            journalMode = journalMode == eQuestList.open ? eQuestList.closed : eQuestList.open;
+            texButtonJournalMode = journalMode == eQuestList.open ? texButtonToggleModeClosed : texButtonToggleModeOpen;
+            selectedQuest[(int)journalMode] = guiQuestList[(int)journalMode].Count - 1;
+        }
+        GUI.skin.customStyles[3].fontSize = (int)(boxSide * editFontSizeLine);
+        for (int i = 0; i < rectQuestListLine.Length; i++) {
+            int j = selected + i - 3;
+            if (j >= 0 && j < list.Count) {
+                GUI.color = i == 3 ? Color.white : lineColor[i];
+                GUI.DrawTexture(rectQuestListLineIcon[i], QuestIcon(list[j], i == 3));
+                GUI.Label(rectQuestListLine[i], list[j].title, "normal_left");
+            }
+        }
+        GUI.color = Color.white;
+
+        if (selected >= 0 && selected < list.Count) {
+            QuestClass quest = list[selected];
+            GUI.DrawTexture(rectWindowQuest, texWindowQuest);
+            GUI.Label(rectQuestHeader, journalMode == eQuestList.open ? "Quest" : "Quest completed", "header_center");
+            GUI.DrawTexture(rectQuestTitleIcon, QuestIcon(quest, true));
+            GUI.Label(rectQuestTitle, quest.title, "header_center");
+            GUI.DrawTexture(rectQuestDescription, texWindowDescription);
+            GUI.skin.customStyles[3].fontSize = (int)(boxSide * editFontSizeDescription);
+            GUI.Label(rectQuestDescription, quest.questDescription, "normal_left");
+            if (quest.showRewards) {
+                GUI.skin.customStyles[3].fontSize = (int)(boxSide * editFontSizeRewards);
+                for (int i = 0; quest.reward.type != null && i < quest.reward.type.Count && i < rectRewardListLine.Length; i++) {
+                    GUI.Label(rectRewardListLine[i], quest.reward.value[i] + " " + quest.reward.type[i], "normal_left");
+                }
+                if (quest.reward.itemType != eQuestRewardItem.none) {
+                    GUI.DrawTexture(rectQuestLoot, texRewardLootSlot[(int)quest.reward.itemQuality]);
+                    GUI.DrawTexture(rectQuestLoot, texRewardLootType[(int)quest.reward.itemType]);
+                }
+            }
+            if (popUpQuest && GUI.Button(rectButtonAccept, texButtonAccept, "button")) {
+                remote.gameControl.setGUI(eGuiMode.questLog, false);
+                remote.gameControl.SfxPlay(eUIsoundType.windowClose, eUIspeakerType.ambient);
+            }
+        }
+    } }
+
+    Texture2D QuestIcon(QuestClass quest, bool selected) {
+        if (journalMode == eQuestList.closed) {
+            return selected ? texClosedQuestSelected : texClosedQuest;
+        }
+        if (quest.isStoryQuest) {
+            return selected ? texStoryQuestSelected : texStoryQuest;
+        }
+        return selected ? texSideQuestSelected : texSideQuest;
+    }
+
     public Vector2 mousePosGUI() {
         return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
     }

@@ -535,6 +535,7 @@ public class Spawn_Control : MonoBehaviour {
 
     newEvent = new EventClass();
     newEvent.monClass = enemy.monClass;
+    newEvent.enemyQuality = enemy.quality;
     newEvent.eventID = eEventID.enemyKilled;
     questControl.EventListener(newEvent);
 
