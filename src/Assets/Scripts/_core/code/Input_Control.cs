@@ -334,7 +334,7 @@ public class Input_Control : MonoBehaviour {
 							case 15: // interactable = trigger = portal + shrine etc.
 								target.type = eQueuedTargetType.trigger;
 								target.trigger = this.hit.transform.GetComponentInParent<TriggerClass>();
-								if (target.trigger.type == eTriggerType.breakable || target.trigger.type == eTriggerType.gateway || target.trigger.type == eTriggerType.merchant || target.trigger.type == eTriggerType.multifunctional || target.trigger.type == eTriggerType.shrine || target.trigger.type == eTriggerType.stash || target.trigger.type == eTriggerType.checkpoint || target.trigger.type == eTriggerType.arcadeEntry || target.trigger.type == eTriggerType.arcadeExit || target.trigger.type == eTriggerType.trigger) {
+								if (target.trigger.type == eTriggerType.chest || target.trigger.type == eTriggerType.breakable || target.trigger.type == eTriggerType.gateway || target.trigger.type == eTriggerType.merchant || target.trigger.type == eTriggerType.multifunctional || target.trigger.type == eTriggerType.shrine || target.trigger.type == eTriggerType.stash || target.trigger.type == eTriggerType.checkpoint || target.trigger.type == eTriggerType.arcadeEntry || target.trigger.type == eTriggerType.arcadeExit || target.trigger.type == eTriggerType.trigger) {
 									playerControl.userGotoTarget(target);
 								} else if (target.trigger.type == eTriggerType.hellgate) {
 									if (this.gameControl.arcade.sgOpen) playerControl.userGotoTarget(target);
