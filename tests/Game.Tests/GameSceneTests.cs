@@ -42,4 +42,44 @@ public class GameSceneTests
 		Assert.Contains(dungeon.Sector, s => s != null);
 		Assert.True(Object.FindObjectsOfType<Enemy_Control>().Length > 0);
 	}
+
+	static Play NewGame(string name)
+	{
+		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
+		foreach (char c in "newName") play.Run("key Backspace");
+		play.Run("type " + name, "press texBtStartNew", "press texBtStart", "frames 5");
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		return play;
+	}
+	static string Layout()
+	{
+		return string.Join(" ", Object.FindObjectOfType<Dungeon_Control>().Sector.Select(s => s == null ? "-" : s.sectorFunction + ":" + s.sectorPath.Substring(s.sectorPath.LastIndexOf('/') + 1)));
+	}
+
+	[Fact]
+	public void EachNewDungeonIsLaidOutAnewFromStartToGoal()
+	{
+		string[] layouts = Enumerable.Range(0, 3).Select(i => { NewGame("Maze" + i); return Layout(); }).ToArray();
+		Assert.All(layouts, l => Assert.True(l.Contains("start:") && l.Contains("goal:")));
+		Assert.True(layouts.Distinct().Count() > 1);
+	}
+
+	[Fact]
+	public void TheCameraFollowsTheHeroAndTheMinimapShowsTheDungeonAroundHim()
+	{
+		Play play = NewGame("Scout");
+		Player_Control hero = Object.FindObjectOfType<Player_Control>();
+		CameraMovement cam = Object.FindObjectOfType<CameraMovement>();
+		MinimapControl minimap = Object.FindObjectOfType<MinimapControl>();
+		Vector3 offset = cam.transform.position - hero.transform.position;
+		Vector2 mapOffset = minimap.GetComponent<Renderer>().material.mainTextureOffset;
+		Color[] map = minimap.texMinimap.GetPixels();
+		Assert.Contains(map, c => c == minimap.colorWall);
+		Assert.Contains(map, c => c == minimap.colorEmpty);
+		Vector3 start = hero.transform.position;
+		play.TapWorld(start.x + 3, start.z + 3).Run("seconds 2");
+		Assert.True(Vector3.Distance(start, hero.transform.position) > 1);
+		Assert.True(Vector3.Distance(offset, cam.transform.position - hero.transform.position) < 0.5f);
+		Assert.NotEqual(mapOffset, minimap.GetComponent<Renderer>().material.mainTextureOffset);
+	}
 }

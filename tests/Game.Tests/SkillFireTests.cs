@@ -21,7 +21,7 @@ public class SkillFireTests
 		Tap(play, multishot);
 		Tap(play, RectOf("texSlotEmpty"));
 		Material fx = GameObject.Find("SkillButton00").GetComponent<Renderer>().material;
-		play.Run("press texBtClose", "seconds 10");
+		play.Run("press texBtClose", "seconds 4.5");
 		Assert.Equal(new Vector2(0.5f, 0.5f), fx.mainTextureOffset);
 		play.Run("seconds 1");
 		Assert.Equal(new Vector2(0.5f, 0.5f), fx.mainTextureOffset);
