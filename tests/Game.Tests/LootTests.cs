@@ -1,0 +1,43 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LootTests
+{
+	// A new game into the dungeon, the hints dismissed; the enemies are taken away (fighting is another part's) and the
+	// option "open chests" set as the settings window sets it. A fixed seed keeps the dungeon and the drops the same.
+	static Play NewGame()
+	{
+		Random.InitState(2);
+		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
+		foreach (char c in "newName") play.Run("key Backspace");
+		play.Run("type Hero", "press texBtStartNew", "press texBtStart", "frames 5");
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		foreach (Enemy_Control e in Object.FindObjectsOfType<Enemy_Control>()) Object.Destroy(e.gameObject);
+		Object.FindObjectOfType<Player_Control>().AI.autoOpenChests = true;
+		play.Run("seconds 3");
+		while (play.Shows("texOkButton")) play.Run("press texOkButton", "seconds 1");
+		return play;
+	}
+
+	[Fact]
+	public void AnOpenedChestDropsLootThatTheLootWindowPicksUp()
+	{
+		Play play = NewGame();
+		Vector3 chest = Object.FindObjectsOfType<TriggerClass>().Where(t => t.type == eTriggerType.chest)
+			.OrderBy(t => (t.transform.position - Object.FindObjectOfType<Player_Control>().transform.position).magnitude).First().transform.position;
+		play.TapWorld(chest.x, chest.z + 3).Run("seconds 3").TapWorld(chest.x, chest.z - 1.5f).Run("seconds 3");
+		floorLoot floor = Object.FindObjectOfType<floorLoot>();
+		Assert.NotEmpty(floor.floorItems);
+		int dropped = floor.floorItems.Where(l => l.Item.type == eItemType.gold).Sum(l => l.Item.priceSell);
+		play.TapObject("LootButton").Run("frames 2");
+		Assert.True(play.Shows("texBtLootAll"));
+		Assert.Contains(floor.floorItems, l => play.Shows(l.Item.icon.name));
+		GUI_Inventory inv = Object.FindObjectOfType<GUI_Inventory>();
+		int gold = inv.gold;
+		play.Run("press texBtLootAll", "frames 2");
+		Assert.Empty(floor.floorItems);
+		Assert.Equal(gold + dropped, inv.gold);
+		Assert.True(play.Shows(inv.gold.ToString()));
+	}
+}
