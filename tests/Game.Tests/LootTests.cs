@@ -40,4 +40,22 @@ public class LootTests
 		Assert.Equal(gold + dropped, inv.gold);
 		Assert.True(play.Shows(inv.gold.ToString()));
 	}
+
+	[Fact]
+	public void TheStashTakesTheBagWithShiftAllAndKeepsItInStashIgd()
+	{
+		Play play = Play.Continue();
+		Object.FindObjectOfType<GUI_Inventory>().Drop2Bag(Object.FindObjectOfType<item_control>().GetItem(eItemType.helm, eItemQuality.magic, 1));
+		play.TapWorld(8, 16).Run("seconds 4");
+		Assert.True(play.Shows("texShiftAll"));
+		Assert.True(play.Shows("helm_01"));
+		play.Run("press texShiftAll", "frames 2");
+		Assert.Contains(GUI.drawn, c => c.text == "helm_01" && c.rect.x < Object.FindObjectOfType<GUI_stash>().rectWindow.xMax);
+		play.Run("tap 640 360", "frames 2");
+		Assert.False(play.Shows("texShiftAll"));
+		Assert.True(System.IO.File.Exists(play.Path("Stash.igd")));
+		Play.Continue(true);
+		Assert.Contains(Object.FindObjectOfType<GUI_stash>().bag.SelectMany(b => b), i => i != null && i.type == eItemType.helm);
+		Assert.DoesNotContain(Object.FindObjectOfType<GUI_Inventory>().bag.SelectMany(b => b), i => i != null);
+	}
 }
