@@ -28,6 +28,7 @@ public static class Program
 			case "seconds": Frames((int)Math.Round(float.Parse(w[1]) / Time.frameLength)); break;
 			case "tap": Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2])), 0f); break;
 			case "hold": Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2])), float.Parse(w[3])); break;
+			case "drag": Drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4]))); break;
 			case "press":
 				string name = string.Join(" ", w.Skip(1));
 				GUI.Control[] found = GUI.drawn.Where(c => c.text == name && c.kind != "label").ToArray();
@@ -52,6 +53,16 @@ public static class Program
 		Frames(1);
 		for (int i = 0; i < (int)Math.Round(seconds / Time.frameLength); i++) { Input.Hold(at); Frames(1); }
 		Input.Release(at);
+		Frames(1);
+	}
+
+	// A touch put down, moved over six frames and lifted.
+	static void Drag(Vector2 from, Vector2 to)
+	{
+		Input.Press(from);
+		Frames(1);
+		for (int i = 1; i <= 6; i++) { Input.Hold(from + (to - from) * (i / 6f)); Frames(1); }
+		Input.Release(to);
 		Frames(1);
 	}
 }
