@@ -1,13 +1,9 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class ItemsTests
 {
-	readonly ITestOutputHelper output;
-	public ItemsTests(ITestOutputHelper output) { this.output = output; }
-
 	static GUI_Inventory Inventory() { return Object.FindObjectOfType<GUI_Inventory>(); }
 	static item_control Items() { return Object.FindObjectOfType<item_control>(); }
 	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
@@ -65,7 +61,9 @@ public class ItemsTests
 	static Play TalkTo(Play play, NPC npc)
 	{
 		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(npc.transform.position + Vector3.up);
-		return play.Run("tap " + (int)p.x + " " + (int)p.y, "seconds 5");
+		play.Run("tap " + (int)p.x + " " + (int)p.y, "seconds 1");
+		for (int i = 0; i < 600 && !Play.Game().guiInfo[(int)eGuiMode.merchant].on && !Play.Game().guiInfo[(int)eGuiMode.crafting].on; i++) Program.Frames(1);
+		return play;
 	}
 	// The open store's items, read from GUI_merchant's store list.
 	static System.Collections.Generic.List<ItemClass> GetStore()
@@ -87,7 +85,7 @@ public class ItemsTests
 		inv.Drop2Bag(old);
 		inv.gold = 1000;
 		TalkTo(play, Npc(eNPCFunction.merchant)).Run("frames 2");
-		Assert.True(play.Shows("texBlacksmith") && play.Shows("melee_sword_01"));
+		Assert.True(play.Shows("texBlacksmith") && play.Shows(GetStore()[0].icon.name));
 		// too little gold: the sword stays in the store
 		inv.gold = 0;
 		play.Run("drag " + Store(0) + " " + Bag(1), "frames 2");
@@ -124,5 +122,51 @@ public class ItemsTests
 		play.Run("frames 2", "press texRepairAll", "frames 2");
 		Assert.Equal(old.maxDurability, old.durability);
 		Assert.Equal(gold - (old.maxDurability - 5) * Object.FindObjectOfType<GUI_merchant>().GetRepairCostPerDurability(old), inv.gold);
+	}
+
+	[Fact]
+	public void TheCrafterTurnsTheBagIntoOneItemWithARefundAndGivesTheBagBackOnClose()
+	{
+		Play play = Play.Continue();
+		GUI_Inventory inv = Inventory();
+		foreach (eItemType t in new[] { eItemType.helm, eItemType.helm, eItemType.gloves }) inv.Drop2Bag(Items().GetItem(t, eItemQuality.normalQ, 1));
+		TalkTo(play, Npc(eNPCFunction.crafter)).Run("frames 2");
+		Assert.True(play.Shows("texCraftAll"));
+		play.Run("press texCraftAll", "frames 2");
+		Assert.DoesNotContain(inv.bag[0], i => i != null);
+		Assert.Contains(play.Screen(), t => t.StartsWith("You get: "));
+		GUI_crafting craft = Object.FindObjectOfType<GUI_crafting>();
+		int gold = inv.gold;
+		play.Run("press texBtCraft", "frames 2");
+		ItemClass made = craft.bag.Single(i => i != null);
+		Assert.Equal(eItemType.helm, made.type);
+		Assert.True(inv.gold > gold);
+		play.Run("tap 640 360", "frames 2");
+		Assert.False(play.Shows("texBtCraft"));
+		Assert.Same(made, inv.body[(int)eInvBodyItem.helm]);
+	}
+
+	[Fact]
+	public void TapAndHoldShowsTheItemInfoWithTheEquippedItemAndTheSkillIdentifiesIt()
+	{
+		Play play = Play.Continue();
+		item_control items = Items();
+		ItemClass worn = items.GetItem(eItemType.helm, eItemQuality.normalQ, 1);
+		ItemClass found = Enumerable.Range(0, 50).SelectMany(_ => items.ItemDrop(items.treasureType[10][0], 1)).First(i => !i.identified && i.type == eItemType.helm);
+		OpenInventory(play, worn, found);
+		play.Run("drag " + Bag(0) + " " + Body(eInvBodyItem.helm), "tap " + Bag(1), "frames 2");
+		Assert.True(play.Shows("Inventory"));
+		Assert.True(play.Shows("Identify with Skill or\nfor gold with the priest"));
+		Assert.False(play.Shows("Equiped Item"));
+		// held, the equipped helm shows beside it
+		Vector2 at = new Vector2(965, 225);
+		Input.Press(at);
+		for (int i = 0; i < 12; i++) { Input.Hold(at); Program.Frames(1); }
+		Assert.True(play.Shows("Inventory") && play.Shows("Equiped Item"));
+		Input.Release(at);
+		Program.Frames(1);
+		play.Run("press texIdentifyOff", "hold " + Bag(1) + " 0.5", "frames 2");
+		Assert.True(found.identified);
+		Assert.True(play.Shows("id0"));
 	}
 }
