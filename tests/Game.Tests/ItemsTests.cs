@@ -169,4 +169,34 @@ public class ItemsTests
 		Assert.True(found.identified);
 		Assert.True(play.Shows("id0"));
 	}
+
+	[Fact]
+	public void ASetGivesItsBonusesWornItemsBreakAndTheGamblerSellsUnidentified()
+	{
+		Play play = Play.Continue();
+		item_control items = Items();
+		ItemClass hood = items.GetItem(eItemType.helm, eItemQuality.set, 1), coat = items.GetItem(eItemType.armor, eItemQuality.set, 1);
+		OpenInventory(play, hood, coat);
+		int str = Hero().str;
+		play.Run("drag " + Bag(0) + " " + Body(eInvBodyItem.helm), "drag " + Bag(1) + " " + Body(eInvBodyItem.armor), "frames 2");
+		Assert.Equal(3, Inventory().GetSetProperties().Count);
+		Assert.Equal(str + 2, Hero().str);
+		// a hit taken wears what the hero wears; worn out, it breaks off the body
+		float durability = coat.durability;
+		Inventory().UpdateDurability(eAttackMode.melee, 100);
+		Assert.Equal(durability - 1, coat.durability, 3);
+		Inventory().UpdateDurability(eAttackMode.melee, 100000);
+		Assert.Null(Inventory().body[(int)eInvBodyItem.armor]);
+		play.Run("tap 640 360", "frames 2");
+		// the gambler's goods are unidentified; bought, they are identified and cost the gambler's price
+		NPC npc = Npc(eNPCFunction.merchant);
+		npc.merchant = Resources.Load<MerchantEditor>("Data/Merchant/gambler");
+		Inventory().gold = 100000;
+		TalkTo(play, npc).Run("frames 2");
+		Assert.Contains(GetStore(), i => i != null && !i.identified);
+		ItemClass bet = GetStore().First(i => i != null && !i.identified);
+		play.Run("drag " + Store(GetStore().IndexOf(bet)) + " " + Bag(0), "frames 2");
+		Assert.True(bet.identified);
+		Assert.Equal(100000 - (int)(bet.priceGambler * Hero().barter), Inventory().gold);
+	}
 }
