@@ -180,7 +180,8 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; ownMaterial = true; }
 		}
-		public Material[] materials = new Material[0];
+		// The renderer's own copies of its materials, as Unity gives them: here its one material.
+		public Material[] materials { get { return sharedMaterial == null ? new Material[0] : new[] { material }; } }
 		public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
 	}
 	public class MeshRenderer : Renderer { }

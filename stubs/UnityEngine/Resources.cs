@@ -65,6 +65,7 @@ namespace UnityEngine
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(64, 64) { name = name };
 			if (type == typeof(RenderTexture)) return new RenderTexture(64, 64, 24) { name = name };
+			if (type == typeof(Material)) return new Material((Shader)Placeholder(typeof(Shader), "Standard")) { name = name };    // a new material's shader, as Unity's default
 			Object o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
 			o.name = name;
 			return o;

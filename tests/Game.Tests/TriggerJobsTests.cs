@@ -1,0 +1,109 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Issue 8, continued: doors, auto-open, the monster shrine, quest triggers, the crafter, the hellgate, exits and trigger visuals.
+public class TriggerJobsTests
+{
+	static TriggerClass Trigger(eTriggerType type) { return Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
+	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
+	static Play TapBody(Play play, Transform body)
+	{
+		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(body.position + Vector3.up);
+		return play.Run("tap " + (int)p.x + " " + (int)p.y);
+	}
+	static bool Playing(string clip) { return Play.Game().GetComponentsInChildren<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip); }
+	// A hub save of a hero who has opened the hellgate (GUI_crafting sets sgOpen).
+	static void SavedWithHellgateOpen(string dir)
+	{
+		Play.Saved(dir);
+		ArcadeData save = FileIO.LoadArcadeGame("Hero");
+		save.sgOpen = true;
+		FileIO.SaveArcadeGame(save);
+	}
+
+	[Fact]
+	public void TheStashDoorOpensAsTheHeroWalksOverItAndClosesFiveSecondsAfterHeLeaves()
+	{
+		Play play = Play.Continue();
+		TriggerClass stash = Trigger(eTriggerType.stash);
+		Transform door = stash.transform.Find("door");
+		play.TapWorld(8, 12).Run("seconds 3").TapWorld(8, 21).Run("seconds 1");
+		Assert.True(stash.open);
+		Assert.True(door.GetComponent<ParticleSystem>().isPlaying && door.GetComponent<AudioSource>().isPlaying);
+		Assert.False(Play.Game().guiInfo[(int)eGuiMode.stash].on);
+		play.Run("seconds 3");
+		Assert.True(stash.open);
+		play.Run("seconds 3");
+		Assert.False(stash.open);
+		Assert.False(door.GetComponent<ParticleSystem>().isPlaying);
+	}
+
+	[Fact]
+	public void WithAutoOpenOffWalkingOverAChestOnlyOpensItsLid()
+	{
+		Play play = Play.Continue();
+		TriggerClass chest = Trigger(eTriggerType.chest);
+		play.TapWorld(8, 28).Run("seconds 6");
+		Assert.True(chest.open);
+		Assert.False(chest.activated);
+		Assert.Equal(0, Play.Game().dungeon.stats.openedChests);
+	}
+
+	[Fact]
+	public void AChestQuestIsDoneWhenTheHeroOpensAChestButNotABarrel()
+	{
+		Play play = Play.Continue();
+		Quest_Manager quests = Object.FindObjectOfType<Quest_Manager>();
+		quests.CreateQuest(Resources.Load<QuestEditor>("Game/Quests/q_chest"));
+		play.TapWorld(24, 10).Run("seconds 4");
+		Assert.True(Trigger(eTriggerType.breakable).activated);
+		Assert.Contains(quests.questList[(int)eQuestList.open], q => q.questID == "q_chest");
+		TapBody(play, Trigger(eTriggerType.chest).transform).Run("seconds 1");
+		Assert.True(Trigger(eTriggerType.chest).transform.Find("outline").gameObject.activeInHierarchy);   // the outline shows while he walks there
+		play.Run("seconds 5");
+		Assert.False(Trigger(eTriggerType.chest).transform.Find("outline").gameObject.activeInHierarchy);
+		Assert.Contains(quests.questList[(int)eQuestList.closed], q => q.questID == "q_chest");
+		Assert.True(play.Shows("Quest done: Crypt Treasure"));
+	}
+
+	[Fact]
+	public void TalkingToTheCrafterSaysHelloAndOpensTheCraftingWindow()
+	{
+		Play play = Play.Continue();
+		NPC crafter = Object.FindObjectsOfType<NPC>().First(n => n.npcFunction == eNPCFunction.crafter);
+		play.TapWorld(26, 20).Run("seconds 4");
+		TapBody(play, crafter.transform).Run("seconds 4");
+		Assert.True(Play.Game().guiInfo[(int)eGuiMode.crafting].on && Play.Game().guiInfo[(int)eGuiMode.inventory].on);
+		Assert.True(Playing("helloCrafter"));
+		Assert.True(play.Shows("texCraftAll"));
+	}
+
+	[Fact]
+	public void OnceItIsOpenTheHellgateLeadsToHell()
+	{
+		Play play = new Play(SavedWithHellgateOpen).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		TriggerClass gate = Trigger(eTriggerType.hellgate);
+		Material portal = gate.transform.Find("portal/body").GetComponent<Renderer>().material;
+		Vector2 frame = portal.mainTextureOffset;
+		Assert.Equal(new Vector2(0.25f, 0.25f), portal.mainTextureScale);
+		play.TapWorld(22, 18).Run("seconds 3");
+		Assert.NotEqual(frame, portal.mainTextureOffset);    // the portal's texture sheet runs
+		TapBody(play, gate.transform).Run("seconds 4");
+		Assert.True(play.Shows("Dark Pit ?"));
+		play.Run("press btContinue");
+		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.hell && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		Assert.Equal(eLevelType.hell, Play.Game().dungeon.type);
+	}
+
+	[Fact]
+	public void AClosedHellgateIgnoresATap()
+	{
+		Play play = Play.Continue();
+		Vector3 start = Hero().transform.position;
+		TapBody(play, Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
+		Assert.Equal(start, Hero().transform.position);
+		Assert.False(play.Shows("Dark Pit ?"));
+	}
+}
