@@ -55,7 +55,7 @@ public class Play
 	// Settings of a player who has played before.
 	public static void Played(string dir)
 	{
-		FileIO.SaveGameSettings(new GameSettings { alreadyPlayed = true, graphicsQuality = 3, audioVolume = new float[5], pidPurchased = new bool[10],
+		FileIO.SaveGameSettings(new GameSettings { alreadyPlayed = true, graphicsQuality = 3, audioVolume = new float[5], audioVolumeSave = new float[5], audioMute = new bool[5], pidPurchased = new bool[10],
 			spEarned = new GUI_shop.SpEarned { vid1 = new(), vid2 = new(), game = new() }, showAdLastTime = new System.DateTime[4] });
 	}
 	// A character saved in the hub, as GUI_GameSettings.SaveArcadeGame writes it.
