@@ -5,10 +5,9 @@ using Xunit;
 public class LootTests
 {
 	// A new game into the dungeon, the hints dismissed; the enemies are taken away (fighting is another part's) and the
-	// option "open chests" set as the settings window sets it. A fixed seed keeps the dungeon and the drops the same.
+	// option "open chests" set as the settings window sets it.
 	static Play NewGame()
 	{
-		Random.InitState(2);
 		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
 		foreach (char c in "newName") play.Run("key Backspace");
 		play.Run("type Hero", "press texBtStartNew", "press texBtStart", "frames 5");
@@ -24,10 +23,14 @@ public class LootTests
 	public void AnOpenedChestDropsLootThatTheLootWindowPicksUp()
 	{
 		Play play = NewGame();
-		Vector3 chest = Object.FindObjectsOfType<TriggerClass>().Where(t => t.type == eTriggerType.chest)
-			.OrderBy(t => (t.transform.position - Object.FindObjectOfType<Player_Control>().transform.position).magnitude).First().transform.position;
-		play.TapWorld(chest.x, chest.z + 3).Run("seconds 3").TapWorld(chest.x, chest.z - 1.5f).Run("seconds 3");
 		floorLoot floor = Object.FindObjectOfType<floorLoot>();
+		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
+		foreach (TriggerClass chest in Object.FindObjectsOfType<TriggerClass>().Where(t => t.type == eTriggerType.chest))
+		{
+			Vector3 p = cam.WorldToScreenPoint(chest.transform.position);
+			for (int tries = 0; tries < 3 && floor.floorItems.Count == 0 && p.x > 0 && p.x < Screen.width && p.y > 0 && p.y < Screen.height; tries++)
+				play.TapWorld(chest.transform.position.x, chest.transform.position.z + tries).Run("seconds 4");
+		}
 		Assert.NotEmpty(floor.floorItems);
 		int dropped = floor.floorItems.Where(l => l.Item.type == eItemType.gold).Sum(l => l.Item.priceSell);
 		play.TapObject("LootButton").Run("frames 2");

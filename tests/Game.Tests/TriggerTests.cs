@@ -19,7 +19,6 @@ public class TriggerTests
 	{
 		Play play = Play.Continue();
 		TriggerClass barrel = Trigger<TriggerClass>(t => t.type == eTriggerType.breakable);
-		Random.InitState(1);
 		play.TapWorld(24, 10).Run("seconds 4");
 		Assert.True(barrel.activated);
 		Assert.NotEmpty(Object.FindObjectOfType<floorLoot>().floorItems);
