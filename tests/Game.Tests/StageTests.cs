@@ -4,20 +4,28 @@ using Xunit;
 
 public class StageTests
 {
-	// A new game into the dungeon, without its enemies (fighting is tested elsewhere); the hero is set down near the goal
-	// sector's exit (walking is tested elsewhere) and taps it.
-	static Play ToTheExit()
+	// A new game into the dungeon.
+	static Play NewGame()
 	{
 		Play play = new Play(Play.Played).Until("texBtAgree").Run("press texBtAgree", "press newName");
 		foreach (char c in "newName") play.Run("key Backspace");
 		play.Run("type Runner", "press texBtStartNew", "press texBtStart", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
-		foreach (Enemy_Control e in Object.FindObjectOfType<Dungeon_Control>().Sector.Where(s => s != null).SelectMany(s => s.ROOT.GetComponentsInChildren<Enemy_Control>(true)))
+		return Loaded(play, eLevelType.standard);
+	}
+	static Play Loaded(Play play, eLevelType type)
+	{
+		for (int i = 0; i < 600 && !(Play.Game()?.dungeon?.type == type && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		return play;
+	}
+	// Without its enemies (fighting is tested elsewhere) the hero is set down near the level's exit, as the walk there
+	// would leave him (walking is tested elsewhere), and taps it.
+	static Play ToTheExit(Play play)
+	{
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		foreach (Enemy_Control e in dungeon.Sector.Where(s => s != null).SelectMany(s => s.ROOT.GetComponentsInChildren<Enemy_Control>(true)))
 			Object.Destroy(e.gameObject);
 		Player_Control hero = Object.FindObjectOfType<Player_Control>();
-		TriggerClass exit = Object.FindObjectOfType<Dungeon_Control>().Sector.Where(s => s != null)
-			.SelectMany(s => s.LOGIC.GetComponentsInChildren<TriggerClass>(true)).First(t => t.type == eTriggerType.arcadeExit);
-		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		TriggerClass exit = dungeon.Sector.Where(s => s != null).SelectMany(s => s.LOGIC.GetComponentsInChildren<TriggerClass>(true)).First(t => t.type == eTriggerType.arcadeExit);
 		Vector2Int near = dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(exit.transform.position), 4);
 		hero.transform.position = Dungeon_Control.Tile2Pos(near);
 		hero.movement.sectorLast = hero.movement.sectorNow;
@@ -26,14 +34,13 @@ public class StageTests
 		dungeon.UpdateSectorOcclusion(hero.movement.sectorNow, hero.movement.sectorLast);
 		play.Run("seconds 4");
 		while (play.Shows("texOkButton")) play.Run("press texOkButton");
-		play.TapWorld(exit.transform.position.x, exit.transform.position.z).Run("seconds 4");
-		return play;
+		return play.TapWorld(exit.transform.position.x, exit.transform.position.z).Run("seconds 4");
 	}
 
 	[Fact]
 	public void FinishingAStageRewardsGoldAndAnItemInTheStashThenTheShopLeadsBackToTheHub()
 	{
-		Play play = ToTheExit();
+		Play play = ToTheExit(NewGame());
 		Assert.True(play.Shows("Crypt 1 ?"));
 		play.Run("press btContinue", "seconds 6");
 		Assert.Contains(play.log, l => l.Contains("interstitial shown"));
@@ -46,7 +53,7 @@ public class StageTests
 		play.Run("seconds 6", "press texBtClose", "seconds 3");
 		Assert.True(play.Shows("Continue to next dungeon"));
 		play.Run("press texBtContinue");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Loaded(play, eLevelType.hub);
 		Assert.Equal(eLevelType.hub, Play.Game().dungeon.type);
 		Assert.Contains(play.log, l => l.StartsWith("[Analytics] stageCompleted"));
 	}
