@@ -23,7 +23,10 @@ public class GameSceneTests
 		play.Run("press btContinue");
 		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
 		Assert.Equal(eLevelType.standard, Play.Game().dungeon.type);
+		Assert.Equal(1, Play.Game().arcade.stageIndex);
+		Assert.True(play.Run("frames 1").Shows("Crypt 2 (Atrium)"));
 		Assert.True(Object.FindObjectsOfType<Enemy_Control>().Length > 0);
+		Assert.True(System.IO.File.Exists(play.Path("Hero_pinup.png")));
 	}
 
 	[Fact]
