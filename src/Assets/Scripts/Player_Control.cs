@@ -453,6 +453,7 @@ public class Player_Control : MonoBehaviour
 
 		#region walk
 		case ePlayerState.walk:
+		case ePlayerState.gotoPortal:
             if (!move()) {
 				animator.SetFloat("idleWalkFactor", 0f);
 				AI.state = ePlayerState.observe;
@@ -1523,6 +1524,9 @@ public class Player_Control : MonoBehaviour
 	        }
 	        
 	        AI.targetEnemy = enemy;
+	        // the tapped enemy stays the choice while the hero follows it, as one tapped during an attack does (ChooseAttacker)
+	        AI.nextTargetEnemy = enemy;
+	        AI.haveNextTargetEnemy = true;
 				remote.targetControl.InitEnemyInfo(AI.targetEnemy);
 				AI.targetEnemy.Select(true);
 	        InitAttackState();
