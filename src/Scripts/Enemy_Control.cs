@@ -233,13 +233,14 @@ public class Enemy_Control : MonoBehaviour {
 					corpseDownStart = Time.time;
 					if (remote.spawnControl.enemies[(int)eEnemyList.active].Count > 0) {
 						// search for the closest active enemy in sight. If he has "listenOtherDies=true" inform him about my dying
-						int selfIndex = 0; bool found = false;
+						int selfIndex = 0; bool found = false; float closest = 5f;
 						for (int i = 0; i < remote.spawnControl.enemies[(int)eEnemyList.active].Count; i ++) {
+							float distance = Vector3.Distance(remote.spawnControl.enemies[(int)eEnemyList.active][i].transform.position, transform.position);
 							if (remote.spawnControl.enemies[(int)eEnemyList.active][i].AI.listenToOtherDied == true &&
 							    remote.spawnControl.enemies[(int)eEnemyList.active][i].CheckLineOfSight(transform.position) &&
-							    Vector3.Distance(remote.spawnControl.enemies[(int)eEnemyList.active][i].transform.position, transform.position) < 5f &&
-							    Vector3.Distance(remote.spawnControl.enemies[(int)eEnemyList.active][i].transform.position, transform.position) < Vector3.Distance(remote.spawnControl.enemies[(int)eEnemyList.active][selfIndex].transform.position, transform.position)) {
+							    distance < closest) {
 								selfIndex = i;
+								closest = distance;
 								found = true;
 							}
 						}
@@ -952,7 +953,7 @@ public class Enemy_Control : MonoBehaviour {
 	public void MakeDamage(bool targetIsBait = false) {
 		if (targetIsBait == true) {
 			float value = Random.Range(attack.damMin, attack.damMax);
-			if (Random.value < attack.CtC) {
+			if (Random.value < attack.CtC / 100f) {
 				value *= 2;
 			}
 			if (attack.damFire > 0) {
@@ -992,7 +993,7 @@ public class Enemy_Control : MonoBehaviour {
 				} else {
 					List<DamageClass> attackDamage = new List<DamageClass>();
 					float dam = Random.Range(attack.damMin, attack.damMax);
-					if (Random.value < attack.CtC) {
+					if (Random.value < attack.CtC / 100f) {
 						dam *= 2;
 					}
 					if (attack.damFire > 0) {
@@ -1683,7 +1684,7 @@ public class Enemy_Control : MonoBehaviour {
 		if (init.damMax < init.damMin) {
 			init.damMax = init.damMin;
 		}
-		attack.CtC = monClass.CtC + qualityScale.chanceToCrit;
+		attack.CtC = monClass.CtC + qualityScale.chanceToCrit;  // a chance in percent, as MonsterClass.CtC = 5 says
 		init.attackRating = (int)(monClass.attRating * init.attackRating);
 		init.attackRating = (int)(init.attackRating * qualityScale.attackRating);
 		init.attackRange = monClass.attRange;

@@ -29,6 +29,7 @@ public class HeroTests
 		for (int i = 0; i < seconds * 30 && !until(); i++)
 		{
 			Player_Control hero = Hero();
+			Assert.False(hero.AI.dead, "the hero died");
 			if (play.Shows("texOkButton")) play.Run("press texOkButton");
 			if (hero.life < hero.lifeMax / 3) play.Run("key Space");
 			Enemy_Control[] enemies = Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).ToArray();
@@ -44,6 +45,27 @@ public class HeroTests
 		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +
 			", alive " + string.Join(" ", Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).Select(e => e.movement.tile)) + ", " + hunt + ", awake " +
 			string.Join(", ", Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isActive).Select(e => e.AI.state + " " + e.life + " at " + e.distanceToPlayer)));
+	}
+	// Through the hub's exit into the second crypt, whose monsters are skeletons, archers, spitters and necromancers.
+	static Play Crypt()
+	{
+		Play play = Play.Continue().TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2", "press btContinue");
+		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		return play;
+	}
+	// A monster of the data set, put by the game's spawner on a free tile in the hero's sight, some metres away (or beside another).
+	static Enemy_Control Spawn(string monster, eEnemyQualityType quality = eEnemyQualityType.normal, float away = 4, Enemy_Control beside = null)
+	{
+		Vector3 from = beside != null ? beside.transform.position : Hero().transform.position;
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		for (int angle = 0; angle < 360; angle += 15)
+		{
+			Vector3 at = from + Quaternion.Euler(0, angle, 0) * Vector3.forward * away;
+			if (dungeon.TileIsValidSpawn(Dungeon_Control.Pos2Tile(at)) && !Physics.Linecast(from + Vector3.up / 2, at + Vector3.up / 2, 1 << 9)
+				&& !Physics.Linecast(Hero().transform.position + Vector3.up / 2, at + Vector3.up / 2, 1 << 9))
+				return Object.FindObjectOfType<Spawn_Control>().SpawnNewEnemy(at, Resources.Load<MonsterClass>("Data/Monster/" + monster), 1, quality, 1);
+		}
+		return null;
 	}
 	static Enemy_Control Targetable() { return Object.FindObjectsOfType<Enemy_Control>().FirstOrDefault(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible); }
 
@@ -109,5 +131,69 @@ public class HeroTests
 			return hero.exp > 0 && ranged;
 		});
 		Assert.True(numbers, "damage numbers were shown");
+	}
+
+	[Fact]
+	public void EnemiesWakeRushAndAttackTheHeroWithBlowsArrowsAndSpitAndAKillIsCounted()
+	{
+		Play play = Play.Continue();  // in the hub, where no other monster joins in
+		Player_Control hero = Hero();
+		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
+		var dungeon = Play.Game().dungeon;
+		Enemy_Control[] enemies = { Spawn("Skeleton"), Spawn("SkeletonArcher", away: 5), Spawn("Spitter", away: 5) };
+		Assert.All(enemies, e => Assert.NotNull(e));
+		Assert.All(enemies, e => Assert.False(e.AI.isActive));
+		System.Collections.Generic.HashSet<eEnemyState> states = new System.Collections.Generic.HashSet<eEnemyState>();
+		bool arrow = false, spit = false;
+		float life = hero.life;
+		Fight(play, () =>
+		{
+			foreach (Enemy_Control e in enemies) if (e != null) states.Add(e.AI.state);
+			arrow |= Object.FindObjectOfType<missileControl>().missilesEnemy.Count > 0;
+			spit |= GameObject.Find("Grenades").transform.Cast<Transform>().Any(g => g.name.StartsWith("spit"))
+				&& Object.FindObjectOfType<TileEffect_Control>().tileEffectList.Any(t => t.type == eDamageType.poison && t.fromEnemy) && hero.DoT.Any(d => d.type == eDamageType.poison);
+			hunt = "melee " + dungeon.stats.gotHitMelee + " arrow " + arrow + " spit " + spit;
+			return dungeon.stats.gotHitMelee > 0 && arrow && spit;
+		});
+		Assert.All(enemies, e => Assert.True(e.AI.isActive || !e.AI.isAlive));
+		Assert.Contains(eEnemyState.rush, states);
+		Assert.Contains(eEnemyState.attack, states);
+		Assert.True(hero.life < hero.lifeMax || hero.AI.dead || life > hero.life);
+
+		int killed = dungeon.stats.killedEnemies.Sum();
+		float exp = hero.exp;
+		enemies[0].ApplyDamageToLife(new DamageClass(eDamageType.physic, enemies[0].life + 1));
+		Assert.False(enemies[0].AI.isAlive);
+		Assert.Equal(killed + 1, dungeon.stats.killedEnemies.Sum());
+		Assert.Equal(exp + enemies[0].xp * dungeon.experienceScale, hero.exp);
+		Assert.DoesNotContain(enemies[0], Object.FindObjectOfType<Spawn_Control>().enemies[(int)eEnemyList.active]);
+	}
+
+	[Fact]
+	public void ChampionsAndRaresGetTheirNameAndAuraAndANecromancerRaisesTheDead()
+	{
+		Play play = Crypt();
+		Player_Control hero = Hero();
+		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
+		Enemy_Control champion = Spawn("Skeleton", eEnemyQualityType.champion);
+		Assert.Equal(eLootType.monChampion, champion.TCtype);
+		Assert.Matches("^Grim (Bonebreaker|Gravewalker|Skullcrusher)$", champion.nameID);
+		Enemy_Control rare = Spawn("SkeletonArcher", eEnemyQualityType.rare);
+		Assert.Equal(eLootType.monRare, rare.TCtype);
+		// deeper stages give a champion an aura, whose name leads
+		Play.Game().arcade.stageIndex = 2;
+		Enemy_Control leader = Spawn("Necromancer", eEnemyQualityType.champion);
+		Assert.NotEqual(eAuraType.none, leader.auraType);
+		Assert.Matches("^[A-Z][a-z]+ Grim Gravecaller$", leader.nameID);
+
+		// a skeleton of the dungeon (not raised before) falls beside an awake necromancer, who raises it
+		Enemy_Control skeleton = Spawn("Skeleton", away: 1.5f, beside: leader);
+		skeleton.resurrected = false;
+		Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10);
+		int total = Object.FindObjectOfType<Spawn_Control>().totalEnemies;
+		skeleton.ApplyDamageToLife(new DamageClass(eDamageType.physic, skeleton.life + 1));
+		Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15);
+		Enemy_Control raised = Object.FindObjectsOfType<Enemy_Control>().Last(e => e.AI.isAlive && e.monClass.NameID == "Skeleton");
+		Assert.True(raised.resurrected);
 	}
 }

@@ -107,24 +107,9 @@ public class GUI_target : MonoBehaviour {
 	}
 
 	void UpdateDoT() {
-		if(enemy.dotActive[2]) { //Bleeding
-			goDoT[0].SetActive(true);
-		}
-		else {
-			goDoT[0].SetActive(false);
-		}
-		if(enemy.dotActive[5]) { //Poison
-			goDoT[1].SetActive(true);
-		}
-		else {
-			goDoT[1].SetActive(false);
-		}
-		if(enemy.dotActive[3]) { //Burn
-			goDoT[2].SetActive(true);
-		}
-		else {
-			goDoT[2].SetActive(false);
-		}
+		goDoT[0].SetActive(enemy.dotActive[(int)eDamageType.bleeding]);
+		goDoT[1].SetActive(enemy.dotActive[(int)eDamageType.poison]);
+		goDoT[2].SetActive(enemy.dotActive[(int)eDamageType.fire]);
 	}
 
 	void OnGUI() {

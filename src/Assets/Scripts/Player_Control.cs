@@ -3322,6 +3322,7 @@ public class Player_Control : MonoBehaviour
         movement.path = new List<Vector2Int>();
 		movement.AStarDepth = init.AStarDepth;
 		movement.tile = Dungeon_Control.Pos2Tile(transform.position);
+		remote.dungeonControl.tileMap[movement.tile.x,movement.tile.y].entity = eTileEntity.player;  // where he stands, as each step marks it
 		movement.sectorNow = remote.dungeonControl.tileMap[movement.tile.x,movement.tile.y].sector;
 		movement.sectorLast = movement.sectorNow;
 		transform.parent = remote.dungeonControl.Sector[movement.sectorNow].LOGIC.transform;
