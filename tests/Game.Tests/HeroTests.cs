@@ -37,7 +37,9 @@ public class HeroTests
 			{
 				Vector3 to = enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)).First().transform.position;
 				List<Vector2Int> path = Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to, 5000);
-				if (path != null && path.Count > 0) TapAt(play, Dungeon_Control.Tile2Pos(path[Mathf.Min(path.Count - 1, 10)], true));
+				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path[Mathf.Min(path.Count - 1, 10)]) : to;
+				next = hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(5, Vector3.Distance(next, hero.transform.position));
+				TapAt(play, Dungeon_Control.UpdatePosHeight(next));
 				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + (path.Count > 0 ? path[Mathf.Min(path.Count - 1, 10)].ToString() : "")) + " -> " + hero.AI.state + " lock " + Play.Game().hintsLockScreenTouch;
 			}
 			Program.Frames(1);
@@ -53,10 +55,10 @@ public class HeroTests
 		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
 		return play;
 	}
-	// A monster of the data set, put by the game's spawner on a free tile in the hero's sight, some metres away (or beside another).
-	static Enemy_Control Spawn(string monster, eEnemyQualityType quality = eEnemyQualityType.normal, float away = 4, Enemy_Control beside = null)
+	// A monster of the data set, put by the game's spawner on a free tile in the hero's sight, some metres from him (or from a place).
+	static Enemy_Control Spawn(string monster, eEnemyQualityType quality = eEnemyQualityType.normal, float away = 4, Vector3? near = null)
 	{
-		Vector3 from = beside != null ? beside.transform.position : Hero().transform.position;
+		Vector3 from = near ?? Hero().transform.position;
 		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
 		for (int angle = 0; angle < 360; angle += 15)
 		{
@@ -67,6 +69,21 @@ public class HeroTests
 		}
 		return null;
 	}
+	// Learns a skill to level 1 and puts it on a skill button, as the skill tree does (GUI_Skilltree, tested on its own).
+	static void Equip(string skill, int button)
+	{
+		GUI_Skilltree tree = Object.FindObjectOfType<GUI_Skilltree>();
+		for (int t = 0; t < tree.skills.Length; t++)
+			for (int i = 0; i < tree.skills[t].Count; i++)
+				if (tree.skills[t][i].NameID == skill)
+				{
+					tree.skills[t][i].lvl = 1;
+					tree.skillsEquip[button] = new Vector2Int(t, i);
+				}
+		tree.UpdateSkillButtonControl();
+	}
+	static GameObject Button(int i, string part) { return Object.FindObjectOfType<Skillbutton_Control>().buttonGO[i].transform.Find(part).gameObject; }
+	static bool Cooling(int i) { return Button(i, "fx").GetComponent<Renderer>().material.mainTextureOffset != new Vector2(0.5f, 0.5f); }
 	static Enemy_Control Targetable() { return Object.FindObjectsOfType<Enemy_Control>().FirstOrDefault(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible); }
 
 	[Fact]
@@ -187,7 +204,7 @@ public class HeroTests
 		Assert.Matches("^[A-Z][a-z]+ Grim Gravecaller$", leader.nameID);
 
 		// a skeleton of the dungeon (not raised before) falls beside an awake necromancer, who raises it
-		Enemy_Control skeleton = Spawn("Skeleton", away: 1.5f, beside: leader);
+		Enemy_Control skeleton = Spawn("Skeleton", away: 1.5f, near: leader.transform.position);
 		skeleton.resurrected = false;
 		Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10);
 		int total = Object.FindObjectOfType<Spawn_Control>().totalEnemies;
@@ -195,5 +212,62 @@ public class HeroTests
 		Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15);
 		Enemy_Control raised = Object.FindObjectsOfType<Enemy_Control>().Last(e => e.AI.isAlive && e.monClass.NameID == "Skeleton");
 		Assert.True(raised.resurrected);
+	}
+
+	[Fact]
+	public void SkillButtonsFireAttacksBuffsFireFloorsWildBlowAndBaitWithTheirCooldownShown()
+	{
+		Play play = NewGame();
+		Player_Control hero = Hero();
+		Fight(play, () => Targetable() != null && hero.AI.state == ePlayerState.observe);
+		// the default ranged attack on button 3: an arrow flies, and the button shows its cooldown till it is ready again
+		Assert.False(Cooling(3));
+		play.TapObject("SkillButton03");
+		Assert.True(Cooling(3));
+		Assert.Equal(eAttackMode.ranged, hero.AI.attackMode);
+		Assert.False(hero.AI.currentAttackIsAutoAttack);
+		Fight(play, () => !Cooling(3), 3);
+
+		Equip("Diligence", 0);
+		Equip("Pyre", 1);
+		Equip("Wildblow", 2);
+		Fight(play, () => !Cooling(0) && !Cooling(1) && !Cooling(2), 40);
+		float damage = hero.attack[(int)eAttackMode.melee].damMax;
+		play.TapObject("SkillButton00");
+		Assert.Contains(hero.CoT, c => c.type == eCompType.damageMelee && c.value == 10);
+		Assert.True(hero.attack[(int)eAttackMode.melee].damMax > damage, "the buff raised the melee damage");
+		play.TapObject("SkillButton01");
+		Assert.Contains(Object.FindObjectOfType<TileEffect_Control>().tileEffectList, t => t.type == eDamageType.fire && !t.fromEnemy);
+		play.TapObject("SkillButton02");
+		Assert.True(hero.AI.wildBlow);
+		Assert.True(Cooling(0) && Cooling(1) && Cooling(2));
+		Fight(play, () => !hero.AI.wildBlow, 6);
+		Fight(play, () => hero.CoT.Count == 0, 12);
+		Assert.Equal(damage, hero.attack[(int)eAttackMode.melee].damMax, 3);
+
+		// the hunter's bait: thrown ahead, it lands, and awake enemies go for it when it is nearer than the hero
+		Equip("Bait", 0);
+		Fight(play, () => !Cooling(0), 20);
+		play.TapObject("SkillButton00");
+		Assert.Contains(GameObject.Find("Grenades").transform.Cast<Transform>(), g => g.name.StartsWith("bait") && g.gameObject.activeInHierarchy);
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		Fight(play, () => dungeon.bait.active, 3);
+		Spawn("Skeleton", away: 2, near: dungeon.bait.pos);
+		Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isActive && e.AI.targetPosition == dungeon.bait.pos), 8);
+	}
+
+	[Fact]
+	public void ASkillIsRefusedWithItsSignWhenTheHeroLacksTheWeaponItNeeds()
+	{
+		Play play = Play.Continue();  // a hero with no weapon
+		Equip("Bash", 0);
+		Equip("Multishot", 1);
+		play.Run("seconds 5");  // past the first cooldown: a button is "not yet" (noTime) before
+		Assert.True(Button(0, "disabled").activeInHierarchy && Button(1, "disabled").activeInHierarchy);
+		Assert.Equal("noMelee", Button(0, "disabled").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Equal("noRanged", Button(1, "disabled").GetComponent<Renderer>().material.mainTexture.name);
+		play.TapObject("SkillButton00").TapObject("SkillButton01");
+		Assert.False(Cooling(0) || Cooling(1));
+		Assert.Equal(ePlayerState.observe, Hero().AI.state);
 	}
 }
