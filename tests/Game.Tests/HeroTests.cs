@@ -270,4 +270,43 @@ public class HeroTests
 		Assert.False(Cooling(0) || Cooling(1));
 		Assert.Equal(ePlayerState.observe, Hero().AI.state);
 	}
+
+	[Fact]
+	public void ThePotionIsDrunkWithSpaceTheFlaskAndAutoHealAndRefillsOnKillsAndOverTime()
+	{
+		Play play = NewGame();
+		Player_Control hero = Hero();
+		float dose = hero.potion.lifeMax / hero.potion.pullSize;
+		Assert.Equal(hero.potion.lifeMax, hero.potion.life);
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 30) });  // a heavy blow, taken over a second
+		play.Run("seconds 1.2");
+		float life = hero.life, potion = hero.potion.life;
+		Assert.True(life < hero.lifeMax - dose);
+		play.Run("key Space");
+		Assert.InRange(hero.life - life, dose - 2, dose + 1);
+		Assert.Equal(potion - dose, hero.potion.life, 1);
+		life = hero.life;
+		play.TapObject("FlaskControl");
+		Assert.InRange(hero.life - life, dose - 3, dose + 1);
+		Assert.Equal(hero.potion.lifeMax - 2 * dose, hero.potion.life, 0);
+
+		potion = hero.potion.life;
+		play.Run("seconds 3");
+		Assert.True(hero.potion.life > potion, "the flask refills by itself");
+		Enemy_Control enemy = Object.FindObjectsOfType<Enemy_Control>().First(e => e.AI.isAlive);
+		potion = hero.potion.life;
+		enemy.ApplyDamageToLife(new DamageClass(eDamageType.physic, enemy.life + 1));
+		Assert.Equal(Mathf.Min(hero.potion.lifeMax, potion + hero.potion.lifeMax * hero.potion.lifeReg / 10 * ((int)enemy.quality + 1)), hero.potion.life, 2);
+
+		// the option: auto-heal at half life drinks the whole flask
+		Play.Game().gameSettings.autoheal = true;
+		Play.Game().gameSettings.autohealValue = 0.5f;
+		Play.Game().UpdateGameSettings();
+		Fight(play, () => hero.potion.life >= dose && hero.life > hero.lifeMax * 0.6f, 30);
+		potion = hero.potion.life;
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, hero.life - hero.lifeMax * 0.4f) });
+		play.Run("seconds 1.2");
+		Assert.Equal(0, hero.potion.life, 1);
+		Assert.True(hero.life > hero.lifeMax * 0.4f + potion - 5, "the flask went into life");
+	}
 }
