@@ -38,8 +38,9 @@ public class HeroTests
 				Vector3 to = enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)).First().transform.position;
 				List<Vector2Int> path = Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to, 5000);
 				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path[Mathf.Min(path.Count - 1, 10)]) : to;
-				next = hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(5, Vector3.Distance(next, hero.transform.position));
-				TapAt(play, Dungeon_Control.UpdatePosHeight(next));
+				foreach (float step in new[] { 5f, 3.5f, 2f })
+					if (hero.AI.state != ePlayerState.walk)
+						TapAt(play, Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
 				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + (path.Count > 0 ? path[Mathf.Min(path.Count - 1, 10)].ToString() : "")) + " -> " + hero.AI.state + " lock " + Play.Game().hintsLockScreenTouch;
 			}
 			Program.Frames(1);
@@ -84,6 +85,8 @@ public class HeroTests
 	}
 	static GameObject Button(int i, string part) { return Object.FindObjectOfType<Skillbutton_Control>().buttonGO[i].transform.Find(part).gameObject; }
 	static bool Cooling(int i) { return Button(i, "fx").GetComponent<Renderer>().material.mainTextureOffset != new Vector2(0.5f, 0.5f); }
+	static void TapRect(Play play, Rect r) { play.Run("tap " + (int)(r.x + r.width / 2) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
+	static Rect[] PlusButtons(string texture) { return GUI.drawn.Where(c => c.kind == "button" && c.text == texture).Select(c => c.rect).ToArray(); }
 	static Enemy_Control Targetable() { return Object.FindObjectsOfType<Enemy_Control>().FirstOrDefault(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible); }
 
 	[Fact]
@@ -308,5 +311,66 @@ public class HeroTests
 		play.Run("seconds 1.2");
 		Assert.Equal(0, hero.potion.life, 1);
 		Assert.True(hero.life > hero.lifeMax * 0.4f + potion - 5, "the flask went into life");
+	}
+
+	[Fact]
+	public void KillsLevelTheHeroUpAndTheStatsScreenSpendsHisStatPointsOnStrengthDexterityAndVitality()
+	{
+		Play play = NewGame();
+		Player_Control hero = Hero();
+		Assert.Equal(1, hero.lvl);
+		Assert.False(Play.Game().goStatsButton.activeInHierarchy);
+		Fight(play, () => hero.lvl == 2, 240);
+		Assert.Equal(5, hero.statPoints.avaliable);
+		Assert.Equal(1, hero.skillPointsAvaliable);
+		Assert.Equal(hero.lifeMax, hero.life);
+		Assert.True(Play.Game().goStatsButton.activeInHierarchy && Play.Game().goSkillButton.activeInHierarchy, "the HUD buttons glow");
+		play.Until("lvlUpBG");
+		Assert.True(play.Shows("2"), "the level-up message with the new level");
+
+		play.TapObject("StatsButton");
+		Assert.False(Play.Game().goStatsButton.activeInHierarchy);
+		Assert.True(play.Shows("texWallPaper") && play.Shows("Newbie") && play.Shows("<color=#94ff00>5</color>"));
+		Rect[] plus = PlusButtons("texButtonPlusOn");
+		Assert.Equal(3, plus.Length);
+		float lifeMax = hero.lifeMax;
+		TapRect(play, plus[0]);
+		TapRect(play, plus[1]);
+		TapRect(play, plus[2]);
+		TapRect(play, plus[2]);
+		Assert.Equal((11, 11, 12), (hero.str, hero.dex, hero.vit));
+		Assert.Equal(1, hero.statPoints.avaliable);
+		Assert.Equal(lifeMax + 2 * hero.init.lifePerVit, hero.lifeMax);
+		Assert.True(play.Shows("11") && play.Shows("12") && play.Shows("<color=#94ff00>1</color>"));
+		TapRect(play, plus[0]);
+		Assert.Empty(PlusButtons("texButtonPlusOn"));
+	}
+
+	[Fact]
+	public void StatPointsBeyondTheLevelCapAreLockedWithTheWayToTheShop()
+	{
+		// a level-10 hero who has spent what a level-8 cap allows: 7 levels of 5 points
+		Play play = new Play(dir =>
+		{
+			Play.Saved(dir);
+			ArcadeData save = FileIO.LoadArcadeGame("Hero");
+			save.player_lvl = 10;
+			save.player_exp = 9700;
+			save.player_str = 35;
+			save.player_statPointsAvaliable = 10;
+			FileIO.SaveArcadeGame(save);
+		});
+		play.Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Assert.Equal(8, Object.FindObjectOfType<GUI_shop>().GetLevelCap());
+		play.TapObject("StatsButton");
+		Assert.True(play.Shows("<color=#94ff00>0</color> <color=#f06100>(10)</color>"));
+		Rect[] locked = PlusButtons("texButtonPlusCapOff");
+		Assert.Equal(3, locked.Length);
+		TapRect(play, locked[1]);
+		Assert.Equal(10, Hero().statPoints.avaliable);
+		Assert.True(play.Shows("Level-cap reached\nIncrease it to spend all stat-points") && play.Shows("LevelCap → <color=#f06100>8</color>"));
+		play.Run("press texBtClose");
+		Assert.False(play.Shows("Level-cap reached\nIncrease it to spend all stat-points"));
 	}
 }

@@ -2246,7 +2246,7 @@ public class Player_Control : MonoBehaviour
 
 	#region levelUp
     public void CheckLvlUp() {
-        if (exp > init.experience[lvl]) {
+        if (exp >= init.experience[lvl]) {
 			remote.gameControl.SfxPlay(eUIsoundType.levelUp);
             lvl++;
             statPoints.avaliable += init.statPointPerLevel;
