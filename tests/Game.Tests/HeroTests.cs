@@ -87,6 +87,8 @@ public class HeroTests
 	static bool Cooling(int i) { return Button(i, "fx").GetComponent<Renderer>().material.mainTextureOffset != new Vector2(0.5f, 0.5f); }
 	static void TapRect(Play play, Rect r) { play.Run("tap " + (int)(r.x + r.width / 2) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
 	static Rect[] PlusButtons(string texture) { return GUI.drawn.Where(c => c.kind == "button" && c.text == texture).Select(c => c.rect).ToArray(); }
+	// equal but for what a frame of refilling adds
+	static void Near(float expected, float actual, float tolerance = 0.1f) { Assert.InRange(actual, expected - tolerance, expected + tolerance); }
 	static Enemy_Control Targetable() { return Object.FindObjectsOfType<Enemy_Control>().FirstOrDefault(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible); }
 
 	[Fact]
@@ -287,11 +289,11 @@ public class HeroTests
 		Assert.True(life < hero.lifeMax - dose);
 		play.Run("key Space");
 		Assert.InRange(hero.life - life, dose - 2, dose + 1);
-		Assert.Equal(potion - dose, hero.potion.life, 1);
+		Near(potion - dose, hero.potion.life);
 		life = hero.life;
 		play.TapObject("FlaskControl");
 		Assert.InRange(hero.life - life, dose - 3, dose + 1);
-		Assert.Equal(hero.potion.lifeMax - 2 * dose, hero.potion.life, 0);
+		Near(hero.potion.lifeMax - 2 * dose, hero.potion.life, 0.5f);
 
 		potion = hero.potion.life;
 		play.Run("seconds 3");
@@ -299,7 +301,7 @@ public class HeroTests
 		Enemy_Control enemy = Object.FindObjectsOfType<Enemy_Control>().First(e => e.AI.isAlive);
 		potion = hero.potion.life;
 		enemy.ApplyDamageToLife(new DamageClass(eDamageType.physic, enemy.life + 1));
-		Assert.Equal(Mathf.Min(hero.potion.lifeMax, potion + hero.potion.lifeMax * hero.potion.lifeReg / 10 * ((int)enemy.quality + 1)), hero.potion.life, 2);
+		Near(Mathf.Min(hero.potion.lifeMax, potion + hero.potion.lifeMax * hero.potion.lifeReg / 10 * ((int)enemy.quality + 1)), hero.potion.life);
 
 		// the option: auto-heal at half life drinks the whole flask
 		Play.Game().gameSettings.autoheal = true;
@@ -309,7 +311,7 @@ public class HeroTests
 		potion = hero.potion.life;
 		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, hero.life - hero.lifeMax * 0.4f) });
 		play.Run("seconds 1.2");
-		Assert.Equal(0, hero.potion.life, 1);
+		Near(0, hero.potion.life);
 		Assert.True(hero.life > hero.lifeMax * 0.4f + potion - 5, "the flask went into life");
 	}
 
