@@ -1724,6 +1724,17 @@ public class Game_Control : MonoBehaviour
         showLoadingScreen = true;
     }
 
+    // After a death in a dungeon, once the shop that follows it (GUI_shop from eShopFrom.death) closes: the hero rises at the
+    // dungeon's checkpoint, in the dungeon as it was (the loading goes on from spawning the player; setup_player revives him).
+    public void ReviveAtCheckpoint()
+    {
+        LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerCheckpoint;
+        LevelLoadingEvent.newGameStart = false;
+        LevelLoadingEvent.stage = eLoadLevelStage.spawn_player;
+        LevelLoadingEvent.progress = 0.44f;
+        LevelLoadingEvent.inProgress = true;
+    }
+
     public void ResetDungeonStats(bool onlyKills = false)
     {
         dungeon.stats.playtime = 0f;

@@ -375,4 +375,67 @@ public class HeroTests
 		play.Run("press texBtClose");
 		Assert.False(play.Shows("Level-cap reached\nIncrease it to spend all stat-points"));
 	}
+
+	[Fact]
+	public void BlowsPoisonAndIceHurtOverTimeAndTheChillSlowsTheHeroForAWhileAndAKillStreakBoostsHisSkills()
+	{
+		Play play = Play.Continue();  // in the hub, where nobody else hurts him
+		Player_Control hero = Hero();
+		float speed = hero.movement.speed;
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 10), new DamageClass(eDamageType.poison, 12, 4, 0), new DamageClass(eDamageType.ice, 4, 3, 0) });
+		Assert.Contains(hero.CoT, c => c.type == eCompType.walkSpeed && c.value < 0);
+		hero.UpdateStats();
+		Assert.True(hero.movement.speed < speed, "the chill slows");
+		Assert.Equal(new Color(0, 0, 1, 1), hero.lifebarColor);
+		play.Run("seconds 1.1");
+		Assert.InRange(hero.life, 50 - 10 - 4 - 4, 50 - 10 - 4 + 2);  // the blow and the chill within a second, a third of the poison
+		Assert.Contains(hero.DoT, d => d.type == eDamageType.poison);
+		play.Run("seconds 3.5");
+		Assert.DoesNotContain(hero.DoT, d => d.type == eDamageType.poison);
+		Assert.Empty(hero.CoT);
+		Assert.Equal(speed, hero.movement.speed);
+
+		// six kills in a row charge the skill boost's first stage: faster attacks and more crits, till it drains away
+		Game_Control game = Play.Game();
+		for (int i = 0; i < 6; i++) game.PushSkillBoost(eEnemyQualityType.normal);
+		play.Run("frames 2");
+		Assert.True(game.skillBoost.isActive[0] && game.skillBoost.goGlow[0].activeInHierarchy);
+		Assert.Equal(5, hero.getComp(hero.component, eCompType.aSpeedTotal));
+		Assert.Equal(5, hero.getComp(hero.component, eCompType.critChTotal));
+		Fight(play, () => !game.skillBoost.isActive[0], 30);
+		Assert.Equal(0, hero.getComp(hero.component, eCompType.aSpeedTotal));
+	}
+
+	[Fact]
+	public void DeathInTheFirstDungeonEndsTheGameButDeeperTheShopFollowsAndTheHeroRisesAtTheCheckpoint()
+	{
+		Play play = NewGame();  // stage 0
+		Hero().GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
+		play.Until("dead").Until("btContinue");
+		Assert.True(Hero().AI.dead);
+		play.Run("press btContinue");
+		for (int i = 0; i < 300 && Engine.activeScene != "startGame"; i++) Program.Frames(1);
+		Assert.Equal("startGame", Engine.activeScene);
+
+		play = Crypt();  // stage 1
+		Player_Control hero = Hero();
+		Game_Control game = Play.Game();
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
+		play.Until("btRevive");
+		Assert.True(hero.AI.dead && hero.AI.spawnAfterDeath);
+		play.Run("press btRevive");
+		GUI_shop shop = Object.FindObjectOfType<GUI_shop>();
+		Assert.True(shop.guiActive);
+		Assert.False(game.LevelLoadingEvent.dungeonIsReadyToPlay);
+		play.Until("texBtClose").Run("press texBtClose");
+		for (int i = 0; i < 600 && !game.LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Assert.True(game.LevelLoadingEvent.dungeonIsReadyToPlay);
+		Assert.False(shop.guiActive);
+		Assert.False(hero.AI.dead || hero.AI.sleep);
+		Assert.Equal(hero.lifeMax, hero.life);
+		Assert.True(Vector3.Distance(hero.transform.position, game.dungeon.checkpointPos) < 0.5f, "risen at the checkpoint");
+		Assert.Equal(eLevelType.standard, game.dungeon.type);
+		play.Run("seconds 2");
+		Assert.False(game.allEnemiesSleep);
+	}
 }

@@ -1143,6 +1143,9 @@ public class GUI_shop : MonoBehaviour {
                             case eShopFrom.reward:
                                 InstanceFinder.Find<GUI_DungeonReward>().backFromShop = true;
                                 break;
+                            case eShopFrom.death:
+                                InstanceFinder.Find<Game_Control>().ReviveAtCheckpoint();
+                                break;
                         }
 
 
