@@ -453,6 +453,7 @@ public class Player_Control : MonoBehaviour
 
 		#region walk
 		case ePlayerState.walk:
+		case ePlayerState.gotoPortal:
             if (!move()) {
 				animator.SetFloat("idleWalkFactor", 0f);
 				AI.state = ePlayerState.observe;
@@ -1523,6 +1524,9 @@ public class Player_Control : MonoBehaviour
 	        }
 	        
 	        AI.targetEnemy = enemy;
+	        // the tapped enemy stays the choice while the hero follows it, as one tapped during an attack does (ChooseAttacker)
+	        AI.nextTargetEnemy = enemy;
+	        AI.haveNextTargetEnemy = true;
 				remote.targetControl.InitEnemyInfo(AI.targetEnemy);
 				AI.targetEnemy.Select(true);
 	        InitAttackState();
@@ -2242,7 +2246,7 @@ public class Player_Control : MonoBehaviour
 
 	#region levelUp
     public void CheckLvlUp() {
-        if (exp > init.experience[lvl]) {
+        if (exp >= init.experience[lvl]) {
 			remote.gameControl.SfxPlay(eUIsoundType.levelUp);
             lvl++;
             statPoints.avaliable += init.statPointPerLevel;
@@ -3318,6 +3322,7 @@ public class Player_Control : MonoBehaviour
         movement.path = new List<Vector2Int>();
 		movement.AStarDepth = init.AStarDepth;
 		movement.tile = Dungeon_Control.Pos2Tile(transform.position);
+		remote.dungeonControl.tileMap[movement.tile.x,movement.tile.y].entity = eTileEntity.player;  // where he stands, as each step marks it
 		movement.sectorNow = remote.dungeonControl.tileMap[movement.tile.x,movement.tile.y].sector;
 		movement.sectorLast = movement.sectorNow;
 		transform.parent = remote.dungeonControl.Sector[movement.sectorNow].LOGIC.transform;

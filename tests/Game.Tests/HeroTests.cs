@@ -1,0 +1,441 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The hero and combat (issue 6): moving, fighting, enemies, skills, potion, level-up and stats, death.
+public class HeroTests
+{
+	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
+	static Vector3 Screen(Vector3 world) { return GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world); }
+	static Vector2 ScreenInt(Vector3 world) { Vector3 p = Screen(world); return new Vector2((int)p.x, (int)p.y); }
+	static void TapAt(Play play, Vector3 world) { Vector2 p = ScreenInt(world); play.Run("tap " + p.x + " " + p.y); }
+
+	// A new character, who starts in a generated dungeon with the starter weapons and the default attacks on skill buttons 3 and 4.
+	static Play NewGame()
+	{
+		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
+		foreach (char c in "newName") play.Run("key Backspace");
+		play.Run("type Newbie", "press texBtStartNew", "press texBtStart", "frames 5");
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		return play;
+	}
+	// Runs up to the given seconds of game time until the condition holds, as a player would: closing tutorial hints (which lock
+	// floor taps), drinking the potion (Space) when life runs low, and walking toward the nearest living enemy when the hero
+	// stands idle with none awake.
+	static string hunt = "";
+	static void Fight(Play play, System.Func<bool> until, float seconds = 60)
+	{
+		for (int i = 0; i < seconds * 30 && !until(); i++)
+		{
+			Player_Control hero = Hero();
+			Assert.False(hero.AI.dead, "the hero died");
+			if (play.Shows("texOkButton")) play.Run("press texOkButton");
+			if (hero.life < hero.lifeMax / 3) play.Run("key Space");
+			Enemy_Control[] enemies = Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).ToArray();
+			if (i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive))
+			{
+				Vector3 to = enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)).First().transform.position;
+				List<Vector2Int> path = Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to, 5000);
+				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path[Mathf.Min(path.Count - 1, 10)]) : to;
+				foreach (float step in new[] { 5f, 3.5f, 2f })
+					if (hero.AI.state != ePlayerState.walk)
+						TapAt(play, Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
+				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + (path.Count > 0 ? path[Mathf.Min(path.Count - 1, 10)].ToString() : "")) + " -> " + hero.AI.state + " lock " + Play.Game().hintsLockScreenTouch;
+			}
+			Program.Frames(1);
+		}
+		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +
+			", alive " + string.Join(" ", Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).Select(e => e.movement.tile)) + ", " + hunt + ", awake " +
+			string.Join(", ", Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isActive).Select(e => e.AI.state + " " + e.life + " at " + e.distanceToPlayer)));
+	}
+	// Through the hub's exit into the second crypt, whose monsters are skeletons, archers, spitters and necromancers.
+	static Play Crypt()
+	{
+		Play play = Play.Continue().TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2", "press btContinue");
+		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		return play;
+	}
+	// A monster of the data set, put by the game's spawner on a free tile in the hero's sight, some metres from him (or from a place).
+	static Enemy_Control Spawn(string monster, eEnemyQualityType quality = eEnemyQualityType.normal, float away = 4, Vector3? near = null)
+	{
+		Vector3 from = near ?? Hero().transform.position;
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		for (int angle = 0; angle < 360; angle += 15)
+		{
+			Vector3 at = from + Quaternion.Euler(0, angle, 0) * Vector3.forward * away;
+			if (dungeon.TileIsValidSpawn(Dungeon_Control.Pos2Tile(at)) && !Physics.Linecast(from + Vector3.up / 2, at + Vector3.up / 2, 1 << 9)
+				&& !Physics.Linecast(Hero().transform.position + Vector3.up / 2, at + Vector3.up / 2, 1 << 9))
+				return Object.FindObjectOfType<Spawn_Control>().SpawnNewEnemy(at, Resources.Load<MonsterClass>("Data/Monster/" + monster), 1, quality, 1);
+		}
+		return null;
+	}
+	// Learns a skill to level 1 and puts it on a skill button, as the skill tree does (GUI_Skilltree, tested on its own).
+	static void Equip(string skill, int button)
+	{
+		GUI_Skilltree tree = Object.FindObjectOfType<GUI_Skilltree>();
+		for (int t = 0; t < tree.skills.Length; t++)
+			for (int i = 0; i < tree.skills[t].Count; i++)
+				if (tree.skills[t][i].NameID == skill)
+				{
+					tree.skills[t][i].lvl = 1;
+					tree.skillsEquip[button] = new Vector2Int(t, i);
+				}
+		tree.UpdateSkillButtonControl();
+	}
+	static GameObject Button(int i, string part) { return Object.FindObjectOfType<Skillbutton_Control>().buttonGO[i].transform.Find(part).gameObject; }
+	static bool Cooling(int i) { return Button(i, "fx").GetComponent<Renderer>().material.mainTextureOffset != new Vector2(0.5f, 0.5f); }
+	static void TapRect(Play play, Rect r) { play.Run("tap " + (int)(r.x + r.width / 2) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
+	static Rect[] PlusButtons(string texture) { return GUI.drawn.Where(c => c.kind == "button" && c.text == texture).Select(c => c.rect).ToArray(); }
+	// equal but for what a frame of refilling adds
+	static void Near(float expected, float actual, float tolerance = 0.1f) { Assert.InRange(actual, expected - tolerance, expected + tolerance); }
+	static Enemy_Control Targetable() { return Object.FindObjectsOfType<Enemy_Control>().FirstOrDefault(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible); }
+
+	[Fact]
+	public void TheHeroWalksWhereTheFloorIsTappedMovesWithTheJoystickAndGoesToTriggersAndPortals()
+	{
+		Play play = Play.Continue();
+		Player_Control hero = Hero();
+		play.TapWorld(16, 14);
+		Assert.Equal(ePlayerState.walk, hero.AI.state);
+		Assert.NotEmpty(hero.movement.path);
+		play.Run("seconds 3");
+		Assert.Equal(ePlayerState.observe, hero.AI.state);
+		Assert.True(Vector2Int.Distance(Dungeon_Control.Pos2Tile(new Vector3(16, 0, 14)), hero.movement.tile) <= 1f, "the hero walked to the tapped floor");
+
+		Vector3 stick = Screen(GameObject.Find("JoystickCol").transform.position);
+		float x = hero.transform.position.x;
+		play.Run("hold " + (int)(stick.x + 30) + " " + (int)stick.y + " 1");
+		Assert.True(hero.transform.position.x > x + 2, "the joystick moved the hero right");
+		x = hero.transform.position.x;
+		play.Run("seconds 1");
+		Assert.Equal(ePlayerState.observe, hero.AI.state);
+		Assert.Equal(x, hero.transform.position.x, 2);
+
+		// The XP portal: an object on layer 17 where the hero can go.
+		Vector3 at = new Vector3(16, 0, 14);
+		GameObject portal = new GameObject("XpPortal") { layer = 17 };
+		portal.transform.position = at + Vector3.up;
+		portal.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+		TapAt(play, portal.transform.position);
+		Assert.Equal(ePlayerState.gotoPortal, hero.AI.state);
+		play.Run("seconds 4");
+		Assert.Equal(ePlayerState.observe, hero.AI.state);
+		Assert.True(Vector2Int.Distance(Dungeon_Control.Pos2Tile(at), hero.movement.tile) <= 1f, "the hero walked to the portal");
+		TriggerClass stash = Object.FindObjectsOfType<TriggerClass>().First(t => t.type == eTriggerType.stash);
+		TapAt(play, stash.transform.position + Vector3.up);
+		Assert.Equal(ePlayerState.gotoTrigger, hero.AI.state);
+		play.Run("seconds 4");
+		Assert.True(Vector2Int.Distance(hero.movement.tile, stash.bestPos) < 2f, "the hero walked to the stash");
+
+	}
+
+	[Fact]
+	public void ATappedEnemyIsTargetedShownInTheTargetInfoAndFoughtWithDamageNumbersAndArrowsTillAKillGivesXp()
+	{
+		Play play = NewGame();
+		Player_Control hero = Hero();
+		Enemy_Control enemy = null;
+		Fight(play, () => (enemy = Targetable()) != null);
+		// aimed at its middle, or at the middle of another enemy in front of it
+		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
+		for (int i = 0; i < 3 && Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(enemy.transform.position + Vector3.up)).direction, out RaycastHit hit, 50, 1 << 11); i++)
+			enemy = hit.transform.GetComponent<Enemy_Control>();
+		TapAt(play, enemy.transform.position + Vector3.up);
+		Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
+		Enemy_Control target = hero.AI.targetEnemy;
+		Assert.True(play.Shows(target.nameID) && play.Shows(target.lvl.ToString()), "the target info shows the target's name and level");
+		bool numbers = false, ranged = false;
+		Fight(play, () =>
+		{
+			numbers |= GUI.drawn.Any(c => c.kind == "label" && int.TryParse(c.text, out int n) && n > 0);
+			ranged = GameObject.Find("Missiles").transform.Cast<Transform>().Any(m => m.name.StartsWith("arrow"));
+			return hero.exp > 0 && ranged;
+		});
+		Assert.True(numbers, "damage numbers were shown");
+	}
+
+	[Fact]
+	public void EnemiesWakeRushAndAttackTheHeroWithBlowsArrowsAndSpitAndAKillIsCounted()
+	{
+		Play play = Play.Continue();  // in the hub, where no other monster joins in
+		Player_Control hero = Hero();
+		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
+		var dungeon = Play.Game().dungeon;
+		Enemy_Control[] enemies = { Spawn("Skeleton"), Spawn("SkeletonArcher", away: 5), Spawn("Spitter", away: 5) };
+		Assert.All(enemies, e => Assert.NotNull(e));
+		Assert.All(enemies, e => Assert.False(e.AI.isActive));
+		System.Collections.Generic.HashSet<eEnemyState> states = new System.Collections.Generic.HashSet<eEnemyState>();
+		bool arrow = false, spit = false;
+		float life = hero.life;
+		Fight(play, () =>
+		{
+			foreach (Enemy_Control e in enemies) if (e != null) states.Add(e.AI.state);
+			arrow |= Object.FindObjectOfType<missileControl>().missilesEnemy.Count > 0;
+			spit |= GameObject.Find("Grenades").transform.Cast<Transform>().Any(g => g.name.StartsWith("spit"))
+				&& Object.FindObjectOfType<TileEffect_Control>().tileEffectList.Any(t => t.type == eDamageType.poison && t.fromEnemy) && hero.DoT.Any(d => d.type == eDamageType.poison);
+			hunt = "melee " + dungeon.stats.gotHitMelee + " arrow " + arrow + " spit " + spit;
+			return dungeon.stats.gotHitMelee > 0 && arrow && spit;
+		});
+		Assert.All(enemies, e => Assert.True(e.AI.isActive || !e.AI.isAlive));
+		Assert.Contains(eEnemyState.rush, states);
+		Assert.Contains(eEnemyState.attack, states);
+		Assert.True(hero.life < hero.lifeMax || hero.AI.dead || life > hero.life);
+
+		int killed = dungeon.stats.killedEnemies.Sum();
+		float exp = hero.exp;
+		enemies[0].ApplyDamageToLife(new DamageClass(eDamageType.physic, enemies[0].life + 1));
+		Assert.False(enemies[0].AI.isAlive);
+		Assert.Equal(killed + 1, dungeon.stats.killedEnemies.Sum());
+		Assert.Equal(exp + enemies[0].xp * dungeon.experienceScale, hero.exp);
+		Assert.DoesNotContain(enemies[0], Object.FindObjectOfType<Spawn_Control>().enemies[(int)eEnemyList.active]);
+	}
+
+	[Fact]
+	public void ChampionsAndRaresGetTheirNameAndAuraAndANecromancerRaisesTheDead()
+	{
+		Play play = Crypt();
+		Player_Control hero = Hero();
+		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
+		Enemy_Control champion = Spawn("Skeleton", eEnemyQualityType.champion);
+		Assert.Equal(eLootType.monChampion, champion.TCtype);
+		Assert.Matches("^Grim (Bonebreaker|Gravewalker|Skullcrusher)$", champion.nameID);
+		Enemy_Control rare = Spawn("SkeletonArcher", eEnemyQualityType.rare);
+		Assert.Equal(eLootType.monRare, rare.TCtype);
+		// deeper stages give a champion an aura, whose name leads
+		Play.Game().arcade.stageIndex = 2;
+		Enemy_Control leader = Spawn("Necromancer", eEnemyQualityType.champion);
+		Assert.NotEqual(eAuraType.none, leader.auraType);
+		Assert.Matches("^[A-Z][a-z]+ Grim Gravecaller$", leader.nameID);
+
+		// a skeleton of the dungeon (not raised before) falls beside an awake necromancer, who raises it
+		Enemy_Control skeleton = Spawn("Skeleton", away: 1.5f, near: leader.transform.position);
+		skeleton.resurrected = false;
+		Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10);
+		int total = Object.FindObjectOfType<Spawn_Control>().totalEnemies;
+		skeleton.ApplyDamageToLife(new DamageClass(eDamageType.physic, skeleton.life + 1));
+		Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15);
+		Enemy_Control raised = Object.FindObjectsOfType<Enemy_Control>().Last(e => e.AI.isAlive && e.monClass.NameID == "Skeleton");
+		Assert.True(raised.resurrected);
+	}
+
+	[Fact]
+	public void SkillButtonsFireAttacksBuffsFireFloorsWildBlowAndBaitWithTheirCooldownShown()
+	{
+		Play play = NewGame();
+		Player_Control hero = Hero();
+		Fight(play, () => Targetable() != null && hero.AI.state == ePlayerState.observe);
+		// the default ranged attack on button 3: an arrow flies, and the button shows its cooldown till it is ready again
+		Assert.False(Cooling(3));
+		play.TapObject("SkillButton03");
+		Assert.True(Cooling(3));
+		Assert.Equal(eAttackMode.ranged, hero.AI.attackMode);
+		Assert.False(hero.AI.currentAttackIsAutoAttack);
+		Fight(play, () => !Cooling(3), 3);
+
+		Equip("Diligence", 0);
+		Equip("Pyre", 1);
+		Equip("Wildblow", 2);
+		Fight(play, () => !Cooling(0) && !Cooling(1) && !Cooling(2), 40);
+		float damage = hero.attack[(int)eAttackMode.melee].damMax;
+		play.TapObject("SkillButton00");
+		Assert.Contains(hero.CoT, c => c.type == eCompType.damageMelee && c.value == 10);
+		Assert.True(hero.attack[(int)eAttackMode.melee].damMax > damage, "the buff raised the melee damage");
+		play.TapObject("SkillButton01");
+		Assert.Contains(Object.FindObjectOfType<TileEffect_Control>().tileEffectList, t => t.type == eDamageType.fire && !t.fromEnemy);
+		play.TapObject("SkillButton02");
+		Assert.True(hero.AI.wildBlow);
+		Assert.True(Cooling(0) && Cooling(1) && Cooling(2));
+		Fight(play, () => !hero.AI.wildBlow, 6);
+		Fight(play, () => hero.CoT.Count == 0, 12);
+		Assert.Equal(damage, hero.attack[(int)eAttackMode.melee].damMax, 3);
+
+		// the hunter's bait: thrown ahead, it lands, and awake enemies go for it when it is nearer than the hero
+		Equip("Bait", 0);
+		Fight(play, () => !Cooling(0), 20);
+		play.TapObject("SkillButton00");
+		Assert.Contains(GameObject.Find("Grenades").transform.Cast<Transform>(), g => g.name.StartsWith("bait") && g.gameObject.activeInHierarchy);
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		Fight(play, () => dungeon.bait.active, 3);
+		Spawn("Skeleton", away: 2, near: dungeon.bait.pos);
+		Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isActive && e.AI.targetPosition == dungeon.bait.pos), 8);
+	}
+
+	[Fact]
+	public void ASkillIsRefusedWithItsSignWhenTheHeroLacksTheWeaponItNeeds()
+	{
+		Play play = Play.Continue();  // a hero with no weapon
+		Equip("Bash", 0);
+		Equip("Multishot", 1);
+		play.Run("seconds 5");  // past the first cooldown: a button is "not yet" (noTime) before
+		Assert.True(Button(0, "disabled").activeInHierarchy && Button(1, "disabled").activeInHierarchy);
+		Assert.Equal("noMelee", Button(0, "disabled").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Equal("noRanged", Button(1, "disabled").GetComponent<Renderer>().material.mainTexture.name);
+		play.TapObject("SkillButton00").TapObject("SkillButton01");
+		Assert.False(Cooling(0) || Cooling(1));
+		Assert.Equal(ePlayerState.observe, Hero().AI.state);
+	}
+
+	[Fact]
+	public void ThePotionIsDrunkWithSpaceTheFlaskAndAutoHealAndRefillsOnKillsAndOverTime()
+	{
+		Play play = NewGame();
+		Player_Control hero = Hero();
+		float dose = hero.potion.lifeMax / hero.potion.pullSize;
+		Assert.Equal(hero.potion.lifeMax, hero.potion.life);
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 30) });  // a heavy blow, taken over a second
+		play.Run("seconds 1.2");
+		float life = hero.life, potion = hero.potion.life;
+		Assert.True(life < hero.lifeMax - dose);
+		play.Run("key Space");
+		Assert.InRange(hero.life - life, dose - 2, dose + 1);
+		Near(potion - dose, hero.potion.life);
+		life = hero.life;
+		play.TapObject("FlaskControl");
+		Assert.InRange(hero.life - life, dose - 3, dose + 1);
+		Near(hero.potion.lifeMax - 2 * dose, hero.potion.life, 0.5f);
+
+		potion = hero.potion.life;
+		play.Run("seconds 3");
+		Assert.True(hero.potion.life > potion, "the flask refills by itself");
+		Enemy_Control enemy = Object.FindObjectsOfType<Enemy_Control>().First(e => e.AI.isAlive);
+		potion = hero.potion.life;
+		enemy.ApplyDamageToLife(new DamageClass(eDamageType.physic, enemy.life + 1));
+		Near(Mathf.Min(hero.potion.lifeMax, potion + hero.potion.lifeMax * hero.potion.lifeReg / 10 * ((int)enemy.quality + 1)), hero.potion.life);
+
+		// the option: auto-heal at half life drinks the whole flask
+		Play.Game().gameSettings.autoheal = true;
+		Play.Game().gameSettings.autohealValue = 0.5f;
+		Play.Game().UpdateGameSettings();
+		Fight(play, () => hero.potion.life >= dose && hero.life > hero.lifeMax * 0.6f, 30);
+		potion = hero.potion.life;
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, hero.life - hero.lifeMax * 0.4f) });
+		play.Run("seconds 1.2");
+		Near(0, hero.potion.life);
+		Assert.True(hero.life > hero.lifeMax * 0.4f + potion - 5, "the flask went into life");
+	}
+
+	[Fact]
+	public void KillsLevelTheHeroUpAndTheStatsScreenSpendsHisStatPointsOnStrengthDexterityAndVitality()
+	{
+		Play play = NewGame();
+		Player_Control hero = Hero();
+		Assert.Equal(1, hero.lvl);
+		Assert.False(Play.Game().goStatsButton.activeInHierarchy);
+		Fight(play, () => hero.lvl == 2, 240);
+		Assert.Equal(5, hero.statPoints.avaliable);
+		Assert.Equal(1, hero.skillPointsAvaliable);
+		Assert.Equal(hero.lifeMax, hero.life);
+		Assert.True(Play.Game().goStatsButton.activeInHierarchy && Play.Game().goSkillButton.activeInHierarchy, "the HUD buttons glow");
+		play.Until("lvlUpBG");
+		Assert.True(play.Shows("2"), "the level-up message with the new level");
+
+		play.TapObject("StatsButton");
+		Assert.False(Play.Game().goStatsButton.activeInHierarchy);
+		Assert.True(play.Shows("texWallPaper") && play.Shows("Newbie") && play.Shows("<color=#94ff00>5</color>"));
+		Rect[] plus = PlusButtons("texButtonPlusOn");
+		Assert.Equal(3, plus.Length);
+		float lifeMax = hero.lifeMax;
+		TapRect(play, plus[0]);
+		TapRect(play, plus[1]);
+		TapRect(play, plus[2]);
+		TapRect(play, plus[2]);
+		Assert.Equal((11, 11, 12), (hero.str, hero.dex, hero.vit));
+		Assert.Equal(1, hero.statPoints.avaliable);
+		Assert.Equal(lifeMax + 2 * hero.init.lifePerVit, hero.lifeMax);
+		Assert.True(play.Shows("11") && play.Shows("12") && play.Shows("<color=#94ff00>1</color>"));
+		TapRect(play, plus[0]);
+		Assert.Empty(PlusButtons("texButtonPlusOn"));
+	}
+
+	[Fact]
+	public void StatPointsBeyondTheLevelCapAreLockedWithTheWayToTheShop()
+	{
+		// a level-10 hero who has spent what a level-8 cap allows: 7 levels of 5 points
+		Play play = new Play(dir =>
+		{
+			Play.Saved(dir);
+			ArcadeData save = FileIO.LoadArcadeGame("Hero");
+			save.player_lvl = 10;
+			save.player_exp = 9700;
+			save.player_str = 35;
+			save.player_statPointsAvaliable = 10;
+			FileIO.SaveArcadeGame(save);
+		});
+		play.Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Assert.Equal(8, Object.FindObjectOfType<GUI_shop>().GetLevelCap());
+		play.TapObject("StatsButton");
+		Assert.True(play.Shows("<color=#94ff00>0</color> <color=#f06100>(10)</color>"));
+		Rect[] locked = PlusButtons("texButtonPlusCapOff");
+		Assert.Equal(3, locked.Length);
+		TapRect(play, locked[1]);
+		Assert.Equal(10, Hero().statPoints.avaliable);
+		Assert.True(play.Shows("Level-cap reached\nIncrease it to spend all stat-points") && play.Shows("LevelCap → <color=#f06100>8</color>"));
+		play.Run("press texBtClose");
+		Assert.False(play.Shows("Level-cap reached\nIncrease it to spend all stat-points"));
+	}
+
+	[Fact]
+	public void BlowsPoisonAndIceHurtOverTimeAndTheChillSlowsTheHeroForAWhileAndAKillStreakBoostsHisSkills()
+	{
+		Play play = Play.Continue();  // in the hub, where nobody else hurts him
+		Player_Control hero = Hero();
+		float speed = hero.movement.speed;
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 10), new DamageClass(eDamageType.poison, 12, 4, 0), new DamageClass(eDamageType.ice, 4, 3, 0) });
+		Assert.Contains(hero.CoT, c => c.type == eCompType.walkSpeed && c.value < 0);
+		hero.UpdateStats();
+		Assert.True(hero.movement.speed < speed, "the chill slows");
+		Assert.Equal(new Color(0, 0, 1, 1), hero.lifebarColor);
+		play.Run("seconds 1.1");
+		Assert.InRange(hero.life, 50 - 10 - 4 - 4, 50 - 10 - 4 + 2);  // the blow and the chill within a second, a third of the poison
+		Assert.Contains(hero.DoT, d => d.type == eDamageType.poison);
+		play.Run("seconds 3.5");
+		Assert.DoesNotContain(hero.DoT, d => d.type == eDamageType.poison);
+		Assert.Empty(hero.CoT);
+		Assert.Equal(speed, hero.movement.speed);
+
+		// six kills in a row charge the skill boost's first stage: faster attacks and more crits, till it drains away
+		Game_Control game = Play.Game();
+		for (int i = 0; i < 6; i++) game.PushSkillBoost(eEnemyQualityType.normal);
+		play.Run("frames 2");
+		Assert.True(game.skillBoost.isActive[0] && game.skillBoost.goGlow[0].activeInHierarchy);
+		Assert.Equal(5, hero.getComp(hero.component, eCompType.aSpeedTotal));
+		Assert.Equal(5, hero.getComp(hero.component, eCompType.critChTotal));
+		Fight(play, () => !game.skillBoost.isActive[0], 30);
+		Assert.Equal(0, hero.getComp(hero.component, eCompType.aSpeedTotal));
+	}
+
+	[Fact]
+	public void DeathInTheFirstDungeonEndsTheGameButDeeperTheShopFollowsAndTheHeroRisesAtTheCheckpoint()
+	{
+		Play play = NewGame();  // stage 0
+		Hero().GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
+		play.Until("dead").Until("btContinue");
+		Assert.True(Hero().AI.dead);
+		play.Run("press btContinue");
+		for (int i = 0; i < 300 && Engine.activeScene != "startGame"; i++) Program.Frames(1);
+		Assert.Equal("startGame", Engine.activeScene);
+
+		play = Crypt();  // stage 1
+		Player_Control hero = Hero();
+		Game_Control game = Play.Game();
+		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
+		play.Until("btRevive");
+		Assert.True(hero.AI.dead && hero.AI.spawnAfterDeath);
+		play.Run("press btRevive");
+		GUI_shop shop = Object.FindObjectOfType<GUI_shop>();
+		Assert.True(shop.guiActive);
+		Assert.False(game.LevelLoadingEvent.dungeonIsReadyToPlay);
+		play.Until("texBtClose").Run("press texBtClose");
+		for (int i = 0; i < 600 && !game.LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Assert.True(game.LevelLoadingEvent.dungeonIsReadyToPlay);
+		Assert.False(shop.guiActive);
+		Assert.False(hero.AI.dead || hero.AI.sleep);
+		Assert.Equal(hero.lifeMax, hero.life);
+		Assert.True(Vector3.Distance(hero.transform.position, game.dungeon.checkpointPos) < 0.5f, "risen at the checkpoint");
+		Assert.Equal(eLevelType.standard, game.dungeon.type);
+		play.Run("seconds 2");
+		Assert.False(game.allEnemiesSleep);
+	}
+}
