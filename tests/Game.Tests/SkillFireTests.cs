@@ -20,7 +20,7 @@ public class SkillFireTests
 		Tap(play, new Rect(multishot.xMax, multishot.y, 10, 10));
 		Tap(play, multishot);
 		Tap(play, RectOf("texSlotEmpty"));
-		Material fx = GameObject.Find("SkillButton00").GetComponent<Renderer>().material;
+		Material fx = Object.FindObjectOfType<Skillbutton_Control>().fxObject[0].GetComponent<Renderer>().material;
 		play.Run("press texBtClose", "seconds 4.5");
 		Assert.Equal(new Vector2(0.5f, 0.5f), fx.mainTextureOffset);
 		play.Run("seconds 1");
