@@ -1684,7 +1684,7 @@ public class Enemy_Control : MonoBehaviour {
 		if (init.damMax < init.damMin) {
 			init.damMax = init.damMin;
 		}
-		attack.CtC = monClass.CtC + qualityScale.chanceToCrit;  // a chance in percent, as MonsterClass.CtC = 5 says
+		attack.CtC = monClass.CtC + qualityScale.chanceToCrit;
 		init.attackRating = (int)(monClass.attRating * init.attackRating);
 		init.attackRating = (int)(init.attackRating * qualityScale.attackRating);
 		init.attackRange = monClass.attRange;
