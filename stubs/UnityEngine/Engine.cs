@@ -316,22 +316,18 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public static class Time
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)watch.Elapsed.TotalSeconds; } }
-		public static float timeScale = 1f;
 		public static readonly float frameLength = 1f / 30f;
 		static readonly System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 		internal static void BeginFrame()
 		{
-			frameCount++;
-			deltaTime = frameLength * timeScale;
+			deltaTime = frameLength;
 			time += deltaTime;
 		}
 	}
@@ -353,14 +349,12 @@ namespace UnityEngine
 				return path;
 			}
 		}
-		public static void LoadLevel(string name) { Engine.LoadScene(name); }
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();
 			Engine.LoadScene(name, op);
 			return op;
 		}
-		public static void Quit() { Engine.SendToAll("OnApplicationQuit"); }
 	}
 
 	public static class Debug
@@ -376,7 +370,5 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName); }
-		public static Scene GetActiveScene() { return new Scene { name = Engine.activeScene }; }
 	}
-	public struct Scene { public string name; }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
 		public int fontSize;
 		public GUIStyle() { }
 		public GUIStyle(string name) { this.name = name; }
-		public static GUIStyle none { get { return new GUIStyle(); } }
 		public static implicit operator GUIStyle(string styleName)
 		{
 			GUIStyle style = GUI.skin?.FindStyle(styleName);
@@ -42,12 +41,10 @@ namespace UnityEngine
 	public class GUISkin : ScriptableObject
 	{
 		public GUIStyle button = new GUIStyle("button");
-		public GUIStyle label = new GUIStyle("label");
-		public GUIStyle textField = new GUIStyle("textfield");
 		public GUIStyle[] customStyles = new GUIStyle[0];
 		public GUIStyle FindStyle(string styleName)
 		{
-			return new[] { button, label, textField }.Concat(customStyles)
+			return new[] { button }.Concat(customStyles)
 				.FirstOrDefault(s => s != null && string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase));
 		}
 	}
@@ -116,13 +113,10 @@ namespace UnityEngine
 		public static void BeginGroup(Rect position) { groups.Push(new Vector2(position.x, position.y)); }
 		public static void EndGroup() { if (groups.Count > 0) groups.Pop(); }
 
-		public static void Label(Rect position, string text) { Record("label", position, text); }
 		public static void Label(Rect position, string text, GUIStyle style) { Record("label", position, text); }
-		public static void Label(Rect position, Texture image) { Record("label", position, image?.name); }
 		public static void DrawTexture(Rect position, Texture image) { Record("texture", position, image?.name); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record("texture", position, image?.name); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { Record("texture", position, image?.name); }
-		public static bool Button(Rect position, string text) { return Button(position, text, skin?.button); }
 		public static bool Button(Rect position, string text, GUIStyle style) { Record("button", position, text); return Clicked(position); }
 		public static bool Button(Rect position, Texture image) { return Button(position, image, skin?.button); }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { Record("button", position, image?.name); return Clicked(position); }

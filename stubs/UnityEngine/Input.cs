@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static int touchCount { get { return touches.Count; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static string inputString { get { return typed; } }
 
 		// Host side: what the next frame sees.
 		public static void Press(Vector2 position) { mousePosition = position; down = true; held = true; SetTouch(position, TouchPhase.Began); }

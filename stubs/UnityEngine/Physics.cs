@@ -181,7 +181,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
 		public RenderTexture targetTexture;
 		float Aspect { get { return (float)Screen.width / Screen.height; } }
 		float TanHalf { get { return (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2); } }

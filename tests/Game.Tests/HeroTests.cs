@@ -37,11 +37,11 @@ public class HeroTests
 			{
 				Vector3 to = enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)).First().transform.position;
 				List<Vector2Int> path = Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to, 5000);
-				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path[Mathf.Min(path.Count - 1, 10)]) : to;
+				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path[System.Math.Min(path.Count - 1, 10)]) : to;
 				foreach (float step in new[] { 5f, 3.5f, 2f })
 					if (hero.AI.state != ePlayerState.walk)
 						TapAt(play, Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
-				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + (path.Count > 0 ? path[Mathf.Min(path.Count - 1, 10)].ToString() : "")) + " -> " + hero.AI.state + " lock " + Play.Game().hintsLockScreenTouch;
+				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + (path.Count > 0 ? path[System.Math.Min(path.Count - 1, 10)].ToString() : "")) + " -> " + hero.AI.state + " lock " + Play.Game().hintsLockScreenTouch;
 			}
 			Program.Frames(1);
 		}

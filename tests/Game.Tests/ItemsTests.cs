@@ -13,7 +13,7 @@ public class ItemsTests
 	{
 		Rect r = new Rect[] { new(18, 18, 90, 90), new(342, 18, 90, 90), new(180, 18, 90, 90), new(18, 126, 90, 90), new(18, 234, 90, 180), new(342, 234, 90, 180),
 			new(180, 126, 90, 144), new(342, 126, 90, 90), new(90, 225, 72, 72), new(90, 306, 72, 72), new(180, 288, 90, 90), new(279, 306, 72, 72) }[(int)part];
-		return (int)(830 + r.center.x) + " " + (int)(720 - r.center.y);
+		return (int)(830 + r.x + r.width / 2) + " " + (int)(720 - r.y - r.height / 2);
 	}
 	// The inventory opened from the HUD with the items given in its bag.
 	static Play OpenInventory(Play play, params ItemClass[] items)
