@@ -40,6 +40,10 @@ public class ShopTests
 		Assert.Contains(play.Screen(), t => t.StartsWith("avaliable\nin 9:"));
 		Assert.DoesNotContain(GUI.drawn, c => c.kind == "button" && c.text == "vid1sp");
 		Assert.Equal(200, FileIO.LoadGameSettings().spEarned.spOffset);
+		play.Run("press vid2sp", "seconds 6");
+		Assert.Contains(play.log, l => l.Contains("Unity Ads video") && l.Contains("watched"));
+		Assert.Equal(400, FileIO.LoadGameSettings().spEarned.spOffset);
+		Assert.DoesNotContain(GUI.drawn, c => c.kind == "button" && c.text == "vid2sp");
 	}
 
 	[Fact]
