@@ -32,10 +32,7 @@ public class GameSceneTests
 	[Fact]
 	public void ANewGameStartsInAGeneratedDungeonWithTheStarterItems()
 	{
-		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
-		foreach (char c in "newName") play.Run("key Backspace");
-		play.Run("type Newbie", "press texBtStartNew", "press texBtStart", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Play play = Play.NewGame("Newbie");
 		Assert.Equal(eLevelType.standard, Play.Game().dungeon.type);
 		ItemClass[] body = Object.FindObjectOfType<GUI_Inventory>().body;
 		Assert.Equal(eWeaponType.bow, body[(int)eInvBodyItem.ranged].wType);
@@ -46,14 +43,6 @@ public class GameSceneTests
 		Assert.True(Object.FindObjectsOfType<Enemy_Control>().Length > 0);
 	}
 
-	static Play NewGame(string name)
-	{
-		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
-		foreach (char c in "newName") play.Run("key Backspace");
-		play.Run("type " + name, "press texBtStartNew", "press texBtStart", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
-		return play;
-	}
 	static string Layout()
 	{
 		return string.Join(" ", Object.FindObjectOfType<Dungeon_Control>().Sector.Select(s => s == null ? "-" : s.sectorFunction + ":" + s.sectorPath.Substring(s.sectorPath.LastIndexOf('/') + 1)));
@@ -62,7 +51,7 @@ public class GameSceneTests
 	[Fact]
 	public void EachNewDungeonIsLaidOutAnewFromStartToGoal()
 	{
-		string[] layouts = Enumerable.Range(0, 3).Select(i => { NewGame("Maze" + i); return Layout(); }).ToArray();
+		string[] layouts = Enumerable.Range(0, 3).Select(i => { Play.NewGame("Maze" + i); return Layout(); }).ToArray();
 		Assert.All(layouts, l => Assert.True(l.Contains("start:") && l.Contains("goal:")));
 		Assert.True(layouts.Distinct().Count() > 1);
 	}
@@ -70,7 +59,7 @@ public class GameSceneTests
 	[Fact]
 	public void TheCameraFollowsTheHeroAndTheMinimapShowsTheDungeonAroundHim()
 	{
-		Play play = NewGame("Scout");
+		Play play = Play.NewGame("Scout");
 		Player_Control hero = Object.FindObjectOfType<Player_Control>();
 		CameraMovement cam = Object.FindObjectOfType<CameraMovement>();
 		MinimapControl minimap = Object.FindObjectOfType<MinimapControl>();

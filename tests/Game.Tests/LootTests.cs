@@ -8,10 +8,7 @@ public class LootTests
 	// option "open chests" set as the settings window sets it.
 	static Play NewGame()
 	{
-		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
-		foreach (char c in "newName") play.Run("key Backspace");
-		play.Run("type Hero", "press texBtStartNew", "press texBtStart", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Play play = Play.NewGame();
 		foreach (Enemy_Control e in Object.FindObjectsOfType<Enemy_Control>()) Object.Destroy(e.gameObject);
 		Object.FindObjectOfType<Player_Control>().AI.autoOpenChests = true;
 		play.Run("seconds 3");

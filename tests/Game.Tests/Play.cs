@@ -73,5 +73,14 @@ public class Play
 		for (int i = 0; i < 600 && !Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
 		return play;
 	}
+	// A new game from the title: a name typed, Start, and the generated dungeon loaded.
+	public static Play NewGame(string name = "Hero", Action<string> prepare = null)
+	{
+		Play play = new Play(prepare).Until("texBtAgree").Run("press texBtAgree", "press newName");
+		foreach (char c in "newName") play.Run("key Backspace");
+		play.Run("type " + name, "press texBtStartNew", "press texBtStart", "frames 5");
+		for (int i = 0; i < 600 && !(Game()?.dungeon?.type == eLevelType.standard && Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		return play;
+	}
 	public static Game_Control Game() { return UnityEngine.Object.FindObjectOfType<Game_Control>(); }
 }

@@ -7,14 +7,6 @@ public class QuestsTests
 {
 	static Quest_Manager Quests() { return Object.FindObjectOfType<Quest_Manager>(); }
 	static string[] Ids(eQuestList list) { return Quests().questList[(int)list].Select(q => q.questID).ToArray(); }
-	static Play NewGame()
-	{
-		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
-		foreach (char c in "newName") play.Run("key Backspace");
-		play.Run("type Hero", "press texBtStartNew", "press texBtStart", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
-		return play;
-	}
 	// A living enemy of that quality dies: Spawn_Control.EnemyDied, as Enemy_Control.Kill calls it (the hero's attacks and the death effect are the combat issue's).
 	static void Kill(Play play, eEnemyQualityType quality)
 	{
@@ -48,7 +40,7 @@ public class QuestsTests
 	[Fact]
 	public void KillsAndAChestFinishQuestsWithRewardsFollowUpsAndTheJournal()
 	{
-		Play play = NewGame();
+		Play play = Play.NewGame();
 		Assert.Equal(new[] { "q_skeletons", "q_chest" }, Ids(eQuestList.open));
 		Player_Control hero = Object.FindObjectOfType<Player_Control>();
 		GUI_Inventory inventory = Object.FindObjectOfType<GUI_Inventory>();

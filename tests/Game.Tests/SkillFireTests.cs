@@ -10,10 +10,7 @@ public class SkillFireTests
 	[Fact]
 	public void AnEquippedSkillFiresFromItsKeyAndWaitsItsCooldown()
 	{
-		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
-		foreach (char c in "newName") play.Run("key Backspace");
-		play.Run("type Newbie", "press texBtStartNew", "press texBtStart", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Play play = Play.NewGame("Newbie");
 		Object.FindObjectOfType<Player_Control>().skillPointsAvaliable = 1;
 		play.Run("frames 2").TapObject("SkillButton");
 		Rect multishot = RectOf("multishot");

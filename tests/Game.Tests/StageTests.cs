@@ -4,14 +4,6 @@ using Xunit;
 
 public class StageTests
 {
-	// A new game into the dungeon.
-	static Play NewGame()
-	{
-		Play play = new Play(Play.Played).Until("texBtAgree").Run("press texBtAgree", "press newName");
-		foreach (char c in "newName") play.Run("key Backspace");
-		play.Run("type Runner", "press texBtStartNew", "press texBtStart", "frames 5");
-		return Loaded(play, eLevelType.standard);
-	}
 	static Play Loaded(Play play, eLevelType type)
 	{
 		for (int i = 0; i < 600 && !(Play.Game()?.dungeon?.type == type && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
@@ -40,7 +32,7 @@ public class StageTests
 	[Fact]
 	public void FinishingAStageRewardsGoldAndAnItemInTheStashThenTheShopLeadsBackToTheHub()
 	{
-		Play play = ToTheExit(NewGame());
+		Play play = ToTheExit(Play.NewGame("Runner", Play.Played));
 		Assert.True(play.Shows("Crypt 1 ?"));
 		play.Run("press btContinue", "seconds 6");
 		Assert.Contains(play.log, l => l.Contains("interstitial shown"));
