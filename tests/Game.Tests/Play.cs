@@ -48,6 +48,12 @@ public class Play
 		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(GameObject.Find(name).transform.position);
 		return Run("tap " + (int)p.x + " " + (int)p.y);
 	}
+	// Taps what stands on the floor (a trigger, an NPC) a unit above its foot.
+	public Play TapBody(Transform body)
+	{
+		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(body.position + Vector3.up);
+		return Run("tap " + (int)p.x + " " + (int)p.y);
+	}
 	public IEnumerable<string> Screen() { return GUI.drawn.Select(c => c.text); }
 	public bool Shows(string text) { return Screen().Contains(text); }
 	public string Path(string file) { return System.IO.Path.Combine(dataPath, file); }
@@ -81,6 +87,31 @@ public class Play
 		play.Run("type " + name, "press texBtStartNew", "press texBtStart", "frames 5");
 		for (int i = 0; i < 600 && !(Game()?.dungeon?.type == eLevelType.standard && Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
 		return play;
+	}
+	// Runs frames until a level of the type is loaded and ready.
+	public Play Loaded(eLevelType type)
+	{
+		for (int i = 0; i < 600 && !(Game()?.dungeon?.type == type && Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		return this;
+	}
+	// Without its enemies (fighting is tested elsewhere) the hero is set down near the level's exit, as the walk there
+	// would leave him (walking is tested elsewhere), and taps it.
+	public Play ToTheExit()
+	{
+		Dungeon_Control dungeon = UnityEngine.Object.FindObjectOfType<Dungeon_Control>();
+		foreach (Enemy_Control e in dungeon.Sector.Where(s => s != null).SelectMany(s => s.ROOT.GetComponentsInChildren<Enemy_Control>(true)))
+			UnityEngine.Object.Destroy(e.gameObject);
+		Player_Control hero = UnityEngine.Object.FindObjectOfType<Player_Control>();
+		TriggerClass exit = dungeon.Sector.Where(s => s != null).SelectMany(s => s.LOGIC.GetComponentsInChildren<TriggerClass>(true)).First(t => t.type == eTriggerType.arcadeExit);
+		Vector2Int near = dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(exit.transform.position), 4);
+		hero.transform.position = Dungeon_Control.Tile2Pos(near);
+		hero.movement.sectorLast = hero.movement.sectorNow;
+		hero.movement.sectorNow = dungeon.tileMap[near.x, near.y].sector;
+		hero.transform.parent = dungeon.Sector[hero.movement.sectorNow].LOGIC.transform;
+		dungeon.UpdateSectorOcclusion(hero.movement.sectorNow, hero.movement.sectorLast);
+		Run("seconds 4");
+		while (Shows("texOkButton")) Run("press texOkButton");
+		return TapWorld(exit.transform.position.x, exit.transform.position.z).Run("seconds 4");
 	}
 	public static Game_Control Game() { return UnityEngine.Object.FindObjectOfType<Game_Control>(); }
 }

@@ -4,35 +4,11 @@ using Xunit;
 
 public class StageTests
 {
-	static Play Loaded(Play play, eLevelType type)
-	{
-		for (int i = 0; i < 600 && !(Play.Game()?.dungeon?.type == type && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
-		return play;
-	}
-	// Without its enemies (fighting is tested elsewhere) the hero is set down near the level's exit, as the walk there
-	// would leave him (walking is tested elsewhere), and taps it.
-	static Play ToTheExit(Play play)
-	{
-		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
-		foreach (Enemy_Control e in dungeon.Sector.Where(s => s != null).SelectMany(s => s.ROOT.GetComponentsInChildren<Enemy_Control>(true)))
-			Object.Destroy(e.gameObject);
-		Player_Control hero = Object.FindObjectOfType<Player_Control>();
-		TriggerClass exit = dungeon.Sector.Where(s => s != null).SelectMany(s => s.LOGIC.GetComponentsInChildren<TriggerClass>(true)).First(t => t.type == eTriggerType.arcadeExit);
-		Vector2Int near = dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(exit.transform.position), 4);
-		hero.transform.position = Dungeon_Control.Tile2Pos(near);
-		hero.movement.sectorLast = hero.movement.sectorNow;
-		hero.movement.sectorNow = dungeon.tileMap[near.x, near.y].sector;
-		hero.transform.parent = dungeon.Sector[hero.movement.sectorNow].LOGIC.transform;
-		dungeon.UpdateSectorOcclusion(hero.movement.sectorNow, hero.movement.sectorLast);
-		play.Run("seconds 4");
-		while (play.Shows("texOkButton")) play.Run("press texOkButton");
-		return play.TapWorld(exit.transform.position.x, exit.transform.position.z).Run("seconds 4");
-	}
-
+	static TriggerClass Trigger(eTriggerType type) { return Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
 	[Fact]
 	public void FinishingAStageRewardsGoldAndAnItemInTheStashThenTheShopLeadsBackToTheHub()
 	{
-		Play play = ToTheExit(Play.NewGame("Runner", Play.Played));
+		Play play = Play.NewGame("Runner", Play.Played).ToTheExit();
 		Assert.True(play.Shows("Crypt 1 ?"));
 		play.Run("press btContinue", "seconds 6");
 		Assert.Contains(play.log, l => l.Contains("interstitial shown"));
@@ -45,8 +21,43 @@ public class StageTests
 		play.Run("seconds 6", "press texBtClose", "seconds 3");
 		Assert.True(play.Shows("Continue to next dungeon"));
 		play.Run("press texBtContinue");
-		Loaded(play, eLevelType.hub);
+		play.Loaded(eLevelType.hub);
 		Assert.Equal(eLevelType.hub, Play.Game().dungeon.type);
 		Assert.Contains(play.log, l => l.StartsWith("[Analytics] stageCompleted"));
+	}
+
+	// A hub save of a hero at the last stage who has opened the hellgate.
+	static void SavedAtTheLastStage(string dir)
+	{
+		Play.Saved(dir);
+		ArcadeData save = FileIO.LoadArcadeGame("Hero");
+		save.sgOpen = true;
+		save.stageIndex = 1;
+		FileIO.SaveArcadeGame(save);
+	}
+
+	[Fact]
+	public void AtTheLastStageTheHubIsSavedOnTheWayToHellAndRestoredOnTheWayBack()
+	{
+		Play play = new Play(SavedAtTheLastStage).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		play.Loaded(eLevelType.hub);
+		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Blind");     // the hub's exit is closed at the last stage
+		play.TapWorld(24, 10).Run("seconds 4");
+		Assert.True(Trigger(eTriggerType.breakable).activated);
+		play.TapWorld(22, 18).Run("seconds 3");
+		play.TapBody(Trigger(eTriggerType.hellgate).transform).Run("seconds 4", "press btContinue");
+		play.Loaded(eLevelType.hell);
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		DungeonSave hub = Assert.Single(dungeon.dungeonSaveList);                            // the hub is saved on the way to hell
+		Assert.Equal(eLevelType.hub, hub.dungeon.type);
+		Assert.Contains(hub.Sector.Where(s => s != null).SelectMany(s => s.goLogicList), l => l.type == eLogicObject.breakable && l.used);
+		play.ToTheExit().Run("press btContinue");
+		play.Loaded(eLevelType.hub);
+		Assert.Equal(2, dungeon.dungeonSaveList.Count);                                      // hell is saved on the way back
+		Assert.Equal(eLevelType.hub, Play.Game().dungeon.type);
+		Assert.True(Play.Game().dungeon.stats.loaded);                                       // and the hub restored, its barrel still broken
+		Assert.True(Trigger(eTriggerType.breakable).activated);
+		Assert.Same(hub.Sector, dungeon.Sector);
+		Assert.True(Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay);                    // with the hero in it
 	}
 }

@@ -7,11 +7,6 @@ public class TriggerJobsTests
 {
 	static TriggerClass Trigger(eTriggerType type) { return Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
 	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
-	static Play TapBody(Play play, Transform body)
-	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(body.position + Vector3.up);
-		return play.Run("tap " + (int)p.x + " " + (int)p.y);
-	}
 	static bool Playing(string clip) { return Play.Game().GetComponentsInChildren<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip); }
 	// A hub save of a hero who has opened the hellgate (GUI_crafting sets sgOpen).
 	static void SavedWithHellgateOpen(string dir)
@@ -59,7 +54,7 @@ public class TriggerJobsTests
 		play.TapWorld(24, 10).Run("seconds 4");
 		Assert.True(Trigger(eTriggerType.breakable).activated);
 		Assert.Contains(quests.questList[(int)eQuestList.open], q => q.questID == "q_chest");
-		TapBody(play, Trigger(eTriggerType.chest).transform).Run("seconds 1");
+		play.TapBody(Trigger(eTriggerType.chest).transform).Run("seconds 1");
 		Assert.True(Trigger(eTriggerType.chest).transform.Find("outline").gameObject.activeInHierarchy);   // the outline shows while he walks there
 		play.Run("seconds 5");
 		Assert.False(Trigger(eTriggerType.chest).transform.Find("outline").gameObject.activeInHierarchy);
@@ -73,7 +68,7 @@ public class TriggerJobsTests
 		Play play = Play.Continue();
 		NPC crafter = Object.FindObjectsOfType<NPC>().First(n => n.npcFunction == eNPCFunction.crafter);
 		play.TapWorld(26, 20).Run("seconds 4");
-		TapBody(play, crafter.transform).Run("seconds 4");
+		play.TapBody(crafter.transform).Run("seconds 4");
 		Assert.True(Play.Game().guiInfo[(int)eGuiMode.crafting].on && Play.Game().guiInfo[(int)eGuiMode.inventory].on);
 		Assert.True(Playing("helloCrafter"));
 		Assert.True(play.Shows("texCraftAll"));
@@ -90,7 +85,7 @@ public class TriggerJobsTests
 		Assert.Equal(new Vector2(0.25f, 0.25f), portal.mainTextureScale);
 		play.TapWorld(22, 18).Run("seconds 3");
 		Assert.NotEqual(frame, portal.mainTextureOffset);    // the portal's texture sheet runs
-		TapBody(play, gate.transform).Run("seconds 4");
+		play.TapBody(gate.transform).Run("seconds 4");
 		Assert.True(play.Shows("Dark Pit ?"));
 		play.Run("press btContinue");
 		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.hell && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
@@ -102,7 +97,7 @@ public class TriggerJobsTests
 	{
 		Play play = Play.Continue();
 		Vector3 start = Hero().transform.position;
-		TapBody(play, Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
+		play.TapBody(Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
 		Assert.Equal(start, Hero().transform.position);
 		Assert.False(play.Shows("Dark Pit ?"));
 	}

@@ -7,11 +7,6 @@ public class TriggerTests
 	static T Trigger<T>(System.Func<TriggerClass, bool> which) where T : Component { return Object.FindObjectsOfType<TriggerClass>().First(which).GetComponent<T>(); }
 	static NPC Npc(eNPCFunction f) { return Object.FindObjectsOfType<NPC>().First(n => n.npcFunction == f); }
 	// Taps a scene object at its middle, a metre above its feet, where the game camera shows it.
-	static Play TapBody(Play play, Transform body)
-	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(body.position + Vector3.up);
-		return play.Run("tap " + (int)p.x + " " + (int)p.y);
-	}
 	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
 
 	[Fact]
@@ -43,7 +38,7 @@ public class TriggerTests
 		play.Run("seconds 8");
 		Assert.NotEqual(start, traveler.transform.position);
 		Assert.Contains(traveler.AI.state, new[] { eNPCState.walk, eNPCState.activity });
-		TapBody(play, Npc(eNPCFunction.merchant).transform).Run("seconds 5");
+		play.TapBody(Npc(eNPCFunction.merchant).transform).Run("seconds 5");
 		Assert.True(Play.Game().guiInfo[(int)eGuiMode.merchant].on);
 		Assert.Equal(eNPCState.talkWithPlayer, Npc(eNPCFunction.merchant).AI.state);
 		Assert.True(play.Shows("texBgSlots"));

@@ -264,9 +264,6 @@ public class Spawn_Control : MonoBehaviour {
     playerControl.transform.rotation = playerSpawnRot;
     playerControl.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
     playerControl.movement.path.Clear();
-    if (dungeonControl.tileMap[playerControl.movement.tile.x, playerControl.movement.tile.y].entity == eTileEntity.player) {
-      dungeonControl.tileMap[playerControl.movement.tile.x, playerControl.movement.tile.y].entity = eTileEntity.none;
-    }
     playerControl.movement.tile = Dungeon_Control.Pos2Tile(playerControl.transform.position);
     dungeonControl.tileMap[playerControl.movement.tile.x, playerControl.movement.tile.y].entity = eTileEntity.player;
     playerControl.movement.sectorNow = dungeonControl.tileMap[playerControl.movement.tile.x, playerControl.movement.tile.y].sector;
