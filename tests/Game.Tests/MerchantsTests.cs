@@ -55,7 +55,8 @@ public class MerchantsTests
 		Assert.False(first.identified || second.identified);
 		Inventory().gold = 15;
 		TalkTo(play, Npc(eMerchantType.identifier));
-		Assert.True(play.Shows("texBgIdentify") && play.Shows("texIdentifyAll"));
+		Assert.True(play.Shows("texBgIdentify") && play.Shows("texIdentifyAll") && play.Shows("potion_01"));
+		Assert.DoesNotContain(play.log, l => l.StartsWith("Error"));
 		// gold for one only: the first is identified, then it stops
 		play.Run("press texIdentifyAll", "frames 2");
 		Assert.True(first.identified || second.identified);
