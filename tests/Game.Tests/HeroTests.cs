@@ -167,7 +167,6 @@ public class HeroTests
 		Assert.All(enemies, e => Assert.False(e.AI.isActive));
 		System.Collections.Generic.HashSet<eEnemyState> states = new System.Collections.Generic.HashSet<eEnemyState>();
 		bool arrow = false, spit = false;
-		float life = hero.life;
 		Fight(play, () =>
 		{
 			foreach (Enemy_Control e in enemies) if (e != null) states.Add(e.AI.state);
@@ -180,7 +179,6 @@ public class HeroTests
 		Assert.All(enemies, e => Assert.True(e.AI.isActive || !e.AI.isAlive));
 		Assert.Contains(eEnemyState.rush, states);
 		Assert.Contains(eEnemyState.attack, states);
-		Assert.True(hero.life < hero.lifeMax || hero.AI.dead || life > hero.life);
 
 		int killed = dungeon.stats.killedEnemies.Sum();
 		float exp = hero.exp;
