@@ -94,16 +94,16 @@ public class Play
 		for (int i = 0; i < 600 && !(Game()?.dungeon?.type == type && Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
 		return this;
 	}
-	// Without its enemies (fighting is tested elsewhere) the hero is set down near the level's exit, as the walk there
+	// Without its enemies (fighting is tested elsewhere) the hero is set down near a trigger of the level, as the walk there
 	// would leave him (walking is tested elsewhere), and taps it.
-	public Play ToTheExit()
+	public Play ToTheTrigger(eTriggerType type)
 	{
 		Dungeon_Control dungeon = UnityEngine.Object.FindObjectOfType<Dungeon_Control>();
 		foreach (Enemy_Control e in dungeon.Sector.Where(s => s != null).SelectMany(s => s.ROOT.GetComponentsInChildren<Enemy_Control>(true)))
 			UnityEngine.Object.Destroy(e.gameObject);
 		Player_Control hero = UnityEngine.Object.FindObjectOfType<Player_Control>();
-		TriggerClass exit = dungeon.Sector.Where(s => s != null).SelectMany(s => s.LOGIC.GetComponentsInChildren<TriggerClass>(true)).First(t => t.type == eTriggerType.arcadeExit);
-		Vector2Int near = dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(exit.transform.position), 4);
+		TriggerClass trigger = dungeon.Sector.Where(s => s != null).SelectMany(s => s.LOGIC.GetComponentsInChildren<TriggerClass>(true)).First(t => t.type == type);
+		Vector2Int near = dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(trigger.transform.position), 4);
 		hero.transform.position = Dungeon_Control.Tile2Pos(near);
 		hero.movement.sectorLast = hero.movement.sectorNow;
 		hero.movement.sectorNow = dungeon.tileMap[near.x, near.y].sector;
@@ -111,7 +111,10 @@ public class Play
 		dungeon.UpdateSectorOcclusion(hero.movement.sectorNow, hero.movement.sectorLast);
 		Run("seconds 4");
 		while (Shows("texOkButton")) Run("press texOkButton");
-		return TapWorld(exit.transform.position.x, exit.transform.position.z).Run("seconds 4");
+		TapWorld(trigger.transform.position.x, trigger.transform.position.z);
+		for (int i = 0; i < 120 && !trigger.activated && !Shows("btContinue"); i++) Program.Frames(1);
+		return this;
 	}
+	public Play ToTheExit() { return ToTheTrigger(eTriggerType.arcadeExit); }
 	public static Game_Control Game() { return UnityEngine.Object.FindObjectOfType<Game_Control>(); }
 }
