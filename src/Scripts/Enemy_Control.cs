@@ -267,6 +267,7 @@ public class Enemy_Control : MonoBehaviour {
 					AI.lineOfSightToPlayer = CheckLineOfSight(remote.playerControl.transform.position);
 					if (AI.lineOfSightToPlayer == true || distanceToPlayer < AI.agroRange) {
 						AI.isActive = true;
+						AI.lastTimeLoS = Time.time;  // woken by nearness, it stays awake its agro duration without sight
 						AI.firstAgro = true;
 						remote.spawnControl.AddToEnemyList(eEnemyList.active, this);
 					}
