@@ -218,10 +218,10 @@ public class HeroTests
 		// a skeleton of the dungeon (not raised before) falls beside an awake necromancer, who raises it
 		Enemy_Control skeleton = Spawn("Skeleton", away: 1.5f, near: leader.transform.position);
 		skeleton.resurrected = false;
-		Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10);
+		Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10, walk: false);
 		int total = Object.FindObjectOfType<Spawn_Control>().totalEnemies;
 		skeleton.ApplyDamageToLife(new DamageClass(eDamageType.physic, skeleton.life + 1));
-		Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15);
+		Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15, walk: false);
 		Enemy_Control raised = Object.FindObjectsOfType<Enemy_Control>().Last(e => e.AI.isAlive && e.monClass.NameID == "Skeleton");
 		Assert.True(raised.resurrected);
 	}
