@@ -31,4 +31,24 @@ public class SkillTreeTests
 		play = Play.Continue(keep: true).TapObject("SkillButton");
 		Assert.True(play.Shows("2/5") && play.Shows("multishot_button"));
 	}
+
+	[Fact]
+	public void AnEquippedSkillFiresFromItsKeyAndWaitsItsCooldown()
+	{
+		Play play = Play.NewGame("Newbie");
+		Object.FindObjectOfType<Player_Control>().skillPointsAvaliable = 1;
+		play.Run("frames 2").TapObject("SkillButton");
+		Rect multishot = RectOf("multishot");
+		Tap(play, new Rect(multishot.xMax, multishot.y, 10, 10));
+		Tap(play, multishot);
+		Tap(play, RectOf("texSlotEmpty"));
+		Material fx = Object.FindObjectOfType<Skillbutton_Control>().fxObject[0].GetComponent<Renderer>().material;
+		play.Run("press texBtClose", "seconds 4.5");
+		Assert.Equal(new Vector2(0.5f, 0.5f), fx.mainTextureOffset);
+		play.Run("seconds 1");
+		Assert.Equal(new Vector2(0.5f, 0.5f), fx.mainTextureOffset);
+		play.Run("key Alpha1", "seconds 1");
+		Assert.Equal(0f, fx.mainTextureOffset.x);
+		Assert.InRange(fx.mainTextureOffset.y, 0.01f, 0.49f);
+	}
 }

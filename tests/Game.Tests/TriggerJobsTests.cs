@@ -17,6 +17,16 @@ public class TriggerJobsTests
 		FileIO.SaveArcadeGame(save);
 	}
 
+	// A hub save of a player who has turned both auto-open settings on.
+	static void SavedAutoOpen(string dir)
+	{
+		Play.Played(dir);
+		Play.Saved(dir);
+		GameSettings settings = FileIO.LoadGameSettings();
+		settings.autoOpenChests = settings.autoOpenShrines = true;
+		FileIO.SaveGameSettings(settings);
+	}
+
 	[Fact]
 	public void TheStashDoorOpensAsTheHeroWalksOverItAndClosesFiveSecondsAfterHeLeaves()
 	{
@@ -100,5 +110,39 @@ public class TriggerJobsTests
 		play.TapBody(Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
 		Assert.Equal(start, Hero().transform.position);
 		Assert.False(play.Shows("Dark Pit ?"));
+	}
+
+	[Fact]
+	public void WithAutoOpenOnWalkingOverAChestOrAShrineOpensIt()
+	{
+		Play play = new Play(SavedAutoOpen).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		Assert.True(Hero().AI.autoOpenChests && Hero().AI.autoOpenShrines);
+		TriggerClass chest = Trigger(eTriggerType.chest);
+		play.TapWorld(8, 28).Run("seconds 6");
+		Assert.True(chest.activated);
+		Assert.Equal(1, Play.Game().dungeon.stats.openedChests);
+		Assert.NotEmpty(Object.FindObjectOfType<floorLoot>().floorItems);
+		play.TapWorld(20, 16).Run("seconds 6").TapWorld(28, 16).Run("seconds 4");
+		Assert.True(Trigger(eTriggerType.shrine).activated);
+		Assert.Equal(1, Play.Game().dungeon.stats.usedShrines);
+	}
+
+	[Fact]
+	public void TheMonsterShrineInHellRaisesChampionsAndARare()
+	{
+		Play play = new Play(dir => { Play.Played(dir); SavedWithHellgateOpen(dir); }).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");   // autofight off
+		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		play.TapWorld(22, 18).Run("seconds 3");
+		play.TapBody(Trigger(eTriggerType.hellgate).transform).Run("seconds 4", "press btContinue");
+		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.hell && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
+		play.ToTheTrigger(eTriggerType.shrine);
+		TriggerClass shrine = Trigger(eTriggerType.shrine);
+		Assert.Equal(eShrineType.monster, shrine.shrineType);
+		Assert.True(play.Run("frames 2").Shows("Don't go looking for trouble"));
+		play.Run("seconds 2");
+		Enemy_Control[] raised = Object.FindObjectsOfType<Enemy_Control>().Where(e => e.quality == eEnemyQualityType.champion || e.quality == eEnemyQualityType.rare).ToArray();
+		Assert.InRange(raised.Length, 4, 5);
+		Assert.Single(raised, e => e.quality == eEnemyQualityType.rare);
 	}
 }
