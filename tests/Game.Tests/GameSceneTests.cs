@@ -68,8 +68,11 @@ public class GameSceneTests
 		Color[] map = minimap.texMinimap.GetPixels();
 		Assert.Contains(map, c => c == minimap.colorWall);
 		Assert.Contains(map, c => c == minimap.colorEmpty);
+		Play.Game().allEnemiesSleep = true;  // no fight keeps him from walking
+		Object.FindObjectOfType<Spawn_Control>().SetEnemiesSleep();
 		Vector3 start = hero.transform.position;
-		play.TapWorld(start.x + 3, start.z + 3).Run("seconds 2");
+		Vector3 to = Dungeon_Control.Tile2Pos(Object.FindObjectOfType<Dungeon_Control>().GetEmptyTile(Dungeon_Control.Pos2Tile(start + new Vector3(3, 0, 3)), 2));
+		play.TapWorld(to.x, to.z).Run("seconds 2");
 		Assert.True(Vector3.Distance(start, hero.transform.position) > 1);
 		Assert.True(Vector3.Distance(offset, cam.transform.position - hero.transform.position) < 0.5f);
 		Assert.NotEqual(mapOffset, minimap.GetComponent<Renderer>().material.mainTextureOffset);
