@@ -158,8 +158,13 @@ namespace UnityEngine
 		}
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return Linecast(start, end, out RaycastHit hit, layerMask); }
 
-		// Trigger colliders: a behaviour beside a trigger hears OnTriggerStay for each collider that its shape
-		// holds the centre of, and OnTriggerExit once it no longer does.
+		// Trigger colliders: a behaviour beside a trigger hears OnTriggerStay for each collider whose box reaches
+		// into its shape, and OnTriggerExit once it no longer does.
+		static Vector3 Nearest(Collider c, Vector3 to)
+		{
+			Vector3 p = c.transform.InverseTransformPoint(to) - c.center, h = c.LocalHalfExtent;
+			return c.transform.TransformPoint(c.center + new Vector3(Mathf.Clamp(p.x, -h.x, h.x), Mathf.Clamp(p.y, -h.y, h.y), Mathf.Clamp(p.z, -h.z, h.z)));
+		}
 		static readonly Dictionary<Collider, HashSet<Collider>> inside = new Dictionary<Collider, HashSet<Collider>>();
 		internal static void StepTriggers()
 		{
@@ -167,7 +172,8 @@ namespace UnityEngine
 			foreach (Collider trigger in live.Where(c => c.isTrigger && c.GetComponent<MonoBehaviour>() != null))
 			{
 				if (!inside.TryGetValue(trigger, out HashSet<Collider> was)) inside[trigger] = was = new HashSet<Collider>();
-				HashSet<Collider> now = new HashSet<Collider>(live.Where(c => c != trigger && trigger.Contains(c.transform.position + c.center)));
+				Vector3 at = trigger.transform.TransformPoint(trigger.center);
+				HashSet<Collider> now = new HashSet<Collider>(live.Where(c => c != trigger && trigger.Contains(Nearest(c, at))));
 				foreach (MonoBehaviour b in trigger.gameObject.components.OfType<MonoBehaviour>())
 				{
 					foreach (Collider c in now) Engine.Call(b, "OnTriggerStay", c);

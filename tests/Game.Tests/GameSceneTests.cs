@@ -76,5 +76,43 @@ public class GameSceneTests
 		Assert.True(Vector3.Distance(start, hero.transform.position) > 1);
 		Assert.True(Vector3.Distance(offset, cam.transform.position - hero.transform.position) < 0.5f);
 		Assert.NotEqual(mapOffset, minimap.GetComponent<Renderer>().material.mainTextureOffset);
+
+		// By the walls of a sector's corner the camera tilts down onto the hero, and back up in the open.
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		Vector3 centre = dungeon.Sector[hero.movement.sectorNow].ROOT.transform.position;
+		hero.transform.position = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(centre + new Vector3(-14, 0, -14)), 2));
+		play.Run("seconds 2");
+		Assert.InRange(cam.transform.eulerAngles.x, 345f, 360f);
+		hero.transform.position = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(centre), 2));
+		play.Run("seconds 3");
+		Assert.InRange(cam.transform.eulerAngles.x, 334f, 335f);
+	}
+
+	// The sectors that the hero's sector can see (its PVS) are shown, the others culled.
+	static void ShownAsSeenFrom(Dungeon_Control dungeon, int sector)
+	{
+		for (int i = 0; i < dungeon.Sector.Length; i++)
+			if (dungeon.Sector[i] != null) Assert.Equal(dungeon.Sector[sector].PVS.Contains(i), dungeon.Sector[i].ROOT.activeInHierarchy);
+	}
+
+	[Fact]
+	public void SectorsOutOfViewAreCulledAsTheHeroWalksFromSectorToSector()
+	{
+		Play play = Play.NewGame("Walker");
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		Player_Control hero = Object.FindObjectOfType<Player_Control>();
+		int first = hero.movement.sectorNow;
+		ShownAsSeenFrom(dungeon, first);
+		Assert.Contains(dungeon.Sector, s => s != null && !s.ROOT.activeInHierarchy);
+		Play.Game().allEnemiesSleep = true;
+		Object.FindObjectOfType<Spawn_Control>().SetEnemiesSleep();
+		int next = dungeon.Sector[first].PVS.First(i => i != first);
+		Vector3 centre = dungeon.Sector[next].ROOT.transform.position;
+		hero.transform.position = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(centre), 2));
+		Vector3 to = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(centre + new Vector3(3, 0, 3)), 2));
+		for (play.Run("seconds 1"); play.Shows("texOkButton"); ) play.Run("press texOkButton");     // the welcome hint
+		play.TapWorld(to.x, to.z).Run("seconds 2");
+		Assert.Equal(next, hero.movement.sectorNow);
+		ShownAsSeenFrom(dungeon, next);
 	}
 }

@@ -46,7 +46,7 @@ public class LootTests
 	{
 		Play play = Play.Continue();
 		Object.FindObjectOfType<GUI_Inventory>().Drop2Bag(Object.FindObjectOfType<item_control>().GetItem(eItemType.helm, eItemQuality.magic, 1));
-		play.TapWorld(8, 16).Run("seconds 4");
+		play.TapWorld(12, 12).Run("seconds 2").TapWorld(8, 16).Run("seconds 4");   // nearer first: far off, the stash lies under the HUD
 		Assert.True(play.Shows("texShiftAll"));
 		Assert.True(play.Shows("helm_01"));
 		play.Run("press texShiftAll", "frames 2");

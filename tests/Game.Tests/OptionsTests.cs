@@ -17,6 +17,7 @@ public class OptionsTests
 		Play play = Play.Continue().TapObject("MenuButton");
 		GUI_GameSettings options = Object.FindObjectOfType<GUI_GameSettings>();
 		Assert.True(options.guiActive);
+		Assert.False(play.Shows("Score"));         // the score overlay gives way to the window
 		Assert.True(play.Shows("Minimap") && play.Shows("Auto Heal") && play.Shows("Show Hints"));
 		Tap(play, RectOf("texCheckBoxOff", 0));     // auto heal on
 		Tap(play, RectOf("texCheckBoxOff", 0));     // auto open chests on
@@ -35,17 +36,30 @@ public class OptionsTests
 
 		Tab(play, "Video");
 		Assert.True(play.Shows("Graphics Quality") && play.Shows("Fog"));
-		Rect fog = GUI.drawn.Last(c => c.text == "Fog").rect;
-		Tap(play, GUI.drawn.Where(c => c.kind == "button").Last(c => c.rect.y == fog.y).rect);
+		Fog_Control[] fog = Object.FindObjectsOfType<Fog_Control>();
+		Particle_Control[] weather = Object.FindObjectsOfType<Particle_Control>();
+		Assert.NotEmpty(fog);
+		Assert.NotEmpty(weather);
+		foreach (string label in new[] { "Fog", "Weather Effects", "show FPS in Game" })
+		{
+			Rect line = GUI.drawn.Last(c => c.text == label).rect;
+			Tap(play, GUI.drawn.Where(c => c.kind == "button" && c.rect.y == line.y && c.rect.x < line.x).OrderBy(c => c.rect.x).Last().rect);
+		}
+		Assert.All(fog, f => Assert.False(f.gameObject.activeInHierarchy));
+		Assert.All(weather, w => Assert.False(w.gameObject.activeInHierarchy));
+		Assert.Equal(Play.Game().ambientColorLight, Play.Game().ambientLight.color);
 
 		play.Run("press texButtonCancel");
 		Assert.False(options.guiActive);
+		for (int i = 0; i < 3000 && Play.Game().lastFpsCount == 0; i++) Program.Frames(1);  // counted over a fifth of a real second
+		Assert.True(play.Run("frames 1").Shows(Play.Game().lastFpsCount.ToString()) && Play.Game().lastFpsCount > 0 && play.Shows("Score"));
 		Assert.DoesNotContain(options.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && options.testClip.Contains(a.clip));
 		Player_Control hero = Object.FindObjectOfType<Player_Control>();
 		Assert.True(hero.AI.autoHealActive && hero.AI.autoOpenChests);
 		GameSettings saved = FileIO.LoadGameSettings();
 		Assert.True(saved.autoheal && saved.autoOpenChests && saved.audioMute[(int)eAudioMixerType.Music]);
-		Assert.False(saved.showFogMesh);
+		Assert.False(saved.showFogMesh || saved.showWeatherParticles);
+		Assert.True(saved.showFps);
 		Assert.Equal(0.5f, saved.audioVolume[(int)eAudioMixerType.Master], 1);
 		Assert.True(File.Exists(play.Path("settings.bak")));
 	}
@@ -107,6 +121,7 @@ public class OptionsTests
 		Assert.Equal(7, Object.FindObjectOfType<Player_Control>().statPoints.str);
 		Assert.Equal(2, Object.FindObjectOfType<GUI_Skilltree>().skills[0][1].lvl);
 		Assert.Equal(99, Play.Game().arcade.score);
+		Assert.True(Play.last.Run("frames 1").Shows("99"));
 		Assert.Equal(eGameDifficulty.Purgatory, Play.Game().arcade.difficulty);
 		Assert.Equal(0.25f, Play.Game().gameSettings.minimapValue);
 	}

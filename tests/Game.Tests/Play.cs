@@ -36,10 +36,10 @@ public class Play
 		Assert.True(Shows(text), text + " never shown");
 		return this;
 	}
-	// Taps the floor at a world position, through the game camera.
+	// Taps the floor tile at a world position, in its middle, through the game camera.
 	public Play TapWorld(float x, float z)
 	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(new Vector3(x, 0, z));
+		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(Dungeon_Control.Tile2Pos(Dungeon_Control.Pos2Tile(new Vector3(x, 0, z))));
 		return Run("tap " + (int)p.x + " " + (int)p.y);
 	}
 	// Taps a scene object (a HUD button) where the game camera shows it.

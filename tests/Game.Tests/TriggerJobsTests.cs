@@ -49,7 +49,7 @@ public class TriggerJobsTests
 	{
 		Play play = Play.Continue();
 		TriggerClass chest = Trigger(eTriggerType.chest);
-		play.TapWorld(8, 28).Run("seconds 6");
+		play.TapWorld(10, 18).Run("seconds 3").TapWorld(11, 28).Run("seconds 4");   // across the chest, with the floor beyond it in view
 		Assert.True(chest.open);
 		Assert.False(chest.activated);
 		Assert.Equal(0, Play.Game().dungeon.stats.openedChests);
@@ -119,7 +119,7 @@ public class TriggerJobsTests
 		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
 		Assert.True(Hero().AI.autoOpenChests && Hero().AI.autoOpenShrines);
 		TriggerClass chest = Trigger(eTriggerType.chest);
-		play.TapWorld(8, 28).Run("seconds 6");
+		play.TapWorld(10, 18).Run("seconds 3").TapWorld(11, 28).Run("seconds 4");   // across the chest, with the floor beyond it in view
 		Assert.True(chest.activated);
 		Assert.Equal(1, Play.Game().dungeon.stats.openedChests);
 		Assert.NotEmpty(Object.FindObjectOfType<floorLoot>().floorItems);
