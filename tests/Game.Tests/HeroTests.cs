@@ -9,7 +9,6 @@ public class HeroTests
 	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
 	static Vector3 Screen(Vector3 world) { return GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world); }
 	static Vector2 ScreenInt(Vector3 world) { Vector3 p = Screen(world); return new Vector2((int)p.x, (int)p.y); }
-	static void TapAt(Play play, Vector3 world) { Vector2 p = ScreenInt(world); play.Run("tap " + p.x + " " + p.y); }
 
 	// A new character, who starts in a generated dungeon with the starter weapons and the default attacks on skill buttons 3 and 4.
 	static Play NewGame()
@@ -43,11 +42,11 @@ public class HeroTests
 				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path.First(t => t != hero.movement.tile && Vector2Int.Distance(t, hero.movement.tile) > 2 || t == path.Last())) : to;
 				foreach (float step in new[] { 5f, 3.5f, 2f })
 					if (hero.AI.state != ePlayerState.walk)
-						TapAt(play, Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
+						play.TapAt(Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
 				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + next) + " -> " + hero.AI.state;
 			}
 			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Any(e => e.AI.isActive && e.AI.isOnScreen))
-				TapAt(play, enemies.First(e => e.AI.isActive && e.AI.isOnScreen).transform.position + Vector3.up);  // one that keeps away: tap it
+				play.TapBody(enemies.First(e => e.AI.isActive && e.AI.isOnScreen).transform);  // one that keeps away: tap it
 			Program.Frames(1);
 		}
 		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +
@@ -126,13 +125,13 @@ public class HeroTests
 		GameObject portal = new GameObject("XpPortal") { layer = 17 };
 		portal.transform.position = at + Vector3.up;
 		portal.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
-		TapAt(play, portal.transform.position);
+		play.TapAt(portal.transform.position);
 		Assert.Equal(ePlayerState.gotoPortal, hero.AI.state);
 		play.Run("seconds 4");
 		Assert.Equal(ePlayerState.observe, hero.AI.state);
 		Assert.True(Vector2Int.Distance(Dungeon_Control.Pos2Tile(at), hero.movement.tile) <= 1f, "the hero walked to the portal");
 		TriggerClass stash = Object.FindObjectsOfType<TriggerClass>().First(t => t.type == eTriggerType.stash);
-		TapAt(play, stash.transform.position + Vector3.up);
+		play.TapBody(stash.transform);
 		Assert.Equal(ePlayerState.gotoTrigger, hero.AI.state);
 		play.Run("seconds 4");
 		Assert.True(Vector2Int.Distance(hero.movement.tile, stash.bestPos) < 2f, "the hero walked to the stash");
@@ -152,7 +151,7 @@ public class HeroTests
 		Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
 			&& Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(e.transform.position + Vector3.up)).direction, out hit, 50, mask) && hit.transform.gameObject.layer == 11));
 		enemy = hit.transform.GetComponent<Enemy_Control>();
-		TapAt(play, enemy.transform.position + Vector3.up);
+		play.TapBody(enemy.transform);
 		Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
 		Fight(play, () => hero.AI.targetEnemy != null && play.Shows(hero.AI.targetEnemy.nameID) && play.Shows(hero.AI.targetEnemy.lvl.ToString()), 1);  // the target info
 		bool numbers = false, ranged = false;

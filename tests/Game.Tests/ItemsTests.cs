@@ -60,8 +60,7 @@ public class ItemsTests
 	// Taps an NPC at its middle, a metre above its feet, and waits for the hero to walk there and talk.
 	static Play TalkTo(Play play, NPC npc)
 	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(npc.transform.position + Vector3.up);
-		play.Run("tap " + (int)p.x + " " + (int)p.y, "seconds 1");
+		play.TapBody(npc.transform).Run("seconds 1");
 		for (int i = 0; i < 600 && !Play.Game().guiInfo[(int)eGuiMode.merchant].on && !Play.Game().guiInfo[(int)eGuiMode.crafting].on; i++) Program.Frames(1);
 		return play;
 	}

@@ -36,24 +36,18 @@ public class Play
 		Assert.True(Shows(text), text + " never shown");
 		return this;
 	}
-	// Taps the floor tile at a world position, in its middle, through the game camera.
-	public Play TapWorld(float x, float z)
+	// Taps what the game camera shows at a world position.
+	public Play TapAt(Vector3 world)
 	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(Dungeon_Control.Tile2Pos(Dungeon_Control.Pos2Tile(new Vector3(x, 0, z))));
+		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world);
 		return Run("tap " + (int)p.x + " " + (int)p.y);
 	}
+	// Taps the floor tile at a world position, in its middle.
+	public Play TapWorld(float x, float z) { return TapAt(Dungeon_Control.Tile2Pos(Dungeon_Control.Pos2Tile(new Vector3(x, 0, z)))); }
 	// Taps a scene object (a HUD button) where the game camera shows it.
-	public Play TapObject(string name)
-	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(GameObject.Find(name).transform.position);
-		return Run("tap " + (int)p.x + " " + (int)p.y);
-	}
+	public Play TapObject(string name) { return TapAt(GameObject.Find(name).transform.position); }
 	// Taps what stands on the floor (a trigger, an NPC) a unit above its foot.
-	public Play TapBody(Transform body)
-	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(body.position + Vector3.up);
-		return Run("tap " + (int)p.x + " " + (int)p.y);
-	}
+	public Play TapBody(Transform body) { return TapAt(body.position + Vector3.up); }
 	public IEnumerable<string> Screen() { return GUI.drawn.Select(c => c.text); }
 	public bool Shows(string text) { return Screen().Contains(text); }
 	public string Path(string file) { return System.IO.Path.Combine(dataPath, file); }
