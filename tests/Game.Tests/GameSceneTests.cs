@@ -45,15 +45,17 @@ public class GameSceneTests
 
 	static string Layout()
 	{
-		return string.Join(" ", Object.FindObjectOfType<Dungeon_Control>().Sector.Select(s => s == null ? "-" : s.sectorFunction + ":" + s.sectorPath.Substring(s.sectorPath.LastIndexOf('/') + 1)));
+		return string.Join(" ", Object.FindObjectOfType<Dungeon_Control>().Sector.Select(s => s == null ? "-" : s.sectorFunction + ":" + s.sectorPath.Substring(s.sectorPath.LastIndexOf('/') + 1) + "@" + s.ROOT.transform.eulerAngles.y));
 	}
 
 	[Fact]
 	public void EachNewDungeonIsLaidOutAnewFromStartToGoal()
 	{
-		string[] layouts = Enumerable.Range(0, 3).Select(i => { Play.NewGame("Maze" + i); return Layout(); }).ToArray();
+		// A 3x3 blueprint has few layouts, so new games are played until one differs from the first.
+		List<string> layouts = new List<string>();
+		for (int i = 0; i < 10 && layouts.Distinct().Count() < 2; i++) { Play.NewGame("Maze" + i); layouts.Add(Layout()); }
 		Assert.All(layouts, l => Assert.True(l.Contains("start:") && l.Contains("goal:")));
-		Assert.True(layouts.Distinct().Count() > 1);
+		Assert.Equal(2, layouts.Distinct().Count());
 	}
 
 	[Fact]
