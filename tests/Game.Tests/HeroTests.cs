@@ -149,7 +149,7 @@ public class HeroTests
 		int mask = (1 << 13) | (1 << 8) | (1 << 10) | (1 << 11) | (1 << 15) | (1 << 17);
 		RaycastHit hit = new RaycastHit();
 		Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
-			&& Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(e.transform.position + Vector3.up)).direction, out hit, 50, mask) && hit.transform.gameObject.layer == 11));
+			&& Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(e.transform.position + Vector3.up)).direction, out hit, 50, mask) && hit.transform == e.transform));
 		enemy = hit.transform.GetComponent<Enemy_Control>();
 		play.TapBody(enemy.transform);
 		Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
@@ -158,7 +158,7 @@ public class HeroTests
 		Fight(play, () =>
 		{
 			numbers |= GUI.drawn.Any(c => c.kind == "label" && int.TryParse(c.text, out int n) && n > 0);
-			ranged = GameObject.Find("Missiles").transform.Cast<Transform>().Any(m => m.name.StartsWith("arrow"));
+			ranged |= GameObject.Find("Missiles").transform.Cast<Transform>().Any(m => m.name.StartsWith("arrow"));
 			return hero.exp > 0 && ranged;
 		});
 		Assert.True(numbers, "damage numbers were shown");
