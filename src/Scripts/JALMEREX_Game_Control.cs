@@ -1409,7 +1409,7 @@ public class Game_Control : MonoBehaviour
     public void EnableParticles(bool on, bool clear = false)
     {
         if (clear)
-            sectorParticle = UnityEngine.Object.FindObjectsOfType<Particle_Control>();
+            sectorParticle = UnityEngine.Object.FindObjectsOfType<Particle_Control>(true);
 
         foreach (Particle_Control p in sectorParticle)
         {
@@ -1420,7 +1420,7 @@ public class Game_Control : MonoBehaviour
     public void EnableFogMesh(bool on, bool clear = false)
     {
         if (clear)
-            sectorFog = UnityEngine.Object.FindObjectsOfType<Fog_Control>();
+            sectorFog = UnityEngine.Object.FindObjectsOfType<Fog_Control>(true);
 
         foreach (Fog_Control f in sectorFog)
         {

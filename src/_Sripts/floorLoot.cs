@@ -117,11 +117,11 @@ public class floorLoot : MonoBehaviour {
                     newLoot.virgin = true;
                     newLoot.body = spawnControl.SpawnItem(newLoot.pos, newLoot.Item.quality);
 
-                    newLoot.body.GetComponentInChildren<Renderer>().material.mainTexture = newLoot.Item.icon;
-                    newLoot.body.GetComponentInChildren<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+                    newLoot.body.GetComponentInChildren<Renderer>(true).material.mainTexture = newLoot.Item.icon;
+                    newLoot.body.GetComponentInChildren<Renderer>(true).shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                     newLoot.body.transform.localScale = new Vector3(newLoot.Item.icon.width * newLoot.Item.iconSize / 150f, 1, newLoot.Item.icon.height * newLoot.Item.iconSize / 150f);
 
-                    newLoot.body.GetComponentInChildren<Renderer>().enabled = gameControl.gameSettings.showFloorLoot;
+                    newLoot.body.GetComponentInChildren<Renderer>(true).enabled = gameControl.gameSettings.showFloorLoot;
 
 
                     itemCount++;

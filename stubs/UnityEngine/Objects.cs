@@ -48,9 +48,9 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-		public static T[] FindObjectsOfType<T>() where T : Object
+		public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
 		{
-			return Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
+			return Engine.SceneObjects().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components)
 				.OfType<T>().Where(c => Alive(c)).ToArray();
 		}
 	}

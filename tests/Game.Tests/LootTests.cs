@@ -54,7 +54,7 @@ public class LootTests
 		play.Run("tap 640 360", "frames 2");
 		Assert.False(play.Shows("texShiftAll"));
 		Assert.True(System.IO.File.Exists(play.Path("Stash.igd")));
-		Play.Continue(true);
+		Play.Continue(keep: true);
 		Assert.Contains(Object.FindObjectOfType<GUI_stash>().bag.SelectMany(b => b), i => i != null && i.type == eItemType.helm);
 		Assert.DoesNotContain(Object.FindObjectOfType<GUI_Inventory>().bag.SelectMany(b => b), i => i != null);
 	}

@@ -67,9 +67,15 @@ public class Play
 		for (int i = 0; i < 3; i++) { save.skillLevel[i] = new List<int>(new int[20]); save.skillPoints[i] = new List<int>(new int[20]); }
 		FileIO.SaveArcadeGame(save);
 	}
-	public static Play Continue(bool keep = false)
+	// Changes the hero's save that Saved wrote.
+	public static Action<string> Edit(Action<ArcadeData> change)
 	{
-		Play play = (keep ? new Play(dataPath: Play.last.dataPath) : new Play(Saved)).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
+		return dir => { ArcadeData save = FileIO.LoadArcadeGame("Hero"); change(save); FileIO.SaveArcadeGame(save); };
+	}
+	// Continues from the title: the hero of Saved (then prepared further), or the save left in the last folder.
+	public static Play Continue(Action<string> prepare = null, bool keep = false)
+	{
+		Play play = (keep ? new Play(dataPath: Play.last.dataPath) : new Play(dir => { Saved(dir); prepare?.Invoke(dir); })).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
 		for (int i = 0; i < 600 && !Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
 		return play;
 	}
@@ -110,5 +116,21 @@ public class Play
 		return this;
 	}
 	public Play ToTheExit() { return ToTheTrigger(eTriggerType.arcadeExit); }
+	// Through the hub's exit into the next crypt.
+	public Play ToTheCrypt() { return TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2", "press btContinue").Loaded(eLevelType.standard); }
+	// From the hub through its open hellgate into hell.
+	public Play ToHell() { return TapWorld(22, 18).Run("seconds 3").TapBody(Trigger(eTriggerType.hellgate).transform).Run("seconds 4", "press btContinue").Loaded(eLevelType.hell); }
+	// Taps an NPC and waits for the hero to walk there and open its window.
+	public Play TalkTo(NPC npc)
+	{
+		TapBody(npc.transform).Run("seconds 1");
+		for (int i = 0; i < 600 && !Game().guiInfo[(int)eGuiMode.merchant].on && !Game().guiInfo[(int)eGuiMode.crafting].on; i++) Program.Frames(1);
+		return Run("frames 2");
+	}
+	// Taps a drawn control's rect (GUI's origin top left), in its middle or at a share of its width.
+	public Play TapRect(Rect r, float at = 0.5f) { return Run("tap " + (int)(r.x + r.width * at) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
+	public static Player_Control Hero() { return UnityEngine.Object.FindObjectOfType<Player_Control>(); }
+	public static NPC Npc(string name) { return UnityEngine.Object.FindObjectsOfType<NPC>().First(n => n.name == name); }
+	public static TriggerClass Trigger(eTriggerType type) { return UnityEngine.Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
 	public static Game_Control Game() { return UnityEngine.Object.FindObjectOfType<Game_Control>(); }
 }
