@@ -19,40 +19,6 @@ public class HeroTests
 		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
 		return play;
 	}
-	// Runs up to the given seconds of game time until the condition holds, as a player would: closing tutorial hints (which lock
-	// floor taps), drinking the potion (Space) when life runs low, and, when the hero stands idle, tapping an awake enemy on the
-	// screen or walking toward the nearest living one (or, summoning, having one more monster come).
-	static string hunt = "";
-	static void Fight(Play play, System.Func<bool> until, float seconds = 60, bool walk = true, bool summon = false)
-	{
-		for (int i = 0; i < seconds * 30 && !until(); i++)
-		{
-			Player_Control hero = Hero();
-			Assert.False(hero.AI.dead, "the hero died");
-			if (play.Shows("texOkButton")) play.Run("press texOkButton");
-			if (hero.life < hero.lifeMax / 3) play.Run("key Space");
-			Enemy_Control[] enemies = Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).ToArray();
-			if (summon && i % 60 == 59 && !enemies.Any(e => e.AI.isActive))
-				Spawn("Skeleton");  // the crypt sends the next one
-			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive && e.distanceToPlayer < hero.AI.agroRange))
-			{
-				// toward the first corner of the way to the nearest one, as far as a tap on the floor reaches
-				Vector3 to = enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)).First().transform.position;
-				List<Vector2Int> path = Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to, 5000);
-				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path.First(t => t != hero.movement.tile && Vector2Int.Distance(t, hero.movement.tile) > 2 || t == path.Last())) : to;
-				foreach (float step in new[] { 5f, 3.5f, 2f })
-					if (hero.AI.state != ePlayerState.walk)
-						play.TapAt(Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
-				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + next) + " -> " + hero.AI.state;
-			}
-			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Any(e => e.AI.isActive && e.AI.isOnScreen))
-				play.TapBody(enemies.First(e => e.AI.isActive && e.AI.isOnScreen).transform);  // one that keeps away: tap it
-			Program.Frames(1);
-		}
-		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +
-			", alive " + string.Join(" ", Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).Select(e => e.movement.tile)) + ", " + hunt + ", awake " +
-			string.Join(", ", Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isActive).Select(e => e.AI.state + " " + e.life + " at " + e.distanceToPlayer)));
-	}
 	// Through the hub's exit into the second crypt, whose monsters are skeletons, archers, spitters and necromancers.
 	static Play Crypt()
 	{
@@ -60,24 +26,6 @@ public class HeroTests
 		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
 		return play;
 	}
-	// A monster of the data set, put by the game's spawner on a free tile in sight some metres from the hero, or from a place.
-	static Enemy_Control Spawn(string monster, eEnemyQualityType quality = eEnemyQualityType.normal, float away = 4, Vector3? near = null)
-	{
-		Vector3 from = near ?? Hero().transform.position, hero = Hero().transform.position;
-		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
-		// of the free tiles in sight around, the one farthest from the hero (when near a place) or the first
-		Vector3? spot = null;
-		for (int angle = 0; angle < 360; angle += 15)
-		{
-			Vector3 at = from + Quaternion.Euler(0, angle, 0) * Vector3.forward * away;
-			if (dungeon.TileIsValidSpawn(Dungeon_Control.Pos2Tile(at)) && !Physics.Linecast(from + Vector3.up / 2, at + Vector3.up / 2, 1 << 9)
-				&& (near != null || !Physics.Linecast(hero + Vector3.up / 2, at + Vector3.up / 2, 1 << 9))
-				&& (spot == null || near != null && Vector3.Distance(at, hero) > Vector3.Distance(spot.Value, hero)))
-				spot = at;
-		}
-		return spot == null ? null : Object.FindObjectOfType<Spawn_Control>().SpawnNewEnemy(spot.Value, Resources.Load<MonsterClass>("Data/Monster/" + monster), 1, quality, 1);
-	}
-
 	// Learns a skill to level 1 and puts it on a skill button, as the skill tree does (GUI_Skilltree, tested on its own).
 	static void Equip(string skill, int button)
 	{
@@ -148,14 +96,14 @@ public class HeroTests
 		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
 		int mask = (1 << 13) | (1 << 8) | (1 << 10) | (1 << 11) | (1 << 15) | (1 << 17);
 		RaycastHit hit = new RaycastHit();
-		Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
+		Play.Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
 			&& Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(e.transform.position + Vector3.up)).direction, out hit, 50, mask) && hit.transform == e.transform));
 		enemy = hit.transform.GetComponent<Enemy_Control>();
 		play.TapBody(enemy.transform);
 		Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
-		Fight(play, () => hero.AI.targetEnemy != null && play.Shows(hero.AI.targetEnemy.nameID) && play.Shows(hero.AI.targetEnemy.lvl.ToString()), 1);  // the target info
+		Play.Fight(play, () => hero.AI.targetEnemy != null && play.Shows(hero.AI.targetEnemy.nameID) && play.Shows(hero.AI.targetEnemy.lvl.ToString()), 1);  // the target info
 		bool numbers = false, ranged = false;
-		Fight(play, () =>
+		Play.Fight(play, () =>
 		{
 			numbers |= GUI.drawn.Any(c => c.kind == "label" && int.TryParse(c.text, out int n) && n > 0);
 			ranged |= GameObject.Find("Missiles").transform.Cast<Transform>().Any(m => m.name.StartsWith("arrow"));
@@ -171,18 +119,18 @@ public class HeroTests
 		Player_Control hero = Hero();
 		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
 		var dungeon = Play.Game().dungeon;
-		Enemy_Control[] enemies = { Spawn("Skeleton"), Spawn("SkeletonArcher", away: 5), Spawn("Spitter", away: 5) };
+		Enemy_Control[] enemies = { Play.Spawn("Skeleton"), Play.Spawn("SkeletonArcher", away: 5), Play.Spawn("Spitter", away: 5) };
 		Assert.All(enemies, e => Assert.NotNull(e));
 		Assert.All(enemies, e => Assert.False(e.AI.isActive));
 		System.Collections.Generic.HashSet<eEnemyState> states = new System.Collections.Generic.HashSet<eEnemyState>();
 		bool arrow = false, spit = false;
-		Fight(play, () =>
+		Play.Fight(play, () =>
 		{
 			foreach (Enemy_Control e in enemies) if (e != null) states.Add(e.AI.state);
 			arrow |= Object.FindObjectOfType<missileControl>().missilesEnemy.Count > 0;
 			spit |= GameObject.Find("Grenades").transform.Cast<Transform>().Any(g => g.name.StartsWith("spit"))
 				&& Object.FindObjectOfType<TileEffect_Control>().tileEffectList.Any(t => t.type == eDamageType.poison && t.fromEnemy) && hero.DoT.Any(d => d.type == eDamageType.poison);
-			hunt = "melee " + dungeon.stats.gotHitMelee + " arrow " + arrow + " spit " + spit;
+			Play.hunt = "melee " + dungeon.stats.gotHitMelee + " arrow " + arrow + " spit " + spit;
 			return dungeon.stats.gotHitMelee > 0 && arrow && spit;
 		});
 		Assert.Contains(eEnemyState.rush, states);
@@ -203,24 +151,24 @@ public class HeroTests
 		Play play = Crypt();
 		Player_Control hero = Hero();
 		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
-		Enemy_Control champion = Spawn("Skeleton", eEnemyQualityType.champion);
+		Enemy_Control champion = Play.Spawn("Skeleton", eEnemyQualityType.champion);
 		Assert.Equal(eLootType.monChampion, champion.TCtype);
 		Assert.Matches("^Grim (Bonebreaker|Gravewalker|Skullcrusher)$", champion.nameID);
-		Enemy_Control rare = Spawn("SkeletonArcher", eEnemyQualityType.rare);
+		Enemy_Control rare = Play.Spawn("SkeletonArcher", eEnemyQualityType.rare);
 		Assert.Equal(eLootType.monRare, rare.TCtype);
 		// deeper stages give a champion an aura, whose name leads
 		Play.Game().arcade.stageIndex = 2;
-		Enemy_Control leader = Spawn("Necromancer", eEnemyQualityType.champion);
+		Enemy_Control leader = Play.Spawn("Necromancer", eEnemyQualityType.champion);
 		Assert.NotEqual(eAuraType.none, leader.auraType);
 		Assert.Matches("^[A-Z][a-z]+ Grim Gravecaller$", leader.nameID);
 
 		// a skeleton of the dungeon (not raised before) falls beside an awake necromancer, who raises it
-		Enemy_Control skeleton = Spawn("Skeleton", away: 1.5f, near: leader.transform.position);
+		Enemy_Control skeleton = Play.Spawn("Skeleton", away: 1.5f, near: leader.transform.position);
 		skeleton.resurrected = false;
-		Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10, walk: false);
+		Play.Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10, walk: false);
 		int total = Object.FindObjectOfType<Spawn_Control>().totalEnemies;
 		skeleton.ApplyDamageToLife(new DamageClass(eDamageType.physic, skeleton.life + 1));
-		Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15, walk: false);
+		Play.Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15, walk: false);
 		Enemy_Control raised = Object.FindObjectsOfType<Enemy_Control>().Last(e => e.AI.isAlive && e.monClass.NameID == "Skeleton");
 		Assert.True(raised.resurrected);
 	}
@@ -230,19 +178,19 @@ public class HeroTests
 	{
 		Play play = NewGame();
 		Player_Control hero = Hero();
-		Fight(play, () => Targetable() != null && hero.AI.state == ePlayerState.observe);
+		Play.Fight(play, () => Targetable() != null && hero.AI.state == ePlayerState.observe);
 		// the default ranged attack on button 3: an arrow flies, and the button shows its cooldown till it is ready again
 		Assert.False(Cooling(3));
 		play.TapObject("SkillButton03");
 		Assert.True(Cooling(3));
 		Assert.Equal(eAttackMode.ranged, hero.AI.attackMode);
 		Assert.False(hero.AI.currentAttackIsAutoAttack);
-		Fight(play, () => !Cooling(3), 3);
+		Play.Fight(play, () => !Cooling(3), 3);
 
 		Equip("Diligence", 0);
 		Equip("Pyre", 1);
 		Equip("Wildblow", 2);
-		Fight(play, () => !Cooling(0) && !Cooling(1) && !Cooling(2), 40);
+		Play.Fight(play, () => !Cooling(0) && !Cooling(1) && !Cooling(2), 40);
 		float damage = hero.attack[(int)eAttackMode.melee].damMax;
 		play.TapObject("SkillButton00");
 		Assert.Contains(hero.CoT, c => c.type == eCompType.damageMelee && c.value == 10);
@@ -252,19 +200,19 @@ public class HeroTests
 		play.TapObject("SkillButton02");
 		Assert.True(hero.AI.wildBlow);
 		Assert.True(Cooling(0) && Cooling(1) && Cooling(2));
-		Fight(play, () => !hero.AI.wildBlow, 6);
-		Fight(play, () => hero.CoT.Count == 0, 12);
+		Play.Fight(play, () => !hero.AI.wildBlow, 6);
+		Play.Fight(play, () => hero.CoT.Count == 0, 12);
 		Assert.Equal(damage, hero.attack[(int)eAttackMode.melee].damMax, 3);
 
 		// the hunter's bait: thrown ahead, it lands, and awake enemies go for it when it is nearer than the hero
 		Equip("Bait", 0);
-		Fight(play, () => !Cooling(0), 20);
+		Play.Fight(play, () => !Cooling(0), 20);
 		play.TapObject("SkillButton00");
 		Assert.Contains(GameObject.Find("Grenades").transform.Cast<Transform>(), g => g.name.StartsWith("bait") && g.gameObject.activeInHierarchy);
 		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
-		Fight(play, () => dungeon.bait.active, 3);
-		Assert.NotNull(Spawn("Skeleton", away: 1.5f, near: dungeon.bait.pos) ?? Spawn("Skeleton", away: 2.5f, near: dungeon.bait.pos) ?? Spawn("Skeleton", away: 1, near: dungeon.bait.pos));
-		Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isActive && e.AI.targetPosition == dungeon.bait.pos), 8, walk: false);
+		Play.Fight(play, () => dungeon.bait.active, 3);
+		Assert.NotNull(Play.Spawn("Skeleton", away: 1.5f, near: dungeon.bait.pos) ?? Play.Spawn("Skeleton", away: 2.5f, near: dungeon.bait.pos) ?? Play.Spawn("Skeleton", away: 1, near: dungeon.bait.pos));
+		Play.Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isActive && e.AI.targetPosition == dungeon.bait.pos), 8, walk: false);
 	}
 
 	[Fact]
@@ -315,7 +263,7 @@ public class HeroTests
 		Play.Game().gameSettings.autoheal = true;
 		Play.Game().gameSettings.autohealValue = 0.5f;
 		Play.Game().UpdateGameSettings();
-		Fight(play, () => hero.potion.life >= dose && hero.life > hero.lifeMax * 0.6f, 30);
+		Play.Fight(play, () => hero.potion.life >= dose && hero.life > hero.lifeMax * 0.6f, 30);
 		potion = hero.potion.life;
 		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, hero.life - hero.lifeMax * 0.4f) });
 		play.Run("seconds 1.2");
@@ -330,7 +278,7 @@ public class HeroTests
 		Player_Control hero = Hero();
 		Assert.Equal(1, hero.lvl);
 		Assert.False(Play.Game().goStatsButton.activeInHierarchy);
-		Fight(play, () => hero.lvl == 2, 240, summon: true);
+		Play.Fight(play, () => hero.lvl == 2, 240, summon: true);
 		Assert.Equal(5, hero.statPoints.avaliable);
 		Assert.Equal(1, hero.skillPointsAvaliable);
 		Assert.Equal(hero.lifeMax, hero.life);
@@ -410,7 +358,7 @@ public class HeroTests
 		Assert.True(game.skillBoost.isActive[0] && game.skillBoost.goGlow[0].activeInHierarchy);
 		Assert.Equal(5, hero.getComp(hero.component, eCompType.aSpeedTotal));
 		Assert.Equal(5, hero.getComp(hero.component, eCompType.critChTotal));
-		Fight(play, () => !game.skillBoost.isActive[0], 30);
+		Play.Fight(play, () => !game.skillBoost.isActive[0], 30);
 		Assert.Equal(0, hero.getComp(hero.component, eCompType.aSpeedTotal));
 	}
 

@@ -130,7 +130,61 @@ public class Play
 	// Taps a drawn control's rect (GUI's origin top left), in its middle or at a share of its width.
 	public Play TapRect(Rect r, float at = 0.5f) { return Run("tap " + (int)(r.x + r.width * at) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
 	public static Player_Control Hero() { return UnityEngine.Object.FindObjectOfType<Player_Control>(); }
+	public static GUI_Inventory Inventory() { return UnityEngine.Object.FindObjectOfType<GUI_Inventory>(); }
+	public static item_control Items() { return UnityEngine.Object.FindObjectOfType<item_control>(); }
 	public static NPC Npc(string name) { return UnityEngine.Object.FindObjectsOfType<NPC>().First(n => n.name == name); }
 	public static TriggerClass Trigger(eTriggerType type) { return UnityEngine.Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
+	// Runs up to the given seconds of game time until the condition holds, as a player would: closing tutorial hints (which lock
+	// floor taps), drinking the potion (Space) when life runs low, and, when the hero stands idle, tapping an awake enemy on the
+	// screen or walking toward the nearest living one (or, summoning, having one more monster come).
+	public static string hunt = "";
+	public static void Fight(Play play, System.Func<bool> until, float seconds = 60, bool walk = true, bool summon = false)
+	{
+		for (int i = 0; i < seconds * 30 && !until(); i++)
+		{
+			Player_Control hero = Hero();
+			Assert.False(hero.AI.dead, "the hero died");
+			if (play.Shows("texOkButton")) play.Run("press texOkButton");
+			if (hero.life < hero.lifeMax / 3) play.Run("key Space");
+			Enemy_Control[] enemies = UnityEngine.Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).ToArray();
+			if (summon && i % 60 == 59 && !enemies.Any(e => e.AI.isActive))
+				Spawn("Skeleton");  // the crypt sends the next one
+			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive && e.distanceToPlayer < hero.AI.agroRange))
+			{
+				// toward the first corner of the way to the nearest one, as far as a tap on the floor reaches
+				Vector3 to = enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)).First().transform.position;
+				List<Vector2Int> path = UnityEngine.Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to, 5000);
+				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path.First(t => t != hero.movement.tile && Vector2Int.Distance(t, hero.movement.tile) > 2 || t == path.Last())) : to;
+				foreach (float step in new[] { 5f, 3.5f, 2f })
+					if (hero.AI.state != ePlayerState.walk)
+						play.TapAt(Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
+				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + next) + " -> " + hero.AI.state;
+			}
+			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Any(e => e.AI.isActive && e.AI.isOnScreen))
+				play.TapBody(enemies.First(e => e.AI.isActive && e.AI.isOnScreen).transform);  // one that keeps away: tap it
+			Program.Frames(1);
+		}
+		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +
+			", alive " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).Select(e => e.movement.tile)) + ", " + hunt + ", awake " +
+			string.Join(", ", UnityEngine.Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isActive).Select(e => e.AI.state + " " + e.life + " at " + e.distanceToPlayer)));
+	}
+	// A monster of the data set, put by the game's spawner on a free tile in sight some metres from the hero, or from a place.
+	public static Enemy_Control Spawn(string monster, eEnemyQualityType quality = eEnemyQualityType.normal, float away = 4, Vector3? near = null)
+	{
+		Vector3 from = near ?? Hero().transform.position, hero = Hero().transform.position;
+		Dungeon_Control dungeon = UnityEngine.Object.FindObjectOfType<Dungeon_Control>();
+		// of the free tiles in sight around, the one farthest from the hero (when near a place) or the first
+		Vector3? spot = null;
+		for (int angle = 0; angle < 360; angle += 15)
+		{
+			Vector3 at = from + Quaternion.Euler(0, angle, 0) * Vector3.forward * away;
+			if (dungeon.TileIsValidSpawn(Dungeon_Control.Pos2Tile(at)) && !Physics.Linecast(from + Vector3.up / 2, at + Vector3.up / 2, 1 << 9)
+				&& (near != null || !Physics.Linecast(hero + Vector3.up / 2, at + Vector3.up / 2, 1 << 9))
+				&& (spot == null || near != null && Vector3.Distance(at, hero) > Vector3.Distance(spot.Value, hero)))
+				spot = at;
+		}
+		return spot == null ? null : UnityEngine.Object.FindObjectOfType<Spawn_Control>().SpawnNewEnemy(spot.Value, Resources.Load<MonsterClass>("Data/Monster/" + monster), 1, quality, 1);
+	}
+
 	public static Game_Control Game() { return UnityEngine.Object.FindObjectOfType<Game_Control>(); }
 }

@@ -56,23 +56,6 @@ public class TriggerJobsTests
 	}
 
 	[Fact]
-	public void AChestQuestIsDoneWhenTheHeroOpensAChestButNotABarrel()
-	{
-		Play play = Play.Continue();
-		Quest_Manager quests = Object.FindObjectOfType<Quest_Manager>();
-		quests.CreateQuest(Resources.Load<QuestEditor>("Game/Quests/q_chest"));
-		play.TapWorld(24, 10).Run("seconds 4");
-		Assert.True(Trigger(eTriggerType.breakable).activated);
-		Assert.Contains(quests.questList[(int)eQuestList.open], q => q.questID == "q_chest");
-		play.TapBody(Trigger(eTriggerType.chest).transform).Run("seconds 1");
-		Assert.True(Trigger(eTriggerType.chest).transform.Find("outline").gameObject.activeInHierarchy);   // the outline shows while he walks there
-		play.Run("seconds 5");
-		Assert.False(Trigger(eTriggerType.chest).transform.Find("outline").gameObject.activeInHierarchy);
-		Assert.Contains(quests.questList[(int)eQuestList.closed], q => q.questID == "q_chest");
-		Assert.True(play.Shows("Quest done: Crypt Treasure"));
-	}
-
-	[Fact]
 	public void TalkingToTheCrafterSaysHelloAndOpensTheCraftingWindow()
 	{
 		Play play = Play.Continue();
