@@ -6,23 +6,11 @@ using Xunit;
 public class GameSceneTests
 {
 	[Fact]
-	public void ContinueLoadsTheHubWithTheHeroAndTheHud()
-	{
-		Play play = Play.Continue();
-		Assert.Equal("game", Engine.activeScene);
-		Assert.Equal(eLevelType.hub, Play.Game().dungeon.type);
-		Assert.NotNull(Object.FindObjectOfType<Player_Control>());
-		Assert.True(play.Shows("Village (Atrium)"));
-	}
-
-	[Fact]
 	public void TheHubExitLeadsIntoAGeneratedDungeonWithEnemies()
 	{
 		Play play = Play.Continue().TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2");
 		Assert.True(play.Shows("Crypt 2 ?"));
-		play.Run("press btContinue");
-		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
-		Assert.Equal(eLevelType.standard, Play.Game().dungeon.type);
+		play.Run("press btContinue").Loaded(eLevelType.standard);
 		Assert.Equal(1, Play.Game().arcade.stageIndex);
 		Assert.True(play.Run("frames 1").Shows("Crypt 2 (Atrium)"));
 		Assert.True(Object.FindObjectsOfType<Enemy_Control>().Length > 0);
@@ -34,10 +22,15 @@ public class GameSceneTests
 	{
 		Play play = Play.NewGame("Newbie");
 		Assert.Equal(eLevelType.standard, Play.Game().dungeon.type);
-		ItemClass[] body = Object.FindObjectOfType<GUI_Inventory>().body;
+		ItemClass[] body = Play.Inventory().body;
 		Assert.Equal(eWeaponType.bow, body[(int)eInvBodyItem.ranged].wType);
 		Assert.Equal(eWeaponType.mace, body[(int)eInvBodyItem.melee].wType);
 		Assert.NotNull(body[(int)eInvBodyItem.potion]);
+		// their models in the hero's hand and holster slots (0: one hand, 3: bow)
+		Player_Control hero = Play.Hero();
+		Assert.DoesNotContain(play.log, l => l.Contains("no GameObject found"));
+		Assert.Equal("equip.melee_mace_01 holster.melee_mace_01 equip.ranged_bow_01 holster.ranged_bow_01", string.Join(" ",
+			new[] { hero.handWeapon[0], hero.holsterWeapon[0], hero.handWeapon[3], hero.holsterWeapon[3] }.SelectMany(slot => slot.transform.Cast<Transform>()).Select(t => t.name)));
 		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
 		Assert.Contains(dungeon.Sector, s => s != null);
 		Assert.True(Object.FindObjectsOfType<Enemy_Control>().Length > 0);
@@ -62,7 +55,7 @@ public class GameSceneTests
 	public void TheCameraFollowsTheHeroAndTheMinimapShowsTheDungeonAroundHim()
 	{
 		Play play = Play.NewGame("Scout");
-		Player_Control hero = Object.FindObjectOfType<Player_Control>();
+		Player_Control hero = Play.Hero();
 		CameraMovement cam = Object.FindObjectOfType<CameraMovement>();
 		MinimapControl minimap = Object.FindObjectOfType<MinimapControl>();
 		Vector3 offset = cam.transform.position - hero.transform.position;
@@ -102,7 +95,7 @@ public class GameSceneTests
 	{
 		Play play = Play.NewGame("Walker");
 		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
-		Player_Control hero = Object.FindObjectOfType<Player_Control>();
+		Player_Control hero = Play.Hero();
 		int first = hero.movement.sectorNow;
 		ShownAsSeenFrom(dungeon, first);
 		Assert.Contains(dungeon.Sector, s => s != null && !s.ROOT.activeInHierarchy);

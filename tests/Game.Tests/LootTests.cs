@@ -10,7 +10,7 @@ public class LootTests
 	{
 		Play play = Play.NewGame();
 		foreach (Enemy_Control e in Object.FindObjectsOfType<Enemy_Control>()) Object.Destroy(e.gameObject);
-		Object.FindObjectOfType<Player_Control>().AI.autoOpenChests = true;
+		Play.Hero().AI.autoOpenChests = true;
 		play.Run("seconds 3");
 		while (play.Shows("texOkButton")) play.Run("press texOkButton", "seconds 1");
 		return play;
@@ -33,7 +33,7 @@ public class LootTests
 		play.TapObject("LootButton").Run("frames 2");
 		Assert.True(play.Shows("texBtLootAll"));
 		Assert.Contains(floor.floorItems, l => play.Shows(l.Item.icon.name));
-		GUI_Inventory inv = Object.FindObjectOfType<GUI_Inventory>();
+		GUI_Inventory inv = Play.Inventory();
 		int gold = inv.gold;
 		play.Run("press texBtLootAll", "frames 2");
 		Assert.Empty(floor.floorItems);
@@ -45,7 +45,7 @@ public class LootTests
 	public void TheStashTakesTheBagWithShiftAllAndKeepsItInStashIgd()
 	{
 		Play play = Play.Continue();
-		Object.FindObjectOfType<GUI_Inventory>().Drop2Bag(Object.FindObjectOfType<item_control>().GetItem(eItemType.helm, eItemQuality.magic, 1));
+		Play.Inventory().Drop2Bag(Play.Items().GetItem(eItemType.helm, eItemQuality.magic, 1));
 		play.TapWorld(12, 12).Run("seconds 2").TapWorld(8, 16).Run("seconds 4");   // nearer first: far off, the stash lies under the HUD
 		Assert.True(play.Shows("texShiftAll"));
 		Assert.True(play.Shows("helm_01"));
@@ -56,6 +56,6 @@ public class LootTests
 		Assert.True(System.IO.File.Exists(play.Path("Stash.igd")));
 		Play.Continue(keep: true);
 		Assert.Contains(Object.FindObjectOfType<GUI_stash>().bag.SelectMany(b => b), i => i != null && i.type == eItemType.helm);
-		Assert.DoesNotContain(Object.FindObjectOfType<GUI_Inventory>().bag.SelectMany(b => b), i => i != null);
+		Assert.DoesNotContain(Play.Inventory().bag.SelectMany(b => b), i => i != null);
 	}
 }

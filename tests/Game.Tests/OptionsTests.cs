@@ -6,60 +6,61 @@ using Xunit;
 public class OptionsTests
 {
 	static Rect RectOf(string text, int nth = 0) { return GUI.drawn.Where(c => c.text == text && c.kind == "button").ElementAt(nth).rect; }
-	static Rect Right(Rect r) { return new Rect(r.x + r.width, r.y, 1, r.height); }
-	static void Tap(Play play, Rect r, float at = 0.5f) { play.Run("tap " + (int)(r.x + r.width * at) + " " + (int)(Screen.height - r.y - r.height / 2)); }
-	static void Tab(Play play, string name) { Tap(play, GUI.drawn.Where(c => c.text == "texMarker").ElementAt((int)System.Enum.Parse<eOptionsMenu>(name)).rect); }
+	static void Tab(Play play, string name) { play.TapRect(GUI.drawn.Where(c => c.text == "texMarker").ElementAt((int)System.Enum.Parse<eOptionsMenu>(name)).rect); }
 	static float Mixer(string name) { Play.Game().mixerMaster.audioMixer.GetFloat(name, out float v); return v; }
 
 	[Fact]
 	public void TheMenuButtonOpensTheOptionsWhoseChangesTakeEffectAndAreSavedOnClose()
 	{
-		Play play = Play.Continue().TapObject("MenuButton");
+		Play play = Play.NewGame().TapObject("MenuButton");
 		GUI_GameSettings options = Object.FindObjectOfType<GUI_GameSettings>();
 		Assert.True(options.guiActive);
 		Assert.False(play.Shows("Score"));         // the score overlay gives way to the window
 		Assert.True(play.Shows("Minimap") && play.Shows("Auto Heal") && play.Shows("Show Hints"));
-		Tap(play, RectOf("texCheckBoxOff", 0));     // auto heal on
-		Tap(play, RectOf("texCheckBoxOff", 0));     // auto open chests on
+		play.TapRect(RectOf("texCheckBoxOff", 0));     // auto heal on
+		play.TapRect(RectOf("texCheckBoxOff", 0));     // auto open chests on
 
 		Tab(play, "Audio");
 		Assert.True(play.Shows("Master") && play.Shows("Action"));
 		Assert.Equal(0.67f * 100f - 80f, Mixer("VolumeMaster"), 3);
 		Rect music = RectOf("texButtonMuteOff", 1);
-		Tap(play, music);
+		play.TapRect(music);
 		Assert.Equal(-80f, Mixer("VolumeMusic"));
 		Assert.Equal(music, RectOf("texButtonMuteOn"));
 		Rect master = GUI.drawn.First(c => c.text == "texBarFrame").rect;
-		Tap(play, master, 0.5f);                    // the middle of the master bar: half volume
+		play.TapRect(master);                    // the middle of the master bar: half volume
 		Assert.Equal(-30f, Mixer("VolumeMaster"), 0);
 		Assert.Contains(options.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && a.clip == options.testClip[1]);    // the demo clips
 
 		Tab(play, "Video");
 		Assert.True(play.Shows("Graphics Quality") && play.Shows("Fog"));
-		Fog_Control[] fog = Object.FindObjectsOfType<Fog_Control>();
-		Particle_Control[] weather = Object.FindObjectsOfType<Particle_Control>();
-		Assert.NotEmpty(fog);
-		Assert.NotEmpty(weather);
-		foreach (string label in new[] { "Fog", "Weather Effects", "show FPS in Game" })
+		foreach (SectorTile s in Object.FindObjectOfType<Dungeon_Control>().Sector) s?.ROOT.SetActive(true);    // every sector in view, the culled ones too
+		Component[] fogAndWeather = Object.FindObjectsOfType<Fog_Control>().Concat<Component>(Object.FindObjectsOfType<Particle_Control>()).ToArray();
+		Assert.Contains(fogAndWeather, c => c is Fog_Control);
+		Assert.Contains(fogAndWeather, c => c is Particle_Control);
+		void Switch(params string[] labels)
 		{
-			Rect line = GUI.drawn.Last(c => c.text == label).rect;
-			Tap(play, GUI.drawn.Where(c => c.kind == "button" && c.rect.y == line.y && c.rect.x < line.x).OrderBy(c => c.rect.x).Last().rect);
+			foreach (string label in labels)
+			{
+				Rect line = GUI.drawn.Last(c => c.text == label).rect;
+				play.TapRect(GUI.drawn.Where(c => c.kind == "button" && c.rect.y == line.y && c.rect.x < line.x).OrderBy(c => c.rect.x).Last().rect);
+			}
 		}
-		Assert.All(fog, f => Assert.False(f.gameObject.activeInHierarchy));
-		Assert.All(weather, w => Assert.False(w.gameObject.activeInHierarchy));
+		Switch("Fog", "Weather Effects", "show FPS in Game");
+		Assert.All(fogAndWeather, c => Assert.False(c.gameObject.activeInHierarchy));
 		Assert.Equal(Play.Game().ambientColorLight, Play.Game().ambientLight.color);
+		Switch("Fog", "Weather Effects");
+		Assert.All(fogAndWeather, c => Assert.True(c.gameObject.activeInHierarchy));
 
 		play.Run("press texButtonCancel");
 		Assert.False(options.guiActive);
 		for (int i = 0; i < 3000 && Play.Game().lastFpsCount == 0; i++) Program.Frames(1);  // counted over a fifth of a real second
 		Assert.True(play.Run("frames 1").Shows(Play.Game().lastFpsCount.ToString()) && Play.Game().lastFpsCount > 0 && play.Shows("Score"));
 		Assert.DoesNotContain(options.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && options.testClip.Contains(a.clip));
-		Player_Control hero = Object.FindObjectOfType<Player_Control>();
-		Assert.True(hero.AI.autoHealActive && hero.AI.autoOpenChests);
+		Assert.True(Play.Hero().AI.autoHealActive && Play.Hero().AI.autoOpenChests);
 		GameSettings saved = FileIO.LoadGameSettings();
 		Assert.True(saved.autoheal && saved.autoOpenChests && saved.audioMute[(int)eAudioMixerType.Music]);
-		Assert.False(saved.showFogMesh || saved.showWeatherParticles);
-		Assert.True(saved.showFps);
+		Assert.True(saved.showFps && saved.showFogMesh);
 		Assert.Equal(0.5f, saved.audioVolume[(int)eAudioMixerType.Master], 1);
 		Assert.True(File.Exists(play.Path("settings.bak")));
 	}
@@ -68,7 +69,7 @@ public class OptionsTests
 	public void ExitToTitleInTheHubSavesThePinupAndTheHeroAndSkipsTheIntro()
 	{
 		Play play = Play.Continue();
-		Object.FindObjectOfType<GUI_Inventory>().gold = 321;
+		Play.Inventory().gold = 321;
 		play.Run("key Escape", "press texButtonExit", "seconds 2");
 		Assert.Equal("startGame", Engine.activeScene);
 		Assert.True(File.Exists(play.Path("Hero_pinup.png")));
@@ -81,9 +82,8 @@ public class OptionsTests
 	[Fact]
 	public void ExitToTitleInADungeonDropsWhatWasNotSavedInTheHub()
 	{
-		Play play = Play.Continue().TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2", "press btContinue");
-		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
-		Object.FindObjectOfType<GUI_Inventory>().gold = 999;
+		Play play = Play.Continue().ToTheCrypt();
+		Play.Inventory().gold = 999;
 		play.Run("key Escape", "press texButtonExit", "seconds 2");
 		Assert.Equal("startGame", Engine.activeScene);
 		Assert.Equal(50, FileIO.LoadArcadeGame("Hero").gold);
@@ -94,9 +94,9 @@ public class OptionsTests
 	{
 		Play.Continue();
 		Game_Control game = Play.Game();
-		GUI_Inventory inventory = Object.FindObjectOfType<GUI_Inventory>();
-		item_control items = Object.FindObjectOfType<item_control>();
-		Player_Control hero = Object.FindObjectOfType<Player_Control>();
+		GUI_Inventory inventory = Play.Inventory();
+		item_control items = Play.Items();
+		Player_Control hero = Play.Hero();
 		ItemClass bow = items.GetItem(eItemType.ranged, eItemQuality.lowQ, 1, eWeaponType.bow, true, 0, false);
 		inventory.body[(int)eInvBodyItem.ranged] = bow;
 		inventory.bag[0][3] = items.GetItem(eItemType.potion, eItemQuality.lowQ, 1, eWeaponType.all, false, 0, false);
@@ -113,12 +113,12 @@ public class OptionsTests
 			Assert.True(File.Exists(Play.last.Path(f)), f);
 
 		Play.Continue(keep: true);
-		inventory = Object.FindObjectOfType<GUI_Inventory>();
+		inventory = Play.Inventory();
 		Assert.Equal(1234, inventory.gold);
 		Assert.Equal(bow.nameID, inventory.body[(int)eInvBodyItem.ranged].nameID);
 		Assert.Equal(eItemType.potion, inventory.bag[0][3].type);
 		Assert.Equal(eWeaponType.mace, Object.FindObjectOfType<GUI_stash>().bag[0][7].wType);
-		Assert.Equal(7, Object.FindObjectOfType<Player_Control>().statPoints.str);
+		Assert.Equal(7, Play.Hero().statPoints.str);
 		Assert.Equal(2, Object.FindObjectOfType<GUI_Skilltree>().skills[0][1].lvl);
 		Assert.Equal(99, Play.Game().arcade.score);
 		Assert.True(Play.last.Run("frames 1").Shows("99"));

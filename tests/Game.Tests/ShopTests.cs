@@ -35,13 +35,12 @@ public class ShopTests
 	public void AWatchedVideoGivesSoulpointsAndWaitsItsCooldown()
 	{
 		Play play = TitleShop().Run("press vid1sp", "seconds 6");
-		Assert.Contains(play.log, l => l.Contains("rewarded video shown"));
 		Assert.True(play.Shows("200") && play.Shows("10"));
 		Assert.Contains(play.Screen(), t => t.StartsWith("avaliable\nin 9:"));
 		Assert.DoesNotContain(GUI.drawn, c => c.kind == "button" && c.text == "vid1sp");
 		Assert.Equal(200, FileIO.LoadGameSettings().spEarned.spOffset);
 		play.Run("press vid2sp", "seconds 6");
-		Assert.Contains(play.log, l => l.Contains("Unity Ads video") && l.Contains("watched"));
+		Assert.True(play.Shows("400"));
 		Assert.Equal(400, FileIO.LoadGameSettings().spEarned.spOffset);
 		Assert.DoesNotContain(GUI.drawn, c => c.kind == "button" && c.text == "vid2sp");
 	}

@@ -26,8 +26,7 @@ public class TitleTests
 	[Fact]
 	public void SkipAppearsOnceAGameHasBeenPlayed()
 	{
-		Play play = new Play(dir => FileIO.SaveGameSettings(new GameSettings { alreadyPlayed = true, graphicsQuality = 3, audioVolume = new float[5], pidPurchased = new bool[10],
-			spEarned = new GUI_shop.SpEarned { vid1 = new(), vid2 = new(), game = new() }, showAdLastTime = new System.DateTime[4] }));
+		Play play = new Play(Play.Played);
 		play.Run("seconds 4", "press texBtSkipIntro");
 		Assert.Contains("texBtAgree", play.Run("seconds 3.5").Screen());
 	}
@@ -55,19 +54,21 @@ public class TitleTests
 	{
 		Play play = new Play(dir =>
 		{
-			Save("Low", 10);
+			Play.Saved(dir);    // Hero, score 0
 			Save("High", 900);
 			Texture2D pinup = new Texture2D(512, 512);
 			pinup.SetPixel(3, 4, Color.red);
-			File.WriteAllBytes(Path.Combine(dir, "Low_pinup.png"), pinup.EncodeToPNG());
+			File.WriteAllBytes(Path.Combine(dir, "Hero_pinup.png"), pinup.EncodeToPNG());
 		}).Until("texBtAgree").Run("press texBtAgree");
-		string[] names = play.Screen().Where(t => t == "Low" || t == "High").ToArray();
-		Assert.Equal(new[] { "High", "Low", "High" }, names);
+		string[] names = play.Screen().Where(t => t == "Hero" || t == "High").ToArray();
+		Assert.Equal(new[] { "High", "Hero", "High" }, names);
 		play.Run("tap 100 470");
-		Assert.Equal(2, play.Screen().Count(t => t == "Low"));
+		Assert.Equal(2, play.Screen().Count(t => t == "Hero"));
 		play.Run("tap 1000 400");
-		Assert.True(InstanceFinder.Find<startManager>().gameSettings.continueArcadeSession);
 		Assert.Contains(play.log, l => l.StartsWith("[Analytics] continueGame"));
+		Assert.True(play.Loaded(eLevelType.hub).Run("frames 1").Shows("Village (Atrium)"));    // the hub and its HUD
+		Assert.Equal("Hero", Play.Game().playerName);
+		Assert.NotNull(Play.Hero());
 	}
 
 	[Fact]
