@@ -1344,7 +1344,7 @@ public class Player_Control : MonoBehaviour
     void PlayerDead() {
         
 		lifebarColor = new Color(1f,0f,0f,1f);
-		remote.gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select,remote.gameControl.sfxDungeonEvent[(int) eDungeonEventSound.playerDied]);
+		remote.gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select,remote.gameControl.sfxDungeonEvent[(int) eDungeonEventSound.heroDeath]);
         AI.dead = true;
         // Enemy Sleep
         foreach (Enemy_Control enemy in remote.spawnControl.enemies[(int) eFaction.bad]) {

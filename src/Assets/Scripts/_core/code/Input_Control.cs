@@ -288,11 +288,6 @@ public class Input_Control : MonoBehaviour {
 											this.tradeControl.EnableGUI();
 										}
 										break;
-									case "QuestButton"://QuestButton
-										if (!this.joystickColPressed) {
-											InstanceFinder.Find<Quest_Manager>().EnableGUI();
-										}
-										break;
 									case "MenuButton"://MenuButton
 										if (!this.joystickColPressed) {
 											this.gameControl.setGUI(eGuiMode.options, true);

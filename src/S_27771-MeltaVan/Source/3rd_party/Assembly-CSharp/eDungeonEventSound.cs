@@ -1,7 +1,7 @@
 public enum eDungeonEventSound
 {
 	killCount,
-	playerDied,
+	heroDeath,
 	door,
 	loot,
 	portal
