@@ -192,9 +192,6 @@ public class GUI_Skilltree : MonoBehaviour {
 
 	//puts on (sign 1) or takes off (sign -1) the PlayerComponent params of learned passive skills: the one given, or all
 	void ApplyPassiveSkillEffects(SkillClass skill, bool all, int sign){
-		if (remote.playerControl == null) {
-			remote.playerControl = InstanceFinder.Find<Player_Control>();
-		}
 		Player_Control player = remote.playerControl;
 		for (int tI = 0; tI < skills.Length; tI++) {
 			foreach (SkillClass s in skills[tI]) {
@@ -318,7 +315,7 @@ public class GUI_Skilltree : MonoBehaviour {
 	#endregion
 
 	void OnGUI(){
-		if (!guiActive || remote.playerControl == null) {
+		if (!guiActive) {
 			return;
 		}
 		Player_Control player = remote.playerControl;
@@ -327,9 +324,7 @@ public class GUI_Skilltree : MonoBehaviour {
 		GUI.skin = guiSkinIblis;
 		GUI.depth = 5;
 		GUI.color = Color.white;
-		if (texWindow != null) {
-			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), texWindow, ScaleMode.StretchToFill, true);
-		}
+		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), texWindow, ScaleMode.StretchToFill, true);
 		GUI.skin.customStyles[6].fontSize = (int)(boxSide * 0.3f);
 		GUI.skin.customStyles[7].fontSize = (int)(boxSide * 0.26f);
 
