@@ -1,8 +1,8 @@
 // Stand-in for the Google Play Games plugin (GooglePlayGames, with the Google Play services types under
 // Com.Google.Android.Gms that the game's 3rd_party fragments name) and for Unity's Social entry point that
 // the plugin signs in through. There is no Google account here: sign-in reports not signed in, the
-// platform calls only store what they are given, and the saved-game picker answers that the user is not
-// signed in, with no game. The types the fragments only name are left empty.
+// platform calls keep nothing (nothing reads the configuration), and the saved-game picker answers that
+// the user is not signed in, with no game. The types the fragments only name are left empty.
 using System;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
@@ -14,23 +14,15 @@ namespace GooglePlayGames
 	{
 		static PlayGamesPlatform instance;
 
-		internal static PlayGamesClientConfiguration Configuration { get; private set; }
-		internal static bool Activated { get; private set; }
-
 		public static bool DebugLogEnabled { get; set; }
 
 		public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform();
 
 		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
 		{
-			Configuration = configuration;
 		}
 
-		public static PlayGamesPlatform Activate()
-		{
-			Activated = true;
-			return Instance;
-		}
+		public static PlayGamesPlatform Activate() => Instance;
 
 		public ISavedGameClient SavedGame { get; } = new SignedOutSavedGameClient();
 
@@ -49,24 +41,15 @@ namespace GooglePlayGames.BasicApi
 {
 	public class PlayGamesClientConfiguration
 	{
-		internal bool SavedGamesEnabled { get; }
-
-		PlayGamesClientConfiguration(bool savedGamesEnabled)
+		PlayGamesClientConfiguration()
 		{
-			SavedGamesEnabled = savedGamesEnabled;
 		}
 
 		public class Builder
 		{
-			bool savedGames;
+			public Builder EnableSavedGames() => this;
 
-			public Builder EnableSavedGames()
-			{
-				savedGames = true;
-				return this;
-			}
-
-			public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration(savedGames);
+			public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration();
 		}
 	}
 

@@ -12,8 +12,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4, RGBAHalf = 17 }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBAHalf = 17 }
+	public enum TextureWrapMode { Repeat }
 
 	public class Texture : Object
 	{
@@ -157,7 +157,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 		internal Material() { }
 		public void SetFloat(string property, float value) { properties[property] = value; }
-		public float GetFloat(string property) { return properties.TryGetValue(property, out object v) ? (float)v : 0f; }
 		public void SetColor(string property, Color value) { properties[property] = value; }
 		public void SetTexture(string property, Texture value) { properties[property] = value; }
 		public void SetTextureOffset(string property, Vector2 value) { properties[property + "_ST.offset"] = value; }
@@ -242,20 +241,18 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		public List<AnimationState> states = new List<AnimationState>();
-		public string playing;
 		public bool Play(string animation)
 		{
 			AnimationState state = states.FirstOrDefault(s => s.name == animation);
 			if (state == null) return false;
 			state.time = 0f;
-			playing = animation;
 			return true;
 		}
 		public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
 	}
 
 	public class AudioClip : Object { }
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic, Linear }
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
@@ -300,5 +297,5 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum ShadowCastingMode { Off, On }
 }

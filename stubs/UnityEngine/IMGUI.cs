@@ -13,8 +13,8 @@ namespace UnityEngine
 		public static int height = 720;
 	}
 
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-	public enum EventType { MouseDown, MouseUp, MouseDrag, KeyDown, KeyUp, Repaint, Layout, repaint = Repaint }
+	public enum ScaleMode { StretchToFill, ScaleToFit }
+	public enum EventType { MouseDown, MouseUp, Repaint, repaint = Repaint }
 
 	public class Event
 	{

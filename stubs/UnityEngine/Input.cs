@@ -3,14 +3,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Stationary, Ended }
 	public struct Touch
 	{
 		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, F1 = 282 }
+	public enum KeyCode { Backspace = 8, Escape = 27, Space = 32, Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5, F1 = 282 }
 
 	public static class Input
 	{

@@ -64,7 +64,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, Engine.loadingAsset) { }
 		internal GameObject(string name, bool asset)
 		{
@@ -137,7 +136,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Cube }
 
 	public class Component : Object
 	{
@@ -147,7 +146,6 @@ namespace UnityEngine
 		public override string name { get { return gameObjectRef.name; } set { gameObjectRef.name = value; } }
 		public string tag { get { return gameObjectRef.tag; } set { gameObjectRef.tag = value; } }
 		public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return gameObjectRef.GetComponentInChildren<T>(); }
 		public T GetComponentInParent<T>() { return gameObjectRef.GetComponentInParent<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObjectRef.GetComponentsInChildren<T>(); }

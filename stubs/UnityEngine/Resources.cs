@@ -41,7 +41,6 @@ namespace UnityEngine
 			else if (type != typeof(Object) && IsArt(type)) asset = loaded[path] = Placeholder(type, path);
 			return type.IsInstanceOfType(asset) ? asset : null;
 		}
-		public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			string dir = Path.Combine(root, path);
