@@ -58,7 +58,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool activeSelf = true;
+		public bool activeSelf { get; internal set; } = true;
 		internal bool keepOnLoad;
 		internal bool isAsset;
 		public string tag = "Untagged";

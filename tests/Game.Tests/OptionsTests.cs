@@ -34,8 +34,7 @@ public class OptionsTests
 
 		Tab(play, "Video");
 		Assert.True(play.Shows("Graphics Quality") && play.Shows("Fog"));
-		foreach (SectorTile s in Object.FindObjectOfType<Dungeon_Control>().Sector) s?.ROOT.SetActive(true);    // every sector in view, the culled ones too
-		Component[] fogAndWeather = Object.FindObjectsOfType<Fog_Control>().Concat<Component>(Object.FindObjectsOfType<Particle_Control>()).ToArray();
+		Component[] fogAndWeather = Object.FindObjectsOfType<Fog_Control>(true).Concat<Component>(Object.FindObjectsOfType<Particle_Control>(true)).ToArray();
 		Assert.Contains(fogAndWeather, c => c is Fog_Control);
 		Assert.Contains(fogAndWeather, c => c is Particle_Control);
 		void Switch(params string[] labels)
@@ -47,10 +46,10 @@ public class OptionsTests
 			}
 		}
 		Switch("Fog", "Weather Effects", "show FPS in Game");
-		Assert.All(fogAndWeather, c => Assert.False(c.gameObject.activeInHierarchy));
+		Assert.All(fogAndWeather, c => Assert.False(c.gameObject.activeSelf));    // in every sector, the culled ones too
 		Assert.Equal(Play.Game().ambientColorLight, Play.Game().ambientLight.color);
 		Switch("Fog", "Weather Effects");
-		Assert.All(fogAndWeather, c => Assert.True(c.gameObject.activeInHierarchy));
+		Assert.All(fogAndWeather, c => Assert.True(c.gameObject.activeSelf));
 
 		play.Run("press texButtonCancel");
 		Assert.False(options.guiActive);
