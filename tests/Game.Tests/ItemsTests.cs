@@ -4,9 +4,6 @@ using Xunit;
 
 public class ItemsTests
 {
-	static GUI_Inventory Inventory() { return Object.FindObjectOfType<GUI_Inventory>(); }
-	static item_control Items() { return Object.FindObjectOfType<item_control>(); }
-	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
 	// Screen points (origin bottom left) of the inventory's bag slots and body slots, as GUI_Inventory lays them out.
 	static string Bag(int slot) { return (875 + slot % 5 * 90) + " " + (720 - (495 + slot / 5 * 90)); }
 	static string Body(eInvBodyItem part)
@@ -18,7 +15,7 @@ public class ItemsTests
 	// The inventory opened from the HUD with the items given in its bag.
 	static Play OpenInventory(Play play, params ItemClass[] items)
 	{
-		foreach (ItemClass item in items) Inventory().Drop2Bag(item);
+		foreach (ItemClass item in items) Play.Inventory().Drop2Bag(item);
 		play.TapObject("StatsButton").Run("frames 2");
 		return play;
 	}
@@ -27,7 +24,7 @@ public class ItemsTests
 	public void TheInventoryEquipsBothRingsMovesDropsAndRefusesWhatTheHeroCannotWear()
 	{
 		Play play = Play.Continue();
-		item_control items = Items();
+		item_control items = Play.Items();
 		ItemClass helm = items.GetItem(eItemType.helm, eItemQuality.magic, 1), ring1 = items.GetItem(eItemType.ring, eItemQuality.magic, 1),
 			ring2 = items.GetItem(eItemType.ring, eItemQuality.magic, 1), potion = items.GetItem(eItemType.potion, eItemQuality.normalQ, 1),
 			armor = items.GetItem(eItemType.armor, eItemQuality.normalQ, 20);
@@ -35,12 +32,12 @@ public class ItemsTests
 		Assert.True(play.Shows("helm_01") && play.Shows("ring_01"));
 		play.Run("drag " + Bag(0) + " " + Body(eInvBodyItem.helm), "drag " + Bag(1) + " " + Body(eInvBodyItem.ring1),
 			"drag " + Bag(2) + " " + Body(eInvBodyItem.ring2), "drag " + Bag(3) + " " + Body(eInvBodyItem.potion), "frames 2");
-		GUI_Inventory inv = Inventory();
+		GUI_Inventory inv = Play.Inventory();
 		Assert.Same(helm, inv.body[(int)eInvBodyItem.helm]);
 		Assert.Same(ring1, inv.body[(int)eInvBodyItem.ring1]);
 		Assert.Same(ring2, inv.body[(int)eInvBodyItem.ring2]);
 		Assert.Same(potion, inv.body[(int)eInvBodyItem.potion]);
-		Assert.True(Hero().potion.equiped);
+		Assert.True(Play.Hero().potion.equiped);
 		// the rings change hands; the armor of level 20 goes back to its slot
 		play.Run("drag " + Body(eInvBodyItem.ring1) + " " + Body(eInvBodyItem.ring2), "drag " + Bag(4) + " " + Body(eInvBodyItem.armor), "frames 2");
 		Assert.Same(ring2, inv.body[(int)eInvBodyItem.ring1]);
@@ -56,14 +53,6 @@ public class ItemsTests
 		Assert.Contains(Object.FindObjectOfType<floorLoot>().floorItems, l => l.Item == helm);
 	}
 
-	static NPC Npc(eNPCFunction f) { return Object.FindObjectsOfType<NPC>().First(n => n.npcFunction == f); }
-	// Taps an NPC at its middle, a metre above its feet, and waits for the hero to walk there and talk.
-	static Play TalkTo(Play play, NPC npc)
-	{
-		play.TapBody(npc.transform).Run("seconds 1");
-		for (int i = 0; i < 600 && !Play.Game().guiInfo[(int)eGuiMode.merchant].on && !Play.Game().guiInfo[(int)eGuiMode.crafting].on; i++) Program.Frames(1);
-		return play;
-	}
 	// The open store's items, read from GUI_merchant's store list.
 	static System.Collections.Generic.List<ItemClass> GetStore()
 	{
@@ -78,26 +67,23 @@ public class ItemsTests
 	[Fact]
 	public void TheBlacksmithSellsBuysAndRepairs()
 	{
-		Play play = Play.Continue();
-		GUI_Inventory inv = Inventory();
-		ItemClass old = Items().GetItem(eItemType.helm, eItemQuality.normalQ, 1);
+		Play play = Play.Continue(Play.Edit(s => s.gold = 1000));
+		GUI_Inventory inv = Play.Inventory();
+		ItemClass old = Play.Items().GetItem(eItemType.helm, eItemQuality.normalQ, 1), gloves = Play.Items().GetItem(eItemType.gloves, eItemQuality.normalQ, 1);
+		old.durability = gloves.durability = 5;  // worn in earlier fights
 		inv.Drop2Bag(old);
-		inv.gold = 1000;
-		TalkTo(play, Npc(eNPCFunction.merchant)).Run("frames 2");
+		inv.Drop2Bag(gloves);
+		play.TalkTo(Play.Npc("Blacksmith")).Run("drag " + Bag(1) + " " + Body(eInvBodyItem.gloves), "frames 2");
 		Assert.True(play.Shows("texBlacksmith") && play.Shows(GetStore()[0].icon.name));
-		// too little gold: the sword stays in the store
-		inv.gold = 0;
-		play.Run("drag " + Store(0) + " " + Bag(1), "frames 2");
-		Assert.Null(inv.bag[0][1]);
 		// bought into the bag at its price less the barter
-		inv.gold = 1000;
 		ItemClass sword = GetStore()[0];
+		int gold = inv.gold;
 		play.Run("drag " + Store(0) + " " + Bag(1), "frames 2");
 		Assert.Same(sword, inv.bag[0][1]);
 		Assert.DoesNotContain(sword, GetStore());
-		Assert.Equal(1000 - (int)(sword.priceBuy * Hero().barter), inv.gold);
+		Assert.Equal(gold - (int)(sword.priceBuy * Play.Hero().barter), inv.gold);
 		// sold by drag onto the store
-		int gold = inv.gold;
+		gold = inv.gold;
 		play.Run("drag " + Bag(0) + " " + Store(29), "frames 2");
 		Assert.Null(inv.bag[0][0]);
 		Assert.Contains(old, GetStore());
@@ -110,26 +96,24 @@ public class ItemsTests
 		// repair one: tap the repair button, then tap and hold the worn item
 		play.Run("drag " + Store(GetStore().IndexOf(old)) + " " + Body(eInvBodyItem.helm), "frames 2");
 		Assert.Same(old, inv.body[(int)eInvBodyItem.helm]);
-		old.durability = 5;
 		gold = inv.gold;
 		play.Run("press texRepair", "hold " + Body(eInvBodyItem.helm) + " 0.5");
 		Assert.Equal(old.maxDurability, old.durability);
 		Assert.True(inv.gold < gold);
-		// repair all
-		old.durability = 5;
+		// repair all: the gloves
 		gold = inv.gold;
 		play.Run("frames 2", "press texRepairAll", "frames 2");
-		Assert.Equal(old.maxDurability, old.durability);
-		Assert.Equal(gold - (old.maxDurability - 5) * Object.FindObjectOfType<GUI_merchant>().GetRepairCostPerDurability(old), inv.gold);
+		Assert.Equal(gloves.maxDurability, gloves.durability);
+		Assert.Equal(gold - (gloves.maxDurability - 5) * Object.FindObjectOfType<GUI_merchant>().GetRepairCostPerDurability(gloves), inv.gold);
 	}
 
 	[Fact]
 	public void TheCrafterTurnsTheBagIntoOneItemWithARefundAndGivesTheBagBackOnClose()
 	{
 		Play play = Play.Continue();
-		GUI_Inventory inv = Inventory();
-		foreach (eItemType t in new[] { eItemType.helm, eItemType.helm, eItemType.gloves }) inv.Drop2Bag(Items().GetItem(t, eItemQuality.normalQ, 1));
-		TalkTo(play, Npc(eNPCFunction.crafter)).Run("frames 2");
+		GUI_Inventory inv = Play.Inventory();
+		foreach (eItemType t in new[] { eItemType.helm, eItemType.helm, eItemType.gloves }) inv.Drop2Bag(Play.Items().GetItem(t, eItemQuality.normalQ, 1));
+		play.TalkTo(Play.Npc("Crafter"));
 		Assert.True(play.Shows("texCraftAll"));
 		play.Run("press texCraftAll", "frames 2");
 		Assert.DoesNotContain(inv.bag[0], i => i != null);
@@ -149,7 +133,7 @@ public class ItemsTests
 	public void TapAndHoldShowsTheItemInfoWithTheEquippedItemAndTheSkillIdentifiesIt()
 	{
 		Play play = Play.Continue();
-		item_control items = Items();
+		item_control items = Play.Items();
 		ItemClass worn = items.GetItem(eItemType.helm, eItemQuality.normalQ, 1);
 		ItemClass found = Enumerable.Range(0, 50).SelectMany(_ => items.ItemDrop(items.treasureType[10][0], 1)).First(i => !i.identified && i.type == eItemType.helm);
 		OpenInventory(play, worn, found);
@@ -170,32 +154,40 @@ public class ItemsTests
 	}
 
 	[Fact]
-	public void ASetGivesItsBonusesWornItemsBreakAndTheGamblerSellsUnidentified()
+	public void ASetGivesItsBonusesAndWornItemsBreakInAFight()
 	{
 		Play play = Play.Continue();
-		item_control items = Items();
-		ItemClass hood = items.GetItem(eItemType.helm, eItemQuality.set, 1), coat = items.GetItem(eItemType.armor, eItemQuality.set, 1);
-		OpenInventory(play, hood, coat);
-		int str = Hero().str;
-		play.Run("drag " + Bag(0) + " " + Body(eInvBodyItem.helm), "drag " + Bag(1) + " " + Body(eInvBodyItem.armor), "frames 2");
-		Assert.Equal(3, Inventory().GetSetProperties().Count);
-		Assert.Equal(str + 2, Hero().str);
-		// a hit taken wears what the hero wears; worn out, it breaks off the body
+		item_control items = Play.Items();
+		ItemClass hood = items.GetItem(eItemType.helm, eItemQuality.set, 1), coat = items.GetItem(eItemType.armor, eItemQuality.set, 1), boots = items.GetItem(eItemType.boots, eItemQuality.normalQ, 1);
+		boots.durability = 1.05f;  // worn nearly out in earlier fights
+		OpenInventory(play, hood, coat, boots);
+		int str = Play.Hero().str;
+		play.Run("drag " + Bag(0) + " " + Body(eInvBodyItem.helm), "drag " + Bag(1) + " " + Body(eInvBodyItem.armor), "drag " + Bag(2) + " " + Body(eInvBodyItem.boots), "frames 2");
+		Assert.Equal(3, Play.Inventory().GetSetProperties().Count);
+		Assert.Equal(str + 2, Play.Hero().str);
+		// the hits taken wear what the hero wears; worn out, the boots break off the body
 		float durability = coat.durability;
-		Inventory().UpdateDurability(eAttackMode.melee, 100);
-		Assert.Equal(durability - 1, coat.durability, 3);
-		Inventory().UpdateDurability(eAttackMode.melee, 100000);
-		Assert.Null(Inventory().body[(int)eInvBodyItem.armor]);
 		play.Run("tap 640 360", "frames 2");
-		// the gambler's goods are unidentified; bought, they are identified and cost the gambler's price
-		NPC npc = Npc(eNPCFunction.merchant);
-		npc.merchant = Resources.Load<MerchantEditor>("Data/Merchant/gambler");
-		Inventory().gold = 100000;
-		TalkTo(play, npc).Run("frames 2");
-		Assert.Contains(GetStore(), i => i != null && !i.identified);
-		ItemClass bet = GetStore().First(i => i != null && !i.identified);
-		play.Run("drag " + Store(GetStore().IndexOf(bet)) + " " + Bag(0), "frames 2");
-		Assert.True(bet.identified);
-		Assert.Equal(100000 - (int)(bet.priceGambler * Hero().barter), Inventory().gold);
+		Play.Spawn("Skeleton");
+		Play.Fight(play, () => Play.Inventory().body[(int)eInvBodyItem.boots] == null, 60, summon: true);
+		Assert.True(coat.durability < durability);
+		Assert.Same(coat, Play.Inventory().body[(int)eInvBodyItem.armor]);
+	}
+
+	[Fact]
+	public void TheGamblerSellsUnidentifiedItemsAtHisPriceButNotForTooLittleGold()
+	{
+		Play play = Play.Continue(Play.Edit(s => s.gold = 1300)).TalkTo(Play.Npc("Gambler"));
+		Assert.True(play.Shows("texTrader") && play.Shows("texUnknown"));
+		// the cheapest bet is bought and identified at the gambler's price; the dearest costs more than the gold left
+		ItemClass[] bets = GetStore().Where(i => i != null && !i.identified).OrderBy(i => i.priceGambler).ToArray();
+		play.Run("drag " + Store(GetStore().IndexOf(bets[0])) + " " + Bag(0), "frames 2");
+		Assert.Same(bets[0], Play.Inventory().bag[0][0]);
+		Assert.True(bets[0].identified);
+		int gold = 1300 - (int)(bets[0].priceGambler * Play.Hero().barter);
+		Assert.Equal(gold, Play.Inventory().gold);
+		play.Run("drag " + Store(GetStore().IndexOf(bets[^1])) + " " + Bag(2), "frames 2");
+		Assert.Contains(bets[^1], GetStore());
+		Assert.Equal(gold, Play.Inventory().gold);
 	}
 }
