@@ -5,65 +5,53 @@ using Xunit;
 // Issue 7, continued: the healer and the identifier, met in the hub.
 public class MerchantsTests
 {
-	static GUI_Inventory Inventory() { return Object.FindObjectOfType<GUI_Inventory>(); }
-	static item_control Items() { return Object.FindObjectOfType<item_control>(); }
-	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
-	static NPC Npc(eMerchantType type) { return Object.FindObjectsOfType<NPC>().First(n => n.merchant != null && n.merchant.type == type); }
-	// Taps an NPC a metre above its feet and waits for the hero to walk there and talk.
-	static Play TalkTo(Play play, NPC npc)
-	{
-		play.TapBody(npc.transform).Run("seconds 1");
-		for (int i = 0; i < 600 && !Play.Game().guiInfo[(int)eGuiMode.merchant].on; i++) Program.Frames(1);
-		return play.Run("frames 2");
-	}
-	// The first bag slot and the potion slot on the screen (origin bottom left), as GUI_Inventory lays them out.
-	const string Bag0 = "875 225", PotionSlot = "893 549";
+	// The first bag slot, the potion slot and the store's last slot on the screen (origin bottom left), as GUI_Inventory and GUI_merchant lay them out.
+	const string Bag0 = "875 225", PotionSlot = "893 549", Store29 = "405 45";
 
 	[Fact]
 	public void TheHealerHealsTheHeroAndFillsHisPotionForGold()
 	{
-		Play play = Play.Continue();
-		Inventory().Drop2Bag(Items().GetItem(eItemType.potion, eItemQuality.normalQ, 1));
-		Hero().life = 1;
-		TalkTo(play, Npc(eMerchantType.healer));
-		Assert.Equal(Hero().lifeMax, Hero().life);
+		Play play = Play.Continue(Play.Edit(s => s.gold = 0));
+		ItemClass helm = Play.Items().GetItem(eItemType.helm, eItemQuality.normalQ, 1);
+		Play.Inventory().Drop2Bag(Play.Items().GetItem(eItemType.potion, eItemQuality.normalQ, 1));
+		Play.Inventory().Drop2Bag(helm);
+		Play.Hero().life = 1;  // hurt in earlier fights
+		play.TalkTo(Play.Npc("Healer"));
+		Assert.Equal(Play.Hero().lifeMax, Play.Hero().life);
 		Assert.True(play.Shows("texHealer"));
-		play.Run("drag " + Bag0 + " " + PotionSlot, "frames 2");
-		Assert.True(Hero().potion.equiped);
-		Hero().potion.life = 0;
-		play.Run("frames 2");
-		// too little gold: nothing filled
-		Inventory().gold = 0;
-		play.Run("press texFillPotion", "frames 2");
-		Assert.Equal(0, Hero().potion.life);
-		Inventory().gold = 1000;
-		play.Run("press texFillPotion", "frames 2");
-		Assert.Equal(Hero().potion.lifeMax, Hero().potion.life);
-		Assert.True(Inventory().gold < 1000);
+		// the potion worn, the window closed and two sips drunk
+		play.Run("drag " + Bag0 + " " + PotionSlot, "frames 2", "tap 640 360", "frames 2", "key Space", "frames 2", "key Space", "frames 2");
+		float life = Play.Hero().potion.life;
+		Assert.True(life < Play.Hero().potion.lifeMax / 2);
+		// no gold: nothing filled; the helm sold, the potion filled for gold
+		play.TalkTo(Play.Npc("Healer")).Run("press texFillPotion", "frames 2");
+		Assert.True(Play.Hero().potion.life < life + 1);
+		play.Run("press texSellAll", "frames 2", "press texFillPotion", "frames 2");
+		Assert.Equal(Play.Hero().potion.lifeMax, Play.Hero().potion.life);
+		Assert.InRange(Play.Inventory().gold, 1, helm.priceSell - 1);
 	}
 
 	[Fact]
 	public void TheIdentifierIdentifiesTheBagForGold()
 	{
-		Play play = Play.Continue();
-		item_control items = Items();
+		Play play = Play.Continue(Play.Edit(s => s.gold = 15));
+		item_control items = Play.Items();
 		ItemClass[] found = Enumerable.Range(0, 50).SelectMany(_ => items.ItemDrop(items.treasureType[10][0], 1)).Where(i => !i.identified && !i.invBig).Take(2).ToArray();
 		ItemClass first = found[0], second = found[1];
-		Inventory().Drop2Bag(first);
-		Inventory().Drop2Bag(second);
+		Play.Inventory().Drop2Bag(first);
+		Play.Inventory().Drop2Bag(second);
 		Assert.False(first.identified || second.identified);
-		Inventory().gold = 15;
-		TalkTo(play, Npc(eMerchantType.identifier));
+		play.TalkTo(Play.Npc("Identifier"));
 		Assert.True(play.Shows("texBgIdentify") && play.Shows("texIdentifyAll") && play.Shows("potion_01"));
 		Assert.DoesNotContain(play.log, l => l.StartsWith("Error"));
 		// gold for one only: the first is identified, then it stops
 		play.Run("press texIdentifyAll", "frames 2");
-		Assert.True(first.identified || second.identified);
-		Assert.False(first.identified && second.identified);
-		Assert.Equal(5, Inventory().gold);
-		Inventory().gold = 100;
-		play.Run("frames 2", "press texIdentifyAll", "frames 2");
-		Assert.True(Inventory().bag[0].Where(i => i != null).All(i => i.identified));
-		Assert.Equal(90, Inventory().gold);
+		Assert.True(first.identified ^ second.identified);
+		Assert.Equal(5, Play.Inventory().gold);
+		// the identified one sold, the other is identified for gold
+		ItemClass known = first.identified ? first : second;
+		play.Run("drag " + (875 + 90 * System.Array.IndexOf(Play.Inventory().bag[0], known)) + " 225 " + Store29, "frames 2", "press texIdentifyAll", "frames 2");
+		Assert.True(first.identified && second.identified);
+		Assert.Equal(5 + known.priceSell - 10, Play.Inventory().gold);
 	}
 }
