@@ -148,24 +148,23 @@ public class HeroTests
 	[Fact]
 	public void ChampionsAndRaresGetTheirNameAndAuraAndANecromancerRaisesTheDead()
 	{
-		Play play = Crypt();
-		Player_Control hero = Hero();
+		Play play = Play.Continue().ToTheCrypt();
+		Player_Control hero = Play.Hero();
 		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
 		Enemy_Control champion = Play.Spawn("Skeleton", eEnemyQualityType.champion);
 		Assert.Equal(eLootType.monChampion, champion.TCtype);
 		Assert.Matches("^Grim (Bonebreaker|Gravewalker|Skullcrusher)$", champion.nameID);
 		Enemy_Control rare = Play.Spawn("SkeletonArcher", eEnemyQualityType.rare);
 		Assert.Equal(eLootType.monRare, rare.TCtype);
-		// deeper stages give a champion an aura, whose name leads
-		Play.Game().arcade.stageIndex = 2;
+		// a champion necromancer has its own aura, whose name leads
 		Enemy_Control leader = Play.Spawn("Necromancer", eEnemyQualityType.champion);
-		Assert.NotEqual(eAuraType.none, leader.auraType);
-		Assert.Matches("^[A-Z][a-z]+ Grim Gravecaller$", leader.nameID);
+		Assert.Equal("Swift Grim Gravecaller", leader.nameID);
 
 		// a skeleton of the dungeon (not raised before) falls beside an awake necromancer, who raises it
 		Enemy_Control skeleton = Play.Spawn("Skeleton", away: 1.5f, near: leader.transform.position);
+		float rush = skeleton.movement.rushSpeed;
 		skeleton.resurrected = false;
-		Play.Fight(play, () => skeleton.AI.isActive && leader.AI.isActive, 10, walk: false);
+		Play.Fight(play, () => skeleton.AI.isActive && leader.AI.isActive && skeleton.movement.rushSpeed > rush, 10, walk: false);  // hastened by the aura
 		int total = Object.FindObjectOfType<Spawn_Control>().totalEnemies;
 		skeleton.ApplyDamageToLife(new DamageClass(eDamageType.physic, skeleton.life + 1));
 		Play.Fight(play, () => Object.FindObjectOfType<Spawn_Control>().totalEnemies > total, 15, walk: false);
@@ -366,15 +365,15 @@ public class HeroTests
 	public void DeathInTheFirstDungeonEndsTheGameButDeeperTheShopFollowsAndTheHeroRisesAtTheCheckpoint()
 	{
 		Play play = NewGame();  // stage 0
-		Hero().GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
+		Play.Hero().GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
 		play.Until("dead").Until("btContinue");
-		Assert.True(Hero().AI.dead);
+		Assert.True(Play.Hero().AI.dead);
 		play.Run("press btContinue");
 		for (int i = 0; i < 300 && Engine.activeScene != "startGame"; i++) Program.Frames(1);
 		Assert.Equal("startGame", Engine.activeScene);
 
-		play = Crypt();  // stage 1
-		Player_Control hero = Hero();
+		play = Play.Continue(Play.Played).ToTheCrypt();  // stage 1, no hint open
+		Player_Control hero = Play.Hero();
 		Game_Control game = Play.Game();
 		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
 		play.Until("btRevive");
@@ -389,9 +388,13 @@ public class HeroTests
 		Assert.False(shop.guiActive);
 		Assert.False(hero.AI.dead || hero.AI.sleep);
 		Assert.Equal(hero.lifeMax, hero.life);
-		Assert.True(Vector3.Distance(hero.transform.position, game.dungeon.checkpointPos) < 0.5f, "risen at the checkpoint");
+		Vector3 risen = hero.transform.position;
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		TileClass tile = dungeon.tileMap[hero.movement.tile.x, hero.movement.tile.y];  // on the checkpoint, a floor tile of the goal sector
+		Assert.True(tile.type == eTileType.empty && tile.trigger.type == eTriggerType.checkpoint && dungeon.Sector[tile.sector].sectorFunction == eSectorFunction.goal);
 		Assert.Equal(eLevelType.standard, game.dungeon.type);
-		play.Run("seconds 2");
+		play.TapWorld(risen.x + 3, risen.z + 3).Run("seconds 2");
 		Assert.False(game.allEnemiesSleep);
+		Assert.NotEqual(risen, hero.transform.position);
 	}
 }
