@@ -3,5 +3,5 @@ public enum eEnemyList
 	active,
 	targetable,
 	inFight,
-	roaming
+	roaming = active
 }
