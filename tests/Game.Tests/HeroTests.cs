@@ -6,26 +6,12 @@ using Xunit;
 // The hero and combat (issue 6): moving, fighting, enemies, skills, potion, level-up and stats, death.
 public class HeroTests
 {
-	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
+	static Player_Control Hero() { return Play.Hero(); }
 	static Vector3 Screen(Vector3 world) { return GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world); }
 	static Vector2 ScreenInt(Vector3 world) { Vector3 p = Screen(world); return new Vector2((int)p.x, (int)p.y); }
 
-	// A new character, who starts in a generated dungeon with the starter weapons and the default attacks on skill buttons 3 and 4.
-	static Play NewGame()
-	{
-		Play play = new Play().Until("texBtAgree").Run("press texBtAgree", "press newName");
-		foreach (char c in "newName") play.Run("key Backspace");
-		play.Run("type Newbie", "press texBtStartNew", "press texBtStart", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
-		return play;
-	}
-	// Through the hub's exit into the second crypt, whose monsters are skeletons, archers, spitters and necromancers.
-	static Play Crypt()
-	{
-		Play play = Play.Continue().TapWorld(16, 18).Run("seconds 2").TapWorld(16, 24).Run("seconds 2", "press btContinue");
-		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.standard && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
-		return play;
-	}
+	static Play NewGame() { return Play.NewGame(); }
+	static Play Crypt() { return Play.Continue().ToTheCrypt(); }
 	// Learns a skill to level 1 and puts it on a skill button, as the skill tree does (GUI_Skilltree, tested on its own).
 	static void Equip(string skill, int button)
 	{
@@ -41,7 +27,6 @@ public class HeroTests
 	}
 	static GameObject Button(int i, string part) { return Object.FindObjectOfType<Skillbutton_Control>().buttonGO[i].transform.Find(part).gameObject; }
 	static bool Cooling(int i) { return Button(i, "fx").GetComponent<Renderer>().material.mainTextureOffset != new Vector2(0.5f, 0.5f); }
-	static void TapRect(Play play, Rect r) { play.Run("tap " + (int)(r.x + r.width / 2) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
 	static Rect[] PlusButtons(string texture) { return GUI.drawn.Where(c => c.kind == "button" && c.text == texture).Select(c => c.rect).ToArray(); }
 	// equal but for what a frame of refilling adds
 	static void Near(float expected, float actual, float tolerance = 0.1f) { Assert.InRange(actual, expected - tolerance, expected + tolerance); }
@@ -51,7 +36,7 @@ public class HeroTests
 	public void TheHeroWalksWhereTheFloorIsTappedMovesWithTheJoystickAndGoesToTriggersAndPortals()
 	{
 		Play play = Play.Continue();
-		Player_Control hero = Hero();
+		Player_Control hero = Play.Hero();
 		play.TapWorld(16, 14);
 		Assert.Equal(ePlayerState.walk, hero.AI.state);
 		Assert.NotEmpty(hero.movement.path);
@@ -87,10 +72,10 @@ public class HeroTests
 	}
 
 	[Fact]
-	public void ATappedEnemyIsTargetedShownInTheTargetInfoAndFoughtWithDamageNumbersAndArrowsTillAKillGivesXp()
+	public void ATappedEnemyIsTargetedShownInTheTargetInfoAndFoughtWithDamageNumbersAndArrowsTillItsKillIsCountedAndGivesXp()
 	{
-		Play play = NewGame();
-		Player_Control hero = Hero();
+		Play play = Play.NewGame();
+		Player_Control hero = Play.Hero();
 		Enemy_Control enemy = null;
 		// an enemy where a tap reaches it (not under a HUD button): the one the game's raycast meets first there
 		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
@@ -102,21 +87,25 @@ public class HeroTests
 		play.TapBody(enemy.transform);
 		Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
 		Play.Fight(play, () => hero.AI.targetEnemy != null && play.Shows(hero.AI.targetEnemy.nameID) && play.Shows(hero.AI.targetEnemy.lvl.ToString()), 1);  // the target info
-		bool numbers = false, ranged = false;
+		bool numbers = false, ranged = false, kept = true;
 		Play.Fight(play, () =>
 		{
 			numbers |= GUI.drawn.Any(c => c.kind == "label" && int.TryParse(c.text, out int n) && n > 0);
 			ranged |= GameObject.Find("Missiles").transform.Cast<Transform>().Any(m => m.name.StartsWith("arrow"));
-			return hero.exp > 0 && ranged;
+			kept &= enemy == hero.AI.targetEnemy || !enemy.AI.isAlive;
+			return !enemy.AI.isAlive && hero.exp > 0 && ranged;
 		});
 		Assert.True(numbers, "damage numbers were shown");
+		Assert.True(kept, "the hero fought the tapped enemy till it fell");
+		Assert.DoesNotContain(enemy, Object.FindObjectOfType<Spawn_Control>().enemies[(int)eEnemyList.active]);
+		Assert.True(Play.Game().dungeon.stats.killedEnemies[(int)enemy.quality] > 0, "the kill is counted");
 	}
 
 	[Fact]
-	public void EnemiesWakeRushAndAttackTheHeroWithBlowsArrowsAndSpitAndAKillIsCounted()
+	public void EnemiesWakeRushAndAttackTheHeroWithBlowsArrowsAndSpit()
 	{
 		Play play = Play.Continue();  // in the hub, where no other monster joins in
-		Player_Control hero = Hero();
+		Player_Control hero = Play.Hero();
 		hero.AI.autoFightModeOn = Play.Game().gameSettings.autofight = false;  // the option: the hero does not fight back by himself
 		var dungeon = Play.Game().dungeon;
 		Enemy_Control[] enemies = { Play.Spawn("Skeleton"), Play.Spawn("SkeletonArcher", away: 5), Play.Spawn("Spitter", away: 5) };
@@ -135,14 +124,6 @@ public class HeroTests
 		});
 		Assert.Contains(eEnemyState.rush, states);
 		Assert.Contains(eEnemyState.attack, states);
-
-		int killed = dungeon.stats.killedEnemies.Sum();
-		float exp = hero.exp;
-		enemies[0].ApplyDamageToLife(new DamageClass(eDamageType.physic, enemies[0].life + 1));
-		Assert.False(enemies[0].AI.isAlive);
-		Assert.Equal(killed + 1, dungeon.stats.killedEnemies.Sum());
-		Assert.Equal(exp + enemies[0].xp * dungeon.experienceScale, hero.exp);
-		Assert.DoesNotContain(enemies[0], Object.FindObjectOfType<Spawn_Control>().enemies[(int)eEnemyList.active]);
 	}
 
 	[Fact]
@@ -176,8 +157,8 @@ public class HeroTests
 	[Fact]
 	public void SkillButtonsFireAttacksBuffsFireFloorsWildBlowAndBaitWithTheirCooldownShown()
 	{
-		Play play = NewGame();
-		Player_Control hero = Hero();
+		Play play = Play.NewGame();
+		Player_Control hero = Play.Hero();
 		Play.Fight(play, () => Targetable() != null && hero.AI.state == ePlayerState.observe);
 		// the default ranged attack on button 3: an arrow flies, and the button shows its cooldown till it is ready again
 		Assert.False(Cooling(3));
@@ -197,7 +178,7 @@ public class HeroTests
 		Assert.True(hero.attack[(int)eAttackMode.melee].damMax > damage, "the buff raised the melee damage");
 		play.TapObject("SkillButton01");
 		Assert.Contains(Object.FindObjectOfType<TileEffect_Control>().tileEffectList, t => t.type == eDamageType.fire && !t.fromEnemy);
-		play.TapObject("SkillButton02");
+		play.Run("key Alpha3");  // or its key
 		Assert.True(hero.AI.wildBlow);
 		Assert.True(Cooling(0) && Cooling(1) && Cooling(2));
 		Play.Fight(play, () => !hero.AI.wildBlow, 6);
@@ -227,14 +208,14 @@ public class HeroTests
 		Assert.Equal("noRanged", Button(1, "disabled").GetComponent<Renderer>().material.mainTexture.name);
 		play.TapObject("SkillButton00").TapObject("SkillButton01");
 		Assert.False(Cooling(0) || Cooling(1));
-		Assert.Equal(ePlayerState.observe, Hero().AI.state);
+		Assert.Equal(ePlayerState.observe, Play.Hero().AI.state);
 	}
 
 	[Fact]
 	public void ThePotionIsDrunkWithSpaceTheFlaskAndAutoHealAndRefillsOnKillsAndOverTime()
 	{
-		Play play = NewGame();
-		Player_Control hero = Hero();
+		Play play = Play.NewGame();
+		Player_Control hero = Play.Hero();
 		Play.Game().allEnemiesSleep = true;  // only the test's own blows land (fighting is tested on its own)
 		Object.FindObjectOfType<Spawn_Control>().SetEnemiesSleep();
 		float dose = hero.potion.lifeMax / hero.potion.pullSize;
@@ -274,8 +255,8 @@ public class HeroTests
 	[Fact]
 	public void KillsLevelTheHeroUpAndTheStatsScreenSpendsHisStatPointsOnStrengthDexterityAndVitality()
 	{
-		Play play = NewGame();
-		Player_Control hero = Hero();
+		Play play = Play.NewGame("Newbie");
+		Player_Control hero = Play.Hero();
 		Assert.Equal(1, hero.lvl);
 		Assert.False(Play.Game().goStatsButton.activeInHierarchy);
 		Play.Fight(play, () => hero.lvl == 2, 240, summon: true);
@@ -292,15 +273,12 @@ public class HeroTests
 		Rect[] plus = PlusButtons("texButtonPlusOn");
 		Assert.Equal(3, plus.Length);
 		float lifeMax = hero.lifeMax;
-		TapRect(play, plus[0]);
-		TapRect(play, plus[1]);
-		TapRect(play, plus[2]);
-		TapRect(play, plus[2]);
+		play.TapRect(plus[0]).TapRect(plus[1]).TapRect(plus[2]).TapRect(plus[2]);
 		Assert.Equal((11, 11, 12), (hero.str, hero.dex, hero.vit));
 		Assert.Equal(1, hero.statPoints.avaliable);
 		Assert.Equal(lifeMax + 2 * hero.init.lifePerVit, hero.lifeMax);
 		Assert.True(play.Shows("11") && play.Shows("12") && play.Shows("<color=#94ff00>1</color>"));
-		TapRect(play, plus[0]);
+		play.TapRect(plus[0]);
 		Assert.Empty(PlusButtons("texButtonPlusOn"));
 	}
 
@@ -308,25 +286,20 @@ public class HeroTests
 	public void StatPointsBeyondTheLevelCapAreLockedWithTheWayToTheShop()
 	{
 		// a level-10 hero who has spent what a level-8 cap allows: 7 levels of 5 points
-		Play play = new Play(dir =>
+		Play play = Play.Continue(Play.Edit(save =>
 		{
-			Play.Saved(dir);
-			ArcadeData save = FileIO.LoadArcadeGame("Hero");
 			save.player_lvl = 10;
 			save.player_exp = 9700;
 			save.player_str = 35;
 			save.player_statPointsAvaliable = 10;
-			FileIO.SaveArcadeGame(save);
-		});
-		play.Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		}));
 		Assert.Equal(8, Object.FindObjectOfType<GUI_shop>().GetLevelCap());
 		play.TapObject("StatsButton");
 		Assert.True(play.Shows("<color=#94ff00>0</color> <color=#f06100>(10)</color>"));
 		Rect[] locked = PlusButtons("texButtonPlusCapOff");
 		Assert.Equal(3, locked.Length);
-		TapRect(play, locked[1]);
-		Assert.Equal(10, Hero().statPoints.avaliable);
+		play.TapRect(locked[1]);
+		Assert.Equal(10, Play.Hero().statPoints.avaliable);
 		Assert.True(play.Shows("Level-cap reached\nIncrease it to spend all stat-points") && play.Shows("LevelCap → <color=#f06100>8</color>"));
 		play.Run("press texBtClose");
 		Assert.False(play.Shows("Level-cap reached\nIncrease it to spend all stat-points"));
@@ -336,7 +309,7 @@ public class HeroTests
 	public void BlowsPoisonAndIceHurtOverTimeAndTheChillSlowsTheHeroForAWhileAndAKillStreakBoostsHisSkills()
 	{
 		Play play = Play.Continue();  // in the hub, where nobody else hurts him
-		Player_Control hero = Hero();
+		Player_Control hero = Play.Hero();
 		float speed = hero.movement.speed;
 		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 10), new DamageClass(eDamageType.poison, 12, 4, 0), new DamageClass(eDamageType.ice, 4, 3, 0) });
 		Assert.Contains(hero.CoT, c => c.type == eCompType.walkSpeed && c.value < 0);
@@ -352,13 +325,14 @@ public class HeroTests
 		Assert.Equal(speed, hero.movement.speed);
 
 		// six kills in a row charge the skill boost's first stage: faster attacks and more crits, till it drains away
+		play = Play.NewGame();
+		hero = Play.Hero();
 		Game_Control game = Play.Game();
-		for (int i = 0; i < 6; i++) game.PushSkillBoost(eEnemyQualityType.normal);
-		play.Run("frames 2");
-		Assert.True(game.skillBoost.isActive[0] && game.skillBoost.goGlow[0].activeInHierarchy);
+		Play.Fight(play, () => game.skillBoost.isActive[0], 240, summon: true);
+		Assert.True(game.skillBoost.goGlow[0].activeInHierarchy);
 		Assert.Equal(5, hero.getComp(hero.component, eCompType.aSpeedTotal));
 		Assert.Equal(5, hero.getComp(hero.component, eCompType.critChTotal));
-		Play.Fight(play, () => !game.skillBoost.isActive[0], 30);
+		Play.Fight(play, () => !game.skillBoost.isActive[0], 30, walk: false);
 		Assert.Equal(0, hero.getComp(hero.component, eCompType.aSpeedTotal));
 	}
 
