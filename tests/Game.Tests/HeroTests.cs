@@ -178,7 +178,7 @@ public class HeroTests
 		Assert.True(hero.attack[(int)eAttackMode.melee].damMax > damage, "the buff raised the melee damage");
 		play.TapObject("SkillButton01");
 		Assert.Contains(Object.FindObjectOfType<TileEffect_Control>().tileEffectList, t => t.type == eDamageType.fire && !t.fromEnemy);
-		play.Run("key Alpha3");  // or its key
+		play.Run("key Alpha3");  // a skill fires from its key as well
 		Assert.True(hero.AI.wildBlow);
 		Assert.True(Cooling(0) && Cooling(1) && Cooling(2));
 		Play.Fight(play, () => !hero.AI.wildBlow, 6);
