@@ -6,12 +6,9 @@ using Xunit;
 // The hero and combat (issue 6): moving, fighting, enemies, skills, potion, level-up and stats, death.
 public class HeroTests
 {
-	static Player_Control Hero() { return Play.Hero(); }
 	static Vector3 Screen(Vector3 world) { return GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world); }
 	static Vector2 ScreenInt(Vector3 world) { Vector3 p = Screen(world); return new Vector2((int)p.x, (int)p.y); }
 
-	static Play NewGame() { return Play.NewGame(); }
-	static Play Crypt() { return Play.Continue().ToTheCrypt(); }
 	// Learns a skill to level 1 and puts it on a skill button, as the skill tree does (GUI_Skilltree, tested on its own).
 	static void Equip(string skill, int button)
 	{
@@ -338,7 +335,7 @@ public class HeroTests
 	[Fact]
 	public void DeathInTheFirstDungeonEndsTheGameButDeeperTheShopFollowsAndTheHeroRisesAtTheCheckpoint()
 	{
-		Play play = NewGame();  // stage 0
+		Play play = Play.NewGame();  // stage 0
 		Play.Hero().GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
 		play.Until("dead").Until("btContinue");
 		Assert.True(Play.Hero().AI.dead);
