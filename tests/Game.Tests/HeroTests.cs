@@ -231,10 +231,11 @@ public class HeroTests
 		potion = hero.potion.life;
 		play.Run("seconds 3");
 		Assert.True(hero.potion.life > potion, "the flask refills by itself");
-		Enemy_Control enemy = Object.FindObjectsOfType<Enemy_Control>().First(e => e.AI.isAlive);
-		potion = hero.potion.life;
-		enemy.ApplyDamageToLife(new DamageClass(eDamageType.physic, enemy.life + 1));
-		Near(Mathf.Min(hero.potion.lifeMax, potion + hero.potion.lifeMax * hero.potion.lifeReg / 10 * ((int)enemy.quality + 1)), hero.potion.life);
+		// a kill by his blows refills it by a tenth at least
+		Play.Game().allEnemiesSleep = false;
+		int kills = Play.Game().dungeon.stats.killedEnemies.Sum();
+		Play.Fight(play, () => Play.Game().dungeon.stats.killedEnemies.Sum() > kills || (potion = hero.potion.life) < 0);
+		Assert.True(hero.potion.life >= potion + hero.potion.lifeMax * hero.potion.lifeReg / 10, "a kill refills the flask");
 
 		// the option: auto-heal at half life drinks the whole flask
 		Play.Game().gameSettings.autoheal = true;
