@@ -5,23 +5,11 @@ using Xunit;
 // Issue 8, continued: doors, auto-open, the monster shrine, quest triggers, the crafter, the hellgate, exits and trigger visuals.
 public class TriggerJobsTests
 {
-	static TriggerClass Trigger(eTriggerType type) { return Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
-	static Player_Control Hero() { return Object.FindObjectOfType<Player_Control>(); }
 	static bool Playing(string clip) { return Play.Game().GetComponentsInChildren<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip); }
-	// A hub save of a hero who has opened the hellgate (GUI_crafting sets sgOpen).
-	static void SavedWithHellgateOpen(string dir)
-	{
-		Play.Saved(dir);
-		ArcadeData save = FileIO.LoadArcadeGame("Hero");
-		save.sgOpen = true;
-		FileIO.SaveArcadeGame(save);
-	}
-
-	// A hub save of a player who has turned both auto-open settings on.
-	static void SavedAutoOpen(string dir)
+	// Settings of a player who has turned both auto-open settings on.
+	static void AutoOpen(string dir)
 	{
 		Play.Played(dir);
-		Play.Saved(dir);
 		GameSettings settings = FileIO.LoadGameSettings();
 		settings.autoOpenChests = settings.autoOpenShrines = true;
 		FileIO.SaveGameSettings(settings);
@@ -31,7 +19,7 @@ public class TriggerJobsTests
 	public void TheStashDoorOpensAsTheHeroWalksOverItAndClosesFiveSecondsAfterHeLeaves()
 	{
 		Play play = Play.Continue();
-		TriggerClass stash = Trigger(eTriggerType.stash);
+		TriggerClass stash = Play.Trigger(eTriggerType.stash);
 		Transform door = stash.transform.Find("door");
 		play.TapWorld(8, 12).Run("seconds 3").TapWorld(8, 21).Run("seconds 1");
 		Assert.True(stash.open);
@@ -48,7 +36,7 @@ public class TriggerJobsTests
 	public void WithAutoOpenOffWalkingOverAChestOnlyOpensItsLid()
 	{
 		Play play = Play.Continue();
-		TriggerClass chest = Trigger(eTriggerType.chest);
+		TriggerClass chest = Play.Trigger(eTriggerType.chest);
 		play.TapWorld(10, 18).Run("seconds 3").TapWorld(11, 28).Run("seconds 4");   // across the chest, with the floor beyond it in view
 		Assert.True(chest.open);
 		Assert.False(chest.activated);
@@ -67,60 +55,67 @@ public class TriggerJobsTests
 		Assert.True(play.Shows("texCraftAll"));
 	}
 
+	// A magic ring of Fortune (the findMagic suffix) as the game saves it, twice in the bag of a hero at the last stage.
 	[Fact]
-	public void OnceItIsOpenTheHellgateLeadsToHell()
+	public void AtTheLastStageCraftingAMagicFindItemOpensTheHellgateToDarkPitAndTheHubWaitsMeanwhile()
 	{
-		Play play = new Play(SavedWithHellgateOpen).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
-		TriggerClass gate = Trigger(eTriggerType.hellgate);
-		Material portal = gate.transform.Find("portal/body").GetComponent<Renderer>().material;
+		PropertyClass find = Resources.Load<AffixClass>("Data/Affix/Suffix/ofFortune").prop[0];
+		StoryData.ItemSave ring = new StoryData.ItemSave { nameID = "Ring", strSuffix = "of Fortune", iconTexturePath = "icons/items/ring_01", identified = true, qLvl = 1, type = eItemType.ring,
+			quality = eItemQuality.magic, component = new(), property = new() { new PropertyClassNew { value = 20, modType = find.modType, execMode = find.execMode, totalComponent = find.totalComponent } } };
+		Play play = Play.Continue(Play.Edit(s => { s.stageIndex = 1; s.inventoryItem[0].AddRange(new[] { ring, ring with { itemIndex = 1 } }); }));
+		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Blind");     // the hub's exit is closed at the last stage
+		play.TapWorld(24, 10).Run("seconds 4");
+		Assert.True(Play.Trigger(eTriggerType.breakable).activated);
+		SwitchObjects gate = Object.FindObjectOfType<SwitchObjects>();
+		Assert.False(gate.goSwitchOn.activeInHierarchy);
+		play.TapWorld(26, 20).Run("seconds 4").TalkTo(Play.Npc("Crafter")).Run("press texCraftAll", "frames 2", "press texBtCraft", "frames 2");
+		Assert.True(gate.goSwitchOn.activeInHierarchy && !gate.goSwitchOff.activeInHierarchy);
+		Material portal = Play.Trigger(eTriggerType.hellgate).transform.Find("portal/body").GetComponent<Renderer>().material;
 		Vector2 frame = portal.mainTextureOffset;
-		Assert.Equal(new Vector2(0.25f, 0.25f), portal.mainTextureScale);
-		play.TapWorld(22, 18).Run("seconds 3");
+		play.TapWorld(22, 18).Run("seconds 3").TapBody(Play.Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
 		Assert.NotEqual(frame, portal.mainTextureOffset);    // the portal's texture sheet runs
-		play.TapBody(gate.transform).Run("seconds 4");
 		Assert.True(play.Shows("Dark Pit ?"));
-		play.Run("press btContinue");
-		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.hell && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
-		Assert.Equal(eLevelType.hell, Play.Game().dungeon.type);
+		play.Run("press btContinue").Loaded(eLevelType.hell);
+		Assert.True(play.Shows("Dark Pit (Atrium)") && play.Shows("Find the exit"));
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		DungeonSave hub = Assert.Single(dungeon.dungeonSaveList);                            // the hub is saved on the way to hell
+		Assert.Equal(eLevelType.hub, hub.dungeon.type);
+		play.ToTheExit().Run("press btContinue").Loaded(eLevelType.hub);
+		Assert.Equal(2, dungeon.dungeonSaveList.Count);                                      // hell is saved on the way back
+		Assert.True(Play.Trigger(eTriggerType.breakable).activated);                         // and the hub restored, its barrel still broken
+		Assert.Same(hub.Sector, dungeon.Sector);
 	}
 
 	[Fact]
 	public void AClosedHellgateIgnoresATap()
 	{
 		Play play = Play.Continue();
-		Vector3 start = Hero().transform.position;
-		play.TapBody(Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
-		Assert.Equal(start, Hero().transform.position);
+		Vector3 start = Play.Hero().transform.position;
+		play.TapBody(Play.Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
+		Assert.Equal(start, Play.Hero().transform.position);
 		Assert.False(play.Shows("Dark Pit ?"));
 	}
 
 	[Fact]
 	public void WithAutoOpenOnWalkingOverAChestOrAShrineOpensIt()
 	{
-		Play play = new Play(SavedAutoOpen).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
-		Assert.True(Hero().AI.autoOpenChests && Hero().AI.autoOpenShrines);
-		TriggerClass chest = Trigger(eTriggerType.chest);
+		Play play = Play.Continue(AutoOpen);
+		Assert.True(Play.Hero().AI.autoOpenChests && Play.Hero().AI.autoOpenShrines);
+		TriggerClass chest = Play.Trigger(eTriggerType.chest);
 		play.TapWorld(10, 18).Run("seconds 3").TapWorld(11, 28).Run("seconds 4");   // across the chest, with the floor beyond it in view
 		Assert.True(chest.activated);
 		Assert.Equal(1, Play.Game().dungeon.stats.openedChests);
 		Assert.NotEmpty(Object.FindObjectOfType<floorLoot>().floorItems);
 		play.TapWorld(20, 16).Run("seconds 6").TapWorld(28, 16).Run("seconds 4");
-		Assert.True(Trigger(eTriggerType.shrine).activated);
+		Assert.True(Play.Trigger(eTriggerType.shrine).activated);
 		Assert.Equal(1, Play.Game().dungeon.stats.usedShrines);
 	}
 
 	[Fact]
 	public void TheMonsterShrineInHellRaisesChampionsAndARare()
 	{
-		Play play = new Play(dir => { Play.Played(dir); SavedWithHellgateOpen(dir); }).Until("texBtAgree").Run("press texBtAgree", "tap 1000 400", "frames 5");   // autofight off
-		for (int i = 0; i < 600 && !Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
-		play.TapWorld(22, 18).Run("seconds 3");
-		play.TapBody(Trigger(eTriggerType.hellgate).transform).Run("seconds 4", "press btContinue");
-		for (int i = 0; i < 600 && !(Play.Game().dungeon.type == eLevelType.hell && Play.Game().LevelLoadingEvent.dungeonIsReadyToPlay); i++) Program.Frames(1);
-		play.ToTheTrigger(eTriggerType.shrine);
-		TriggerClass shrine = Trigger(eTriggerType.shrine);
+		Play play = Play.Continue(Play.Played + Play.Edit(s => s.sgOpen = true)).ToHell().ToTheTrigger(eTriggerType.shrine);   // autofight off
+		TriggerClass shrine = Play.Trigger(eTriggerType.shrine);
 		Assert.Equal(eShrineType.monster, shrine.shrineType);
 		Assert.True(play.Run("frames 2").Shows("Don't go looking for trouble"));
 		play.Run("seconds 2");
