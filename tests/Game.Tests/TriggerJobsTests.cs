@@ -47,7 +47,7 @@ public class TriggerJobsTests
 	public void TalkingToTheCrafterSaysHelloAndOpensTheCraftingWindow()
 	{
 		Play play = Play.Continue();
-		NPC crafter = Object.FindObjectsOfType<NPC>().First(n => n.npcFunction == eNPCFunction.crafter);
+		NPC crafter = Play.Npc("Crafter");
 		play.TapWorld(26, 20).Run("seconds 4");
 		play.TapBody(crafter.transform).Run("seconds 4");
 		Assert.True(Play.Game().guiInfo[(int)eGuiMode.crafting].on && Play.Game().guiInfo[(int)eGuiMode.inventory].on);
