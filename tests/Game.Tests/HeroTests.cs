@@ -354,8 +354,7 @@ public class HeroTests
 		GUI_shop shop = Object.FindObjectOfType<GUI_shop>();
 		Assert.True(shop.guiActive);
 		Assert.False(game.LevelLoadingEvent.dungeonIsReadyToPlay);
-		play.Until("texBtClose").Run("press texBtClose");
-		for (int i = 0; i < 600 && !game.LevelLoadingEvent.dungeonIsReadyToPlay; i++) Program.Frames(1);
+		play.Until("texBtClose").Run("press texBtClose").Loaded(eLevelType.standard);
 		Assert.True(game.LevelLoadingEvent.dungeonIsReadyToPlay);
 		Assert.False(shop.guiActive);
 		Assert.False(hero.AI.dead || hero.AI.sleep);

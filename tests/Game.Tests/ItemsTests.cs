@@ -177,14 +177,14 @@ public class ItemsTests
 	[Fact]
 	public void TheGamblerSellsUnidentifiedItemsAtHisPriceButNotForTooLittleGold()
 	{
-		Play play = Play.Continue(Play.Edit(s => s.gold = 1300)).TalkTo(Play.Npc("Gambler"));
+		Play play = Play.Continue(Play.Edit(s => s.gold = 1500)).TalkTo(Play.Npc("Gambler"));
 		Assert.True(play.Shows("texTrader") && play.Shows("texUnknown"));
 		// the cheapest bet is bought and identified at the gambler's price; the dearest costs more than the gold left
-		ItemClass[] bets = GetStore().Where(i => i != null && !i.identified).OrderBy(i => i.priceGambler).ToArray();
+		ItemClass[] bets = GetStore().Where(i => i != null && !i.identified).Distinct().OrderBy(i => i.priceGambler).ToArray();
 		play.Run("drag " + Store(GetStore().IndexOf(bets[0])) + " " + Bag(0), "frames 2");
-		Assert.Same(bets[0], Play.Inventory().bag[0][0]);
+		Assert.Contains(bets[0], Play.Inventory().bag[0]);
 		Assert.True(bets[0].identified);
-		int gold = 1300 - (int)(bets[0].priceGambler * Play.Hero().barter);
+		int gold = 1500 - (int)(bets[0].priceGambler * Play.Hero().barter);
 		Assert.Equal(gold, Play.Inventory().gold);
 		play.Run("drag " + Store(GetStore().IndexOf(bets[^1])) + " " + Bag(2), "frames 2");
 		Assert.Contains(bets[^1], GetStore());

@@ -5,7 +5,6 @@ using Xunit;
 
 public class OptionsTests
 {
-	static Rect RectOf(string text, int nth = 0) { return GUI.drawn.Where(c => c.text == text && c.kind == "button").ElementAt(nth).rect; }
 	static void Tab(Play play, string name) { play.TapRect(GUI.drawn.Where(c => c.text == "texMarker").ElementAt((int)System.Enum.Parse<eOptionsMenu>(name)).rect); }
 	static float Mixer(string name) { Play.Game().mixerMaster.audioMixer.GetFloat(name, out float v); return v; }
 
@@ -17,16 +16,16 @@ public class OptionsTests
 		Assert.True(options.guiActive);
 		Assert.False(play.Shows("Score"));         // the score overlay gives way to the window
 		Assert.True(play.Shows("Minimap") && play.Shows("Auto Heal") && play.Shows("Show Hints"));
-		play.TapRect(RectOf("texCheckBoxOff", 0));     // auto heal on
-		play.TapRect(RectOf("texCheckBoxOff", 0));     // auto open chests on
+		play.TapRect(Play.RectOf("texCheckBoxOff", 0));     // auto heal on
+		play.TapRect(Play.RectOf("texCheckBoxOff", 0));     // auto open chests on
 
 		Tab(play, "Audio");
 		Assert.True(play.Shows("Master") && play.Shows("Action"));
 		Assert.Equal(0.67f * 100f - 80f, Mixer("VolumeMaster"), 3);
-		Rect music = RectOf("texButtonMuteOff", 1);
+		Rect music = Play.RectOf("texButtonMuteOff", 1);
 		play.TapRect(music);
 		Assert.Equal(-80f, Mixer("VolumeMusic"));
-		Assert.Equal(music, RectOf("texButtonMuteOn"));
+		Assert.Equal(music, Play.RectOf("texButtonMuteOn"));
 		Rect master = GUI.drawn.First(c => c.text == "texBarFrame").rect;
 		play.TapRect(master);                    // the middle of the master bar: half volume
 		Assert.Equal(-30f, Mixer("VolumeMaster"), 0);

@@ -128,6 +128,8 @@ public class Play
 		return Run("frames 2");
 	}
 	// Taps a drawn control's rect (GUI's origin top left), in its middle or at a share of its width.
+	// The rect of the nth button drawn last frame with that text or texture name.
+	public static Rect RectOf(string text, int nth = 0) { return GUI.drawn.Where(c => c.text == text && c.kind == "button").ElementAt(nth).rect; }
 	public Play TapRect(Rect r, float at = 0.5f) { return Run("tap " + (int)(r.x + r.width * at) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
 	public static Player_Control Hero() { return UnityEngine.Object.FindObjectOfType<Player_Control>(); }
 	public static GUI_Inventory Inventory() { return UnityEngine.Object.FindObjectOfType<GUI_Inventory>(); }

@@ -4,8 +4,7 @@ using Xunit;
 
 public class SkillTreeTests
 {
-	static Rect RectOf(string text) { return GUI.drawn.First(c => c.text == text && c.kind == "button").rect; }
-	static void Raise(Play play, string skill) { Rect r = RectOf(skill); play.TapRect(new Rect(r.x + r.width, r.y, 10, 10)); }
+	static void Raise(Play play, string skill) { Rect r = Play.RectOf(skill); play.TapRect(new Rect(r.x + r.width, r.y, 10, 10)); }
 
 	[Fact]
 	public void SkillPointsRaiseASkillWithinTheRulesAndItStaysEquippedAfterASave()
@@ -20,7 +19,7 @@ public class SkillTreeTests
 		Raise(play, "bash");
 		Assert.True(play.Shows("Skill points: 0"));
 		Assert.DoesNotContain("texButtonPlus", play.Screen());
-		play.TapRect(RectOf("multishot")).TapRect(RectOf("texSlotEmpty"));
+		play.TapRect(Play.RectOf("multishot")).TapRect(Play.RectOf("texSlotEmpty"));
 		Assert.True(play.Shows("multishot_button"));
 		play.Run("press texBtClose");
 		Assert.False(play.Shows("Skill points: 0"));
