@@ -231,11 +231,6 @@ public class HeroTests
 		potion = hero.potion.life;
 		play.Run("seconds 3");
 		Assert.True(hero.potion.life > potion, "the flask refills by itself");
-		// a kill by his blows refills it by a tenth at least
-		Play.Game().allEnemiesSleep = false;
-		int kills = Play.Game().dungeon.stats.killedEnemies.Sum();
-		Play.Fight(play, () => Play.Game().dungeon.stats.killedEnemies.Sum() > kills || (potion = hero.potion.life) < 0);
-		Assert.True(hero.potion.life >= potion + hero.potion.lifeMax * hero.potion.lifeReg / 10, "a kill refills the flask");
 
 		// the option: auto-heal at half life drinks the whole flask
 		Play.Game().gameSettings.autoheal = true;
@@ -247,6 +242,12 @@ public class HeroTests
 		play.Run("seconds 1.2");
 		Near(0, hero.potion.life, 1);
 		Assert.True(hero.life > hero.lifeMax * 0.4f + potion - 5, "the flask went into life");
+
+		// a kill by his blows refills it by a tenth at least
+		Play.Game().allEnemiesSleep = false;
+		int kills = Play.Game().dungeon.stats.killedEnemies.Sum();
+		Play.Fight(play, () => Play.Game().dungeon.stats.killedEnemies.Sum() > kills || (potion = hero.potion.life) < 0);
+		Assert.True(hero.potion.life >= potion + hero.potion.lifeMax * hero.potion.lifeReg / 10, "a kill refills the flask");
 	}
 
 	[Fact]

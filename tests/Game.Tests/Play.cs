@@ -153,9 +153,11 @@ public class Play
 				Spawn("Skeleton");  // the crypt sends the next one
 			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive && e.distanceToPlayer < hero.AI.agroRange))
 			{
-				// toward the first corner of the way to the nearest one, as far as a tap on the floor reaches
-				Vector3 to = enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)).First().transform.position;
-				List<Vector2Int> path = UnityEngine.Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to, 5000);
+				// toward the first corner of the way to the nearest one that has a way there, as far as a tap on the floor reaches
+				Vector3 to = default;
+				List<Vector2Int> path = null;
+				foreach (Enemy_Control e in enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)))
+					if ((path = UnityEngine.Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to = e.transform.position, 5000))?.Count > 1) break;
 				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path.First(t => t != hero.movement.tile && Vector2Int.Distance(t, hero.movement.tile) > 2 || t == path.Last())) : to;
 				foreach (float step in new[] { 5f, 3.5f, 2f })
 					if (hero.AI.state != ePlayerState.walk)
