@@ -63,8 +63,7 @@ public class GameSceneTests
 		Color[] map = minimap.texMinimap.GetPixels();
 		Assert.Contains(map, c => c == minimap.colorWall);
 		Assert.Contains(map, c => c == minimap.colorEmpty);
-		Play.Game().allEnemiesSleep = true;  // no fight keeps him from walking
-		Object.FindObjectOfType<Spawn_Control>().SetEnemiesSleep();
+		Play.EnemiesAsleep();  // no fight keeps him from walking
 		Vector3 start = hero.transform.position;
 		Vector3 to = Dungeon_Control.Tile2Pos(Object.FindObjectOfType<Dungeon_Control>().GetEmptyTile(Dungeon_Control.Pos2Tile(start + new Vector3(3, 0, 3)), 2));
 		play.TapWorld(to.x, to.z).Run("seconds 2");
@@ -99,8 +98,7 @@ public class GameSceneTests
 		int first = hero.movement.sectorNow;
 		ShownAsSeenFrom(dungeon, first);
 		Assert.Contains(dungeon.Sector, s => s != null && !s.ROOT.activeInHierarchy);
-		Play.Game().allEnemiesSleep = true;
-		Object.FindObjectOfType<Spawn_Control>().SetEnemiesSleep();
+		Play.EnemiesAsleep();
 		int next = dungeon.Sector[first].PVS.First(i => i != first);
 		Vector3 centre = dungeon.Sector[next].ROOT.transform.position;
 		hero.transform.position = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(centre), 2));

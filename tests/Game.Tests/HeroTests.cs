@@ -212,8 +212,7 @@ public class HeroTests
 	{
 		Play play = Play.NewGame();
 		Player_Control hero = Play.Hero();
-		Play.Game().allEnemiesSleep = true;  // only the test's own blows land (fighting is tested on its own)
-		Object.FindObjectOfType<Spawn_Control>().SetEnemiesSleep();
+		Play.EnemiesAsleep();  // only the test's own blows land (fighting is tested on its own)
 		float dose = hero.potion.lifeMax / hero.potion.pullSize;
 		Assert.Equal(hero.potion.lifeMax, hero.potion.life);
 		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 30) });  // a heavy blow, taken over a second

@@ -101,7 +101,7 @@ public class Play
 		Dungeon_Control dungeon = UnityEngine.Object.FindObjectOfType<Dungeon_Control>();
 		foreach (Enemy_Control e in dungeon.Sector.Where(s => s != null).SelectMany(s => s.ROOT.GetComponentsInChildren<Enemy_Control>(true)))
 			UnityEngine.Object.Destroy(e.gameObject);
-		Player_Control hero = UnityEngine.Object.FindObjectOfType<Player_Control>();
+		Player_Control hero = Hero();
 		TriggerClass trigger = dungeon.Sector.Where(s => s != null).SelectMany(s => s.LOGIC.GetComponentsInChildren<TriggerClass>(true)).First(t => t.type == type);
 		Vector2Int near = dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(trigger.transform.position), 4);
 		hero.transform.position = Dungeon_Control.Tile2Pos(near);
@@ -127,10 +127,12 @@ public class Play
 		for (int i = 0; i < 600 && !Game().guiInfo[(int)eGuiMode.merchant].on && !Game().guiInfo[(int)eGuiMode.crafting].on; i++) Program.Frames(1);
 		return Run("frames 2");
 	}
-	// Taps a drawn control's rect (GUI's origin top left), in its middle or at a share of its width.
 	// The rect of the nth button drawn last frame with that text or texture name.
 	public static Rect RectOf(string text, int nth = 0) { return GUI.drawn.Where(c => c.text == text && c.kind == "button").ElementAt(nth).rect; }
+	// Taps a drawn control's rect (GUI's origin top left), in its middle or at a share of its width.
 	public Play TapRect(Rect r, float at = 0.5f) { return Run("tap " + (int)(r.x + r.width * at) + " " + (int)(UnityEngine.Screen.height - r.y - r.height / 2)); }
+	// Puts the level's enemies to sleep, for a test whose job is not the fight.
+	public static void EnemiesAsleep() { Game().allEnemiesSleep = true; UnityEngine.Object.FindObjectOfType<Spawn_Control>().SetEnemiesSleep(); }
 	public static Player_Control Hero() { return UnityEngine.Object.FindObjectOfType<Player_Control>(); }
 	public static GUI_Inventory Inventory() { return UnityEngine.Object.FindObjectOfType<GUI_Inventory>(); }
 	public static item_control Items() { return UnityEngine.Object.FindObjectOfType<item_control>(); }
@@ -154,10 +156,11 @@ public class Play
 			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive && e.distanceToPlayer < hero.AI.agroRange))
 			{
 				// toward the first corner of the way to the nearest one that has a way there, as far as a tap on the floor reaches
+				Dungeon_Control dungeon = UnityEngine.Object.FindObjectOfType<Dungeon_Control>();
 				Vector3 to = default;
 				List<Vector2Int> path = null;
 				foreach (Enemy_Control e in enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)))
-					if ((path = UnityEngine.Object.FindObjectOfType<Dungeon_Control>().MakePath(hero.transform.position, to = e.transform.position, 5000))?.Count > 1) break;
+					if ((path = dungeon.MakePath(hero.transform.position, to = e.transform.position, 5000))?.Count > 1) break;
 				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path.First(t => t != hero.movement.tile && Vector2Int.Distance(t, hero.movement.tile) > 2 || t == path.Last())) : to;
 				foreach (float step in new[] { 5f, 3.5f, 2f })
 					if (hero.AI.state != ePlayerState.walk)
