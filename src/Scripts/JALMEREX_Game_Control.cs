@@ -2549,6 +2549,7 @@ public class Game_Control : MonoBehaviour
         ShowHUD(false);
         CloseGUIInterfaces();
         gameSettings.showHints = false;
+        hintsLockScreenTouch = false;
         InstanceFinder.Find<GUI_target>().InitEnemyInfo(null);
     }
     #endregion

@@ -344,9 +344,10 @@ public class HeroTests
 		for (int i = 0; i < 300 && Engine.activeScene != "startGame"; i++) Program.Frames(1);
 		Assert.Equal("startGame", Engine.activeScene);
 
-		play = Play.Continue(Play.Played).ToTheCrypt();  // stage 1, no hint open
+		play = Play.Continue(dir => { Play.Played(dir); GameSettings settings = FileIO.LoadGameSettings(); settings.showHints = true; FileIO.SaveGameSettings(settings); }).ToTheCrypt();  // stage 1, hints on
 		Player_Control hero = Play.Hero();
 		Game_Control game = Play.Game();
+		play.Until("texTutorialBG");  // a hint is open, as in play, when the blow falls
 		hero.GetDamage(new List<DamageClass> { new DamageClass(eDamageType.physic, 1000) });
 		play.Until("btRevive");
 		Assert.True(hero.AI.dead && hero.AI.spawnAfterDeath);
