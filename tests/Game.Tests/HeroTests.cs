@@ -344,7 +344,7 @@ public class HeroTests
 		for (int i = 0; i < 300 && Engine.activeScene != "startGame"; i++) Program.Frames(1);
 		Assert.Equal("startGame", Engine.activeScene);
 
-		play = Play.Continue(dir => { Play.Played(dir); GameSettings settings = FileIO.LoadGameSettings(); settings.showHints = true; FileIO.SaveGameSettings(settings); }).ToTheCrypt();  // stage 1, hints on
+		play = Play.Continue(Play.Played(settings => settings.showHints = true)).ToTheCrypt();  // stage 1, hints on
 		Player_Control hero = Play.Hero();
 		Game_Control game = Play.Game();
 		play.Until("texTutorialBG");  // a hint is open, as in play, when the blow falls

@@ -58,6 +58,11 @@ public class Play
 		FileIO.SaveGameSettings(new GameSettings { alreadyPlayed = true, graphicsQuality = 3, audioVolume = new float[5], audioVolumeSave = new float[5], audioMute = new bool[5], pidPurchased = new bool[10],
 			spEarned = new GUI_shop.SpEarned { vid1 = new(), vid2 = new(), game = new() }, showAdLastTime = new System.DateTime[4] });
 	}
+	// Those settings, changed as the player set them.
+	public static Action<string> Played(Action<GameSettings> change)
+	{
+		return dir => { Played(dir); GameSettings settings = FileIO.LoadGameSettings(); change(settings); FileIO.SaveGameSettings(settings); };
+	}
 	// A character saved in the hub, as GUI_GameSettings.SaveArcadeGame writes it.
 	public static void Saved(string dir)
 	{

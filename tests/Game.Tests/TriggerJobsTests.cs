@@ -6,14 +6,6 @@ using Xunit;
 public class TriggerJobsTests
 {
 	static bool Playing(string clip) { return Play.Game().GetComponentsInChildren<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip); }
-	// Settings of a player who has turned both auto-open settings on.
-	static void AutoOpen(string dir)
-	{
-		Play.Played(dir);
-		GameSettings settings = FileIO.LoadGameSettings();
-		settings.autoOpenChests = settings.autoOpenShrines = true;
-		FileIO.SaveGameSettings(settings);
-	}
 
 	[Fact]
 	public void TheStashDoorOpensAsTheHeroWalksOverItAndClosesFiveSecondsAfterHeLeaves()
@@ -99,7 +91,7 @@ public class TriggerJobsTests
 	[Fact]
 	public void WithAutoOpenOnWalkingOverAChestOrAShrineOpensIt()
 	{
-		Play play = Play.Continue(AutoOpen);
+		Play play = Play.Continue(Play.Played(settings => settings.autoOpenChests = settings.autoOpenShrines = true));  // both auto-open settings on
 		Assert.True(Play.Hero().AI.autoOpenChests && Play.Hero().AI.autoOpenShrines);
 		TriggerClass chest = Play.Trigger(eTriggerType.chest);
 		play.TapWorld(10, 18).Run("seconds 3").TapWorld(11, 28).Run("seconds 4");   // across the chest, with the floor beyond it in view
