@@ -74,26 +74,34 @@ public class HeroTests
 		Play play = Play.NewGame();
 		Player_Control hero = Play.Hero();
 		Enemy_Control enemy = null;
-		// an enemy where a tap reaches it (not under a HUD button): the one the game's raycast meets first there
+		// an enemy where a tap reaches it (not under a HUD button): the one the game's raycast meets first there, standing (a tap
+		// may miss one that moves), with no hint open (it locks taps), not the one being attacked (a tap on it changes nothing) and
+		// far enough to be shot at (GetAttackMode)
 		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
 		int mask = (1 << 13) | (1 << 8) | (1 << 10) | (1 << 11) | (1 << 15) | (1 << 17);
 		RaycastHit hit = new RaycastHit();
-		Play.Fight(play, () => Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
-			&& Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(e.transform.position + Vector3.up)).direction, out hit, 50, mask) && hit.transform == e.transform));
-		enemy = hit.transform.GetComponent<Enemy_Control>();
-		play.TapBody(enemy.transform);
-		Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
-		Play.Fight(play, () => hero.AI.targetEnemy != null && play.Shows(hero.AI.targetEnemy.nameID) && play.Shows(hero.AI.targetEnemy.lvl.ToString()), 1);  // the target info
 		bool numbers = false, ranged = false, kept = true;
-		Play.Fight(play, () =>
+		do  // one that flees out of the fight (out of the targetable list, and so of ChooseAttacker's choice): the next is tapped
 		{
-			numbers |= GUI.drawn.Any(c => c.kind == "label" && int.TryParse(c.text, out int n) && n > 0);
-			ranged |= GameObject.Find("Missiles").transform.Cast<Transform>().Any(m => m.name.StartsWith("arrow"));
-			kept &= enemy == hero.AI.targetEnemy || !enemy.AI.isAlive;
-			return !enemy.AI.isAlive && hero.exp > 0 && ranged;
-		});
+			Play.Fight(play, () => !Play.Game().hintsLockScreenTouch && Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
+				&& e.AI.state != eEnemyState.rush && e.AI.state != eEnemyState.flee && e != hero.AI.targetEnemy && e.distanceToPlayer > hero.AI.meleeRange + e.distanceToPlayer * hero.AI.autofightStyle
+				&& Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(e.transform.position + Vector3.up)).direction, out hit, 50, mask) && hit.transform == e.transform));
+			enemy = hit.transform.GetComponent<Enemy_Control>();
+			play.TapBody(enemy.transform);
+			Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
+			Play.Fight(play, () => enemy == hero.AI.targetEnemy && play.Shows(enemy.nameID) && play.Shows(enemy.lvl.ToString()), 2);  // once an attack begun is done: the target info
+			bool fought = true;
+			Play.Fight(play, () =>
+			{
+				numbers |= GUI.drawn.Any(c => c.kind == "label" && int.TryParse(c.text, out int n) && n > 0);
+				ranged |= GameObject.Find("Missiles").transform.Cast<Transform>().Any(m => m.name.StartsWith("arrow"));
+				fought &= Object.FindObjectOfType<Spawn_Control>().enemies[(int)eEnemyList.targetable].Contains(enemy) || !enemy.AI.isAlive;
+				kept &= enemy == hero.AI.targetEnemy || !enemy.AI.isAlive || !fought;
+				return !fought || !enemy.AI.isAlive && hero.exp > 0 && ranged;
+			});
+		} while (enemy.AI.isAlive);
 		Assert.True(numbers, "damage numbers were shown");
-		Assert.True(kept, "the hero fought the tapped enemy till it fell");
+		Assert.True(kept, "the hero fought the tapped enemy while it was in the fight");
 		Assert.DoesNotContain(enemy, Object.FindObjectOfType<Spawn_Control>().enemies[(int)eEnemyList.active]);
 		Assert.True(Play.Game().dungeon.stats.killedEnemies[(int)enemy.quality] > 0, "the kill is counted");
 	}

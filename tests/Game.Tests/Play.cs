@@ -144,8 +144,8 @@ public class Play
 	public static NPC Npc(string name) { return UnityEngine.Object.FindObjectsOfType<NPC>().First(n => n.name == name); }
 	public static TriggerClass Trigger(eTriggerType type) { return UnityEngine.Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
 	// Runs up to the given seconds of game time until the condition holds, as a player would: closing tutorial hints (which lock
-	// floor taps), drinking the potion (Space) when life runs low, and, when the hero stands idle, tapping an awake enemy on the
-	// screen or walking toward the nearest living one (or, summoning, having one more monster come).
+	// floor taps), drinking the potion (Space) when life runs low, and, when the hero stands idle, tapping an awake enemy seen on
+	// the screen (his target first) or, seeing none, walking toward the nearest living one (or, summoning, having one more come).
 	public static string hunt = "";
 	public static void Fight(Play play, System.Func<bool> until, float seconds = 60, bool walk = true, bool summon = false)
 	{
@@ -158,22 +158,23 @@ public class Play
 			Enemy_Control[] enemies = UnityEngine.Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).ToArray();
 			if (summon && i % 60 == 59 && !enemies.Any(e => e.AI.isActive))
 				Spawn("Skeleton");  // the crypt sends the next one
-			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive && e.distanceToPlayer < hero.AI.agroRange))
+			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive && e.AI.isOnScreen && e.AI.isVisible))
 			{
 				// toward the first corner of the way to the nearest one that has a way there, as far as a tap on the floor reaches
 				Dungeon_Control dungeon = UnityEngine.Object.FindObjectOfType<Dungeon_Control>();
 				Vector3 to = default;
 				List<Vector2Int> path = null;
 				foreach (Enemy_Control e in enemies.OrderBy(e => Vector3.Distance(e.transform.position, hero.transform.position)))
-					if ((path = dungeon.MakePath(hero.transform.position, to = e.transform.position, 5000))?.Count > 1) break;
+					if ((path = dungeon.MakePath(hero.transform.position, to = e.transform.position, 5000))?.Count > 0 && Vector2Int.Distance(path.Last(), e.movement.tile) < 3) break;
 				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path.First(t => t != hero.movement.tile && Vector2Int.Distance(t, hero.movement.tile) > 2 || t == path.Last())) : to;
-				foreach (float step in new[] { 5f, 3.5f, 2f })
-					if (hero.AI.state != ePlayerState.walk)
-						play.TapAt(Dungeon_Control.UpdatePosHeight(hero.transform.position + (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
+				foreach (float turn in new[] { 0f, 40f, -40f })  // and beside, where a trigger's collider takes the tap
+					foreach (float step in new[] { 5f, 3.5f, 2f })
+						if (hero.AI.state != ePlayerState.walk)
+							play.TapAt(Dungeon_Control.UpdatePosHeight(hero.transform.position + Quaternion.Euler(0, turn, 0) * (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
 				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + next) + " -> " + hero.AI.state;
 			}
-			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Any(e => e.AI.isActive && e.AI.isOnScreen))
-				play.TapBody(enemies.First(e => e.AI.isActive && e.AI.isOnScreen).transform);  // one that keeps away: tap it
+			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Any(e => e.AI.isActive && e.AI.isOnScreen && e.AI.isVisible))
+				play.TapBody(enemies.OrderBy(e => e != hero.AI.targetEnemy).First(e => e.AI.isActive && e.AI.isOnScreen && e.AI.isVisible).transform);  // one that keeps away, his target first: tap it
 			Program.Frames(1);
 		}
 		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +

@@ -324,7 +324,7 @@ public class Input_Control : MonoBehaviour {
 								}
 								break;
 							case 11: // enemy
-								playerControl.UserAttackEnemy(this.hit.transform.GetComponentInChildren<Enemy_Control>());
+								if (!this.gameControl.hintsLockScreenTouch) playerControl.UserAttackEnemy(this.hit.transform.GetComponentInChildren<Enemy_Control>());
 								break;
 							case 13: // npc
 								target.type = eQueuedTargetType.npc;
