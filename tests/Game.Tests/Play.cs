@@ -156,9 +156,10 @@ public class Play
 			if (play.Shows("texOkButton")) play.Run("press texOkButton");
 			if (hero.life < hero.lifeMax / 3) play.Run("key Space");
 			Enemy_Control[] enemies = UnityEngine.Object.FindObjectsOfType<Enemy_Control>().Where(e => e.AI.isAlive).ToArray();
+			Enemy_Control[] seen = enemies.Where(e => e.AI.isActive && e.AI.isOnScreen && e.AI.isVisible).OrderBy(e => e != hero.AI.targetEnemy).ToArray();  // his target first
 			if (summon && i % 60 == 59 && !enemies.Any(e => e.AI.isActive))
 				Spawn("Skeleton");  // the crypt sends the next one
-			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && !enemies.Any(e => e.AI.isActive && e.AI.isOnScreen && e.AI.isVisible))
+			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Length > 0 && seen.Length == 0)
 			{
 				// toward the first corner of the way to the nearest one that has a way there, as far as a tap on the floor reaches
 				Dungeon_Control dungeon = UnityEngine.Object.FindObjectOfType<Dungeon_Control>();
@@ -173,8 +174,8 @@ public class Play
 							play.TapAt(Dungeon_Control.UpdatePosHeight(hero.transform.position + Quaternion.Euler(0, turn, 0) * (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
 				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + next) + " -> " + hero.AI.state;
 			}
-			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && enemies.Any(e => e.AI.isActive && e.AI.isOnScreen && e.AI.isVisible))
-				play.TapBody(enemies.OrderBy(e => e != hero.AI.targetEnemy).First(e => e.AI.isActive && e.AI.isOnScreen && e.AI.isVisible).transform);  // one that keeps away, his target first: tap it
+			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && seen.Length > 0)
+				play.TapBody(seen[0].transform);  // one that keeps away: tap it
 			Program.Frames(1);
 		}
 		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +
