@@ -65,14 +65,16 @@ public class GameSceneTests
 		Assert.Contains(map, c => c == minimap.colorEmpty);
 		Play.EnemiesAsleep();  // no fight keeps him from walking
 		Vector3 start = hero.transform.position;
-		Vector3 to = Dungeon_Control.Tile2Pos(Object.FindObjectOfType<Dungeon_Control>().GetEmptyTile(Dungeon_Control.Pos2Tile(start + new Vector3(3, 0, 3)), 2));
+		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
+		Vector3 to = start;
+		for (int range = 2; Vector3.Distance(start, to) < 2 || Object.FindObjectsOfType<Enemy_Control>().Any(e => Vector3.Distance(e.transform.position, to) < 3); range++)  // a tap by an enemy's body attacks it
+			to = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(start + new Vector3(3, 0, 3)), range));
 		play.TapWorld(to.x, to.z).Run("seconds 2");
 		Assert.True(Vector3.Distance(start, hero.transform.position) > 1);
 		Assert.True(Vector3.Distance(offset, cam.transform.position - hero.transform.position) < 0.5f);
 		Assert.NotEqual(mapOffset, minimap.GetComponent<Renderer>().material.mainTextureOffset);
 
 		// By the walls of a sector's corner the camera tilts down onto the hero, and back up in the open.
-		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
 		Vector3 centre = dungeon.Sector[hero.movement.sectorNow].ROOT.transform.position;
 		hero.transform.position = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(centre + new Vector3(-14, 0, -14)), 2));
 		play.Run("seconds 2");
