@@ -7,7 +7,6 @@ using Xunit;
 public class HeroTests
 {
 	static Vector3 Screen(Vector3 world) { return GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world); }
-	static Vector2 ScreenInt(Vector3 world) { Vector3 p = Screen(world); return new Vector2((int)p.x, (int)p.y); }
 
 	// Learns a skill to level 1 and puts it on a skill button, as the skill tree does (GUI_Skilltree, tested on its own).
 	static void Equip(string skill, int button)
@@ -77,16 +76,12 @@ public class HeroTests
 		// an enemy where a tap reaches it (not under a HUD button): the one the game's raycast meets first there, standing (a tap
 		// may miss one that moves), with no hint open (it locks taps), not the one being attacked (a tap on it changes nothing) and
 		// far enough to be shot at (GetAttackMode)
-		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
-		int mask = (1 << 13) | (1 << 8) | (1 << 10) | (1 << 11) | (1 << 15) | (1 << 17);
-		RaycastHit hit = new RaycastHit();
 		bool numbers = false, ranged = false, kept = true;
 		do  // one that flees out of the fight (out of the targetable list, and so of ChooseAttacker's choice): the next is tapped
 		{
-			Play.Fight(play, () => !Play.Game().hintsLockScreenTouch && Object.FindObjectsOfType<Enemy_Control>().Any(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
+			Play.Fight(play, () => !Play.Game().hintsLockScreenTouch && (enemy = Object.FindObjectsOfType<Enemy_Control>().FirstOrDefault(e => e.AI.isAlive && e.AI.isOnScreen && e.AI.isVisible
 				&& e.AI.state != eEnemyState.rush && e.AI.state != eEnemyState.flee && e != hero.AI.targetEnemy && e.distanceToPlayer > hero.AI.meleeRange + e.distanceToPlayer * hero.AI.autofightStyle
-				&& Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(ScreenInt(e.transform.position + Vector3.up)).direction, out hit, 50, mask) && hit.transform == e.transform));
-			enemy = hit.transform.GetComponent<Enemy_Control>();
+				&& Play.Meets(e.transform.position + Vector3.up) == e.transform)) != null);
 			play.TapBody(enemy.transform);
 			Assert.True(enemy == hero.AI.targetEnemy || enemy == hero.AI.nextTargetEnemy, "the tapped enemy is the hero's target");
 			Play.Fight(play, () => enemy == hero.AI.targetEnemy && play.Shows(enemy.nameID) && play.Shows(enemy.lvl.ToString()), 2);  // once an attack begun is done: the target info
@@ -126,7 +121,7 @@ public class HeroTests
 				&& Object.FindObjectOfType<TileEffect_Control>().tileEffectList.Any(t => t.type == eDamageType.poison && t.fromEnemy) && hero.DoT.Any(d => d.type == eDamageType.poison);
 			Play.hunt = "melee " + dungeon.stats.gotHitMelee + " arrow " + arrow + " spit " + spit;
 			return dungeon.stats.gotHitMelee > 0 && arrow && spit;
-		});
+		}, walk: false);  // no tap on an enemy either: the hero's blows would break off the Skeleton's or make it flee
 		Assert.Contains(eEnemyState.rush, states);
 		Assert.Contains(eEnemyState.attack, states);
 	}

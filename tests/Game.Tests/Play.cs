@@ -42,6 +42,16 @@ public class Play
 		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world);
 		return Run("tap " + (int)p.x + " " + (int)p.y);
 	}
+	// What the game's raycast for that tap meets (Input_Control's ray through the tapped pixel, on its layers), or null.
+	public static Transform Meets(Vector3 world)
+	{
+		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
+		Vector3 p = cam.WorldToScreenPoint(world);
+		return Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(new Vector2((int)p.x, (int)p.y)).direction, out RaycastHit hit, 50,
+			(1 << 13) | (1 << 8) | (1 << 10) | (1 << 11) | (1 << 15) | (1 << 17)) ? hit.transform : null;
+	}
+	// A HUD control (layer 10: a button, the joystick) takes a tap there.
+	public static bool UnderHud(Vector3 world) { return Meets(world)?.gameObject.layer == 10; }
 	// Taps the floor tile at a world position, in its middle.
 	public Play TapWorld(float x, float z) { return TapAt(Dungeon_Control.Tile2Pos(Dungeon_Control.Pos2Tile(new Vector3(x, 0, z)))); }
 	// Taps a scene object (a HUD button) where the game camera shows it.
@@ -145,7 +155,8 @@ public class Play
 	public static TriggerClass Trigger(eTriggerType type) { return UnityEngine.Object.FindObjectsOfType<TriggerClass>().First(t => t.type == type); }
 	// Runs up to the given seconds of game time until the condition holds, as a player would: closing tutorial hints (which lock
 	// floor taps), drinking the potion (Space) when life runs low, and, when the hero stands idle, tapping an awake enemy seen on
-	// the screen (his target first) or, seeing none, walking toward the nearest living one (or, summoning, having one more come).
+	// the screen (his target first) or, seeing none, walking toward the nearest living one (or, summoning, having one more come),
+	// tapping only where no HUD control takes the tap (it would open a window, which ignores the taps that follow).
 	public static string hunt = "";
 	public static void Fight(Play play, System.Func<bool> until, float seconds = 60, bool walk = true, bool summon = false)
 	{
@@ -170,12 +181,16 @@ public class Play
 				Vector3 next = path != null && path.Count > 0 ? Dungeon_Control.Tile2Pos(path.First(t => t != hero.movement.tile && Vector2Int.Distance(t, hero.movement.tile) > 2 || t == path.Last())) : to;
 				foreach (float turn in new[] { 0f, 40f, -40f })  // and beside, where a trigger's collider takes the tap
 					foreach (float step in new[] { 5f, 3.5f, 2f })
-						if (hero.AI.state != ePlayerState.walk)
-							play.TapAt(Dungeon_Control.UpdatePosHeight(hero.transform.position + Quaternion.Euler(0, turn, 0) * (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position))));
+					{
+						Vector3 at = Dungeon_Control.UpdatePosHeight(hero.transform.position + Quaternion.Euler(0, turn, 0) * (next - hero.transform.position).normalized * Mathf.Min(step, Vector3.Distance(next, hero.transform.position)));
+						if (hero.AI.state != ePlayerState.walk && !UnderHud(at))
+							play.TapAt(at);
+					}
 				hunt = "hunt " + (path == null ? "null" : path.Count + " to " + next) + " -> " + hero.AI.state;
 			}
 			else if (walk && i % 60 == 59 && hero.AI.state == ePlayerState.observe && seen.Length > 0)
-				play.TapBody(seen[0].transform);  // one that keeps away: tap it
+				foreach (Enemy_Control e in seen.Where(e => !UnderHud(e.transform.position + Vector3.up)).Take(1))
+					play.TapBody(e.transform);  // one that keeps away, not under a HUD control: tap it
 			Program.Frames(1);
 		}
 		Assert.True(until(), "not reached in " + seconds + " s: hero " + Hero().AI.state + " life " + Hero().life + " exp " + Hero().exp + " at " + Hero().movement.tile +

@@ -1502,6 +1502,9 @@ public class Player_Control : MonoBehaviour
                 initGotoPortal();
                 break;
         }
+        if (AI.state == ePlayerState.meleeAttack || AI.state == ePlayerState.rangedAttack) {
+            InitObserveState();  // the auto attack broken off above, where the tap leads nowhere
+        }
     }
 
     public void UserAttackEnemy(Enemy_Control enemy) {
