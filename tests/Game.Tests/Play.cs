@@ -39,15 +39,16 @@ public class Play
 	// Taps what the game camera shows at a world position.
 	public Play TapAt(Vector3 world)
 	{
-		Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world);
-		return Run("tap " + (int)p.x + " " + (int)p.y);
+		Vector2 p = Pixel(world);
+		return Run("tap " + p.x + " " + p.y);
 	}
+	// The whole pixel where the game camera shows a world position: the one a tap there presses.
+	static Vector2 Pixel(Vector3 world) { Vector3 p = GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world); return new Vector2((int)p.x, (int)p.y); }
 	// What the game's raycast for that tap meets (Input_Control's ray through the tapped pixel, on its layers), or null.
 	public static Transform Meets(Vector3 world)
 	{
 		Camera cam = GameObject.Find("GameCam").GetComponent<Camera>();
-		Vector3 p = cam.WorldToScreenPoint(world);
-		return Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(new Vector2((int)p.x, (int)p.y)).direction, out RaycastHit hit, 50,
+		return Physics.Raycast(cam.transform.position, cam.ScreenPointToRay(Pixel(world)).direction, out RaycastHit hit, 50,
 			(1 << 13) | (1 << 8) | (1 << 10) | (1 << 11) | (1 << 15) | (1 << 17)) ? hit.transform : null;
 	}
 	// A HUD control (layer 10: a button, the joystick) takes a tap there.
