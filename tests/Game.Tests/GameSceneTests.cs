@@ -71,6 +71,8 @@ public class GameSceneTests
 			to = Dungeon_Control.Tile2Pos(dungeon.GetEmptyTile(Dungeon_Control.Pos2Tile(start + new Vector3(3, 0, 3)), range));
 		play.TapWorld(to.x, to.z).Run("seconds 2");
 		Assert.True(Vector3.Distance(start, hero.transform.position) > 1);
+		for (int i = 0; i < 300 && hero.AI.state == ePlayerState.walk; i++) Program.Frames(1);  // the camera trails a walking hero: it is checked once he stands
+		play.Run("seconds 1");
 		Assert.True(Vector3.Distance(offset, cam.transform.position - hero.transform.position) < 0.5f);
 		Assert.NotEqual(mapOffset, minimap.GetComponent<Renderer>().material.mainTextureOffset);
 

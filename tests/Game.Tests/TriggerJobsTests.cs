@@ -64,8 +64,9 @@ public class TriggerJobsTests
 		Assert.True(gate.goSwitchOn.activeInHierarchy && !gate.goSwitchOff.activeInHierarchy);
 		Material portal = Play.Trigger(eTriggerType.hellgate).transform.Find("portal/body").GetComponent<Renderer>().material;
 		Vector2 frame = portal.mainTextureOffset;
-		play.TapWorld(22, 18).Run("seconds 3").TapBody(Play.Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
+		play.Run("frames 6");                                // more than one step of its 16-frame sheet, less than the whole loop
 		Assert.NotEqual(frame, portal.mainTextureOffset);    // the portal's texture sheet runs
+		play.TapWorld(22, 18).Run("seconds 3").TapBody(Play.Trigger(eTriggerType.hellgate).transform).Run("seconds 4");
 		Assert.True(play.Shows("Dark Pit ?"));
 		play.Run("press btContinue").Loaded(eLevelType.hell);
 		Assert.True(play.Shows("Dark Pit (Atrium)") && play.Shows("Find the exit"));
