@@ -129,7 +129,7 @@ public class CameraPilot : MonoBehaviour
                 nodeIndex++;
 
                 //if le node sono finite
-                if (nodeIndex == node.Length - 1)
+                if (nodeIndex == node.Length)
                 {
                     started = false;
                     waitForMenu = true;
