@@ -46,14 +46,14 @@ public class TreasureClass : ScriptableObject {
 
 				int				chanceAdd = 0;
 				foreach(float chance in tc.chanceTreasure) chanceAdd += (int)chance;
-				if ((tc.chanceNodrop > 0) && (Random.value <= (tc.chanceNodrop / ((float)chanceAdd + tc.chanceNodrop)))){
+				if ((chanceAdd <= 0) || ((tc.chanceNodrop > 0) && (Random.value <= (tc.chanceNodrop / ((float)chanceAdd + tc.chanceNodrop))))){
 					break;
 				}
 				else {
-					int			rand = Random.Range(0, chanceAdd + 1);
+					int			rand = Random.Range(0, chanceAdd);
 					float		add = 0;
 					for (int i = 0; i < tc.treasure.Length; i++){
-						if ((rand < tc.chanceTreasure[i] + add)&&(rand > add)){
+						if ((rand < tc.chanceTreasure[i] + add)&&(rand >= add)){
 							tc = tc.treasure[i];
 							break;
 						}
