@@ -142,7 +142,7 @@ public class item_control : MonoBehaviour {
 			if(baseItem[loop].type == eItemType.melee || baseItem[loop].type == eItemType.ranged) {
 				if(baseItem[loop].type == itemType && baseItem[loop].wType == weaponType && baseItem[loop].twoHand == twoHand) {
 					if(pos>=0){
-						if(baseItem[loop].qLvl<=lvl && baseItem[loop].qLvl > baseItem[pos].qLvl){
+						if(baseItem[loop].qLvl<=lvl && (baseItem[loop].qLvl > baseItem[pos].qLvl || baseItem[pos].qLvl > lvl)){
 							pos=loop;
 						}
 					} else {
@@ -152,7 +152,7 @@ public class item_control : MonoBehaviour {
 			} else {
 				if(baseItem[loop].type == itemType) {
 					if(pos>=0){
-						if(baseItem[loop].qLvl<=lvl && baseItem[loop].qLvl > baseItem[pos].qLvl){
+						if(baseItem[loop].qLvl<=lvl && (baseItem[loop].qLvl > baseItem[pos].qLvl || baseItem[pos].qLvl > lvl)){
 							pos=loop;
 						}
 					} else {
@@ -819,6 +819,7 @@ public class item_control : MonoBehaviour {
 							newItem.property[newItem.property.Count-1].description			= newSuffix[loop].prop[loop2].description;
 							newItem.property[newItem.property.Count-1].impDesc				= newSuffix[loop].prop[loop2].impDesc;
 							newItem.property[newItem.property.Count-1].costMultiplier		= newSuffix[loop].prop[loop2].costMultiplier;
+							newItem.property[newItem.property.Count-1].affixFrequency		= newSuffix[loop].frequency;
 						}
 					}
 				}
@@ -888,7 +889,7 @@ public class item_control : MonoBehaviour {
 		
 		newItem.priceSell	= RoundUp10((int)(cost*overallScaleFactor));
 		newItem.priceBuy	= RoundUp10((int)(newItem.priceSell * merchantCharge));
-		newItem.priceGambler= RoundUp10((int)(costG * overallScaleFactor * merchantCharge));
+		newItem.priceGambler= RoundUp10((int)(costG * overallScaleFactor * GamblerCharge));
 		
 		if(negativeMod) {
 			newItem.priceSell	= Random.Range(12, 20);
@@ -1263,7 +1264,7 @@ public class item_control : MonoBehaviour {
 			for(int loop2=0; loop2 < prop.itemComponent.Count; loop2++) {
 				if(comp[loop].type == prop.itemComponent[loop2]) {
 					comp[loop].value	+= prop.value;
-					return;
+					break;
 				}
 			}	
 		}
