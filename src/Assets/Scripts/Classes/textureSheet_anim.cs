@@ -21,6 +21,9 @@ public class textureSheet_anim : MonoBehaviour {
 		mat = GetComponent<Renderer>().materials[materialIndex];
 		//get material tiling for sheet
 		mat.mainTextureScale = new Vector2( 1f / (float)uTiles, 1f / (float)vTiles);
+		//start on the top row
+		pos = new Vector2( 0f, 1f - 1f / (float)vTiles);
+		mat.mainTextureOffset = pos;
 		//initialize lastframe
 		lastFrame = Time.time;
 	}
@@ -41,8 +44,8 @@ public class textureSheet_anim : MonoBehaviour {
 				pos.x = 0f;
 				pos.y -= 1.0f / (float)vTiles;
 
-				if(pos.y <= 0f){
-					pos.y = 1;
+				if(pos.y < -0.5f / (float)vTiles){
+					pos.y = 1f - 1f / (float)vTiles;
 				}
 			}
 		
