@@ -146,7 +146,8 @@ public class GUI_merchant : MonoBehaviour {
 
 				}
 			}
-			storeList[(int)merchantType].bag = null;
+			storeList[(int)merchantType].bag = new List<ItemClass[]>();
+			storeList[(int)merchantType].bag.Add(new ItemClass[30]);
 			bagNumber = 0;
 			for (int i = 0; i < newItems.Count; i++) {
 				newItems[i].durability = newItems[i].maxDurability;
