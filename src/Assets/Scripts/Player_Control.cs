@@ -1414,6 +1414,7 @@ public class Player_Control : MonoBehaviour
 			}
 		}
 		setComp(component,componentType,(int) (getComp(component,componentType) + componentValue));
+		UpdateStats();
 		CoT.Add(newCom);
 		if (newCom.type == eCompType.walkSpeed && newCom.value < 0f) {
 			lifebarColor = new Color(0f,0f,1f,1f);
@@ -3181,8 +3182,8 @@ public class Player_Control : MonoBehaviour
         defense.blockDelay = defEquip.blockDelay - defEquip.blockDelay * getComp(component, eCompType.blockRate) / 100f;
         if (defense.blockDelay < 0.1f) { defense.blockDelay = 0.1f; }
 
-        defense.hitRecoveryDuration -= init.hitRecoveryDuration * getComp(component, eCompType.hitRecovery) / 100f;
-        defense.hitRecoveryDelay += init.hitRecoveryDelay * getComp(component, eCompType.hitRecovery) / 100f;
+        defense.hitRecoveryDuration = init.hitRecoveryDuration - init.hitRecoveryDuration * getComp(component, eCompType.hitRecovery) / 100f;
+        defense.hitRecoveryDelay = init.hitRecoveryDelay + init.hitRecoveryDelay * getComp(component, eCompType.hitRecovery) / 100f;
 
         defense.damReflectTotal = getComp(component, eCompType.tarDamRefTotal);
         defense.damReflectMelee = getComp(component, eCompType.tarDamRefMelee);
