@@ -109,14 +109,14 @@ public class Quest_Manager : MonoBehaviour {
                 else {
                     selectedQuest[(int)journalMode]--;
                 }
-                if (selectedQuest[(int)journalMode] >= 0 && selectedQuest[(int)journalMode] < questList[(int)journalMode].Count) {
+                if (selectedQuest[(int)journalMode] >= 0 && selectedQuest[(int)journalMode] < guiQuestList[(int)journalMode].Count) {
                     remote.gameControl.SfxPlay(eUIsoundType.listScroll, eUIspeakerType.ambient);
                 }
                 if (selectedQuest[(int)journalMode] < 0) {
                     selectedQuest[(int)journalMode] = 0;
                 }
-                if (selectedQuest[(int)journalMode] > questList[(int)journalMode].Count - 1) {
-                    selectedQuest[(int)journalMode] = questList[(int)journalMode].Count - 1;
+                if (selectedQuest[(int)journalMode] > guiQuestList[(int)journalMode].Count - 1) {
+                    selectedQuest[(int)journalMode] = guiQuestList[(int)journalMode].Count - 1;
                 }
                 initMousePos = mousePosGUI();
             }
@@ -237,7 +237,7 @@ public class Quest_Manager : MonoBehaviour {
         }
         else {
             popUpQuest = true;
-            if (newQuest.popUpLoad) {
+            if (questList[(int)eQuestList.open].Contains(newQuest)) {
                 journalMode = eQuestList.open;
             }
             else {
