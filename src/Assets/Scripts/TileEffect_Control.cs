@@ -134,6 +134,8 @@ public class TileEffect_Control : MonoBehaviour
                     Destroy(oldTileEffect.particleAndSoundFX);
                 tileEffectList.Remove(oldTileEffect);
             }
+            else
+                addNew = false;
         }
 
         if (addNew)
