@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Stationary, Ended }
+	public enum TouchPhase { Began, Stationary, Ended, Canceled }
 	public struct Touch
 	{
 		public int fingerId;

@@ -161,10 +161,11 @@ public class Input_Control : MonoBehaviour {
 			// floorCol
 			if (this.floorColPressed) {
 				if (this.gameControl.isTouchScreen) {
-					if (Input.touchCount > 0 && Input.GetTouch(this.GetIndexByFingerID(this.fingerIDfloorCol)).phase == TouchPhase.Ended) {
+					int floorIdx = this.GetIndexByFingerID(this.fingerIDfloorCol);
+					if (floorIdx < 0 || Input.GetTouch(floorIdx).phase == TouchPhase.Ended || Input.GetTouch(floorIdx).phase == TouchPhase.Canceled) {
 						this.FloorColRelease();
 					} else {
-						this.FloorColStay(this.gameCam.ScreenPointToRay(Input.GetTouch(this.GetIndexByFingerID(this.fingerIDfloorCol)).position));
+						this.FloorColStay(this.gameCam.ScreenPointToRay(Input.GetTouch(floorIdx).position));
 					}
 				} else {
 					if (Input.GetMouseButtonUp(0)) {
@@ -177,10 +178,11 @@ public class Input_Control : MonoBehaviour {
 			// joystickCol
 			if (this.joystickColPressed) {
 				if (this.gameControl.isTouchScreen) {
-					if (Input.touchCount > 0 && Input.GetTouch(this.GetIndexByFingerID(this.fingerIDjoystick)).phase == TouchPhase.Ended) {
+					int joystickIdx = this.GetIndexByFingerID(this.fingerIDjoystick);
+					if (joystickIdx < 0 || Input.GetTouch(joystickIdx).phase == TouchPhase.Ended || Input.GetTouch(joystickIdx).phase == TouchPhase.Canceled) {
 						this.JoystickColRelease();
 					} else {
-						this.JoystickColStay(Input.GetTouch(this.GetIndexByFingerID(this.fingerIDjoystick)).position);
+						this.JoystickColStay(Input.GetTouch(joystickIdx).position);
 					}
 				} else {
 					if (Input.GetMouseButtonUp(0)) {
@@ -194,7 +196,8 @@ public class Input_Control : MonoBehaviour {
 				if (this.skillButtonPressed[t]) {
 					if (this.gameControl.isTouchScreen) {
 						if (Input.touchCount > 0) {
-							if (Input.GetTouch(this.GetIndexByFingerID(this.fingerIDskillButton[t])).phase == TouchPhase.Ended) this.skillButtonPressed[t] = false;
+							int skillIdx = this.GetIndexByFingerID(this.fingerIDskillButton[t]);
+							if (skillIdx < 0 || Input.GetTouch(skillIdx).phase == TouchPhase.Ended || Input.GetTouch(skillIdx).phase == TouchPhase.Canceled) this.skillButtonPressed[t] = false;
 						}
 					} else {
 						if (Input.GetMouseButtonUp(0)) this.skillButtonPressed[t] = false;
