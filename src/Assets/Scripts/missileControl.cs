@@ -352,7 +352,7 @@ public class missileControl : MonoBehaviour
             Destroy(Instantiate(missile[(int)miss.fx].hitFxParticle, miss.body.transform.position, miss.body.transform.rotation), 1.0f);
         }
 
-        if (missile[(int)miss.fx].hitFxAudioclip!=null)
+        if (missile[(int)miss.fx].hitFxAudioclip!=null && missile[(int)miss.fx].hitFxAudioclip.Length > 0)
         {
             transform.position = miss.body.transform.position;
             thisAudio.clip = missile[(int)miss.fx].hitFxAudioclip[UnityEngine.Random.Range(0, missile[(int)miss.fx].hitFxAudioclip.Length)];
