@@ -1419,6 +1419,7 @@ public class Dungeon_Control : MonoBehaviour
             if (possibleCheckpoints.Count == 0)
             {
                 Debug.Log("trouble finding enough CheckpointPlaceholders");
+                possibleCheckpoints.AddRange(plhCheckpoint);
             }
             Placeholder checkpoint2spawn = possibleCheckpoints[UnityEngine.Random.Range(0, possibleCheckpoints.Count)];
             possibleCheckpoints.Clear();
@@ -1544,6 +1545,7 @@ public class Dungeon_Control : MonoBehaviour
                                     if (currentMatch >= 0)
                                     {
                                         newGroupSpawns.Add(spawnPoint);
+                                        Sector[i].spawnTiles.RemoveAt(currentMatch);
                                         match++;
                                         sectorGroupSpawnCount++;
                                     }
