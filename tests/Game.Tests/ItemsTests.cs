@@ -27,8 +27,8 @@ public class ItemsTests
 		item_control items = Play.Items();
 		ItemClass helm = items.GetItem(eItemType.helm, eItemQuality.magic, 1), ring1 = items.GetItem(eItemType.ring, eItemQuality.magic, 1),
 			ring2 = items.GetItem(eItemType.ring, eItemQuality.magic, 1), potion = items.GetItem(eItemType.potion, eItemQuality.normalQ, 1),
-			armor = items.GetItem(eItemType.armor, eItemQuality.normalQ, 20);
-		OpenInventory(play, helm, ring1, ring2, potion, armor);
+			armor = items.GetItem(eItemType.armor, eItemQuality.normalQ, 20), ring3 = items.GetItem(eItemType.ring, eItemQuality.magic, 1);
+		OpenInventory(play, helm, ring1, ring2, potion, armor, ring3);
 		Assert.True(play.Shows("helm_01") && play.Shows("ring_01"));
 		play.Run("drag " + Bag(0) + " " + Body(eInvBodyItem.helm), "drag " + Bag(1) + " " + Body(eInvBodyItem.ring1),
 			"drag " + Bag(2) + " " + Body(eInvBodyItem.ring2), "drag " + Bag(3) + " " + Body(eInvBodyItem.potion), "frames 2");
@@ -51,6 +51,14 @@ public class ItemsTests
 		Assert.Null(inv.body[(int)eInvBodyItem.helm]);
 		Assert.DoesNotContain(helm, inv.bag[0]);
 		Assert.Contains(Object.FindObjectOfType<floorLoot>().floorItems, l => l.Item == helm);
+		// a third ring dropped on the body outside the ring slots sends the first slot's ring to the bag, and its stats with it
+		int[] worn = Play.Hero().component.Select(c => c.value).ToArray();
+		play.Run("drag " + Bag(5) + " " + Body(eInvBodyItem.armor), "frames 2");
+		Assert.Same(ring3, inv.body[(int)eInvBodyItem.ring1]);
+		Assert.Same(ring2, inv.bag[0][5]);
+		play.Run("drag " + Body(eInvBodyItem.ring1) + " " + Bag(6), "drag " + Bag(5) + " " + Body(eInvBodyItem.ring1), "frames 2");
+		Assert.Same(ring2, inv.body[(int)eInvBodyItem.ring1]);
+		Assert.Equal(worn, Play.Hero().component.Select(c => c.value));
 	}
 
 	// The open store's items, read from GUI_merchant's store list.
@@ -126,6 +134,10 @@ public class ItemsTests
 		Assert.True(inv.gold > gold);
 		play.Run("tap 640 360", "frames 2");
 		Assert.False(play.Shows("texBtCraft"));
+		Assert.Same(made, inv.body[(int)eInvBodyItem.helm]);
+		// fifteen rings fill the crafting bag; the helm dragged onto it from the body finds no room and goes back on
+		for (int i = 0; i < 15; i++) inv.Drop2Bag(Play.Items().GetItem(eItemType.ring, eItemQuality.normalQ, 1));
+		play.TalkTo(Play.Npc("Crafter")).Run("press texCraftAll", "drag " + Body(eInvBodyItem.helm) + " 225 600", "frames 2");
 		Assert.Same(made, inv.body[(int)eInvBodyItem.helm]);
 	}
 

@@ -400,6 +400,7 @@ public class GUI_Inventory : MonoBehaviour {
 														playerControl.AddItem(tempMouseItem, true);
 														if(tempItem != null){
 															Drop2Bag(tempItem, initMousePos);
+															playerControl.RemoveItem(tempItem);
 														}
 													}
 												}
@@ -481,11 +482,15 @@ public class GUI_Inventory : MonoBehaviour {
 											}
 											else{
 												if(gameControl.guiInfo[10].on && craftingControl.rectWinBag.Contains(mousePosGUI())){
-													craftingControl.drop2Bag(tempMouseItem, mousePosGUI());
+													if(!craftingControl.drop2Bag(tempMouseItem, mousePosGUI())){
+														ReturnDraggedItem();
+													}
 												}
 												else{
 													if(gameControl.guiInfo[10].on && craftingControl.rectWindow.Contains(mousePosGUI())){
-														craftingControl.drop2Bag(tempMouseItem, Vector2.zero);
+														if(!craftingControl.drop2Bag(tempMouseItem, Vector2.zero)){
+															ReturnDraggedItem();
+														}
 													}
 													else{
 														lootControl.addToFloor(tempMouseItem, playerControl.transform.position, false);
@@ -1073,6 +1078,17 @@ public class GUI_Inventory : MonoBehaviour {
 						}
 					}
 				}
+	}
+
+	private void ReturnDraggedItem(){
+		if(mouseFromBody){
+			Drop2Body(tempMouseItem);
+			playerControl.AddItem(tempMouseItem, true);
+		}
+		else{
+			Drop2Bag(tempMouseItem);
+		}
+		gameControl.SfxPlay(eUIsoundType.cannotCarry, eUIspeakerType.ambient);
 	}
 
 	int GetSellValue(ItemClass newItem){
