@@ -158,7 +158,7 @@ public class GUI_Skilltree : MonoBehaviour {
 		for (int tI = 0; tI < skills.Length; tI++) {
 			foreach (SkillClass skill in skills[tI]) {
 				if (skill.skillType == eSkillType.active && skill.playerSkillType == skillType) {
-					return skill.lvl + GetItemSkillBonus(skill);
+					return skill.lvl + GetItemSkillBonus(skill) + allSkillsAdd[tI];
 				}
 			}
 		}
@@ -273,7 +273,7 @@ public class GUI_Skilltree : MonoBehaviour {
 	//active skills with a level (learned or from items), and the default attacks
 	bool CanEquip(SkillClass skill){
 		return skill != null && skill.skillType == eSkillType.active
-			&& (skill.lvl + GetItemSkillBonus(skill) > 0
+			&& (skill.lvl + GetItemSkillBonus(skill) + allSkillsAdd[(int)skill.skillTree] > 0
 				|| skill.playerSkillType == ePlayerSkillType.defaultMelee
 				|| skill.playerSkillType == ePlayerSkillType.defaultRanged);
 	}
