@@ -347,6 +347,8 @@ public class GUI_crafting : MonoBehaviour
                 }
             }
         }
+        this.bagItems.Remove(newItem);
+        this.CraftItem();
         return false;
     }
 
