@@ -887,7 +887,7 @@ public class Enemy_Control : MonoBehaviour {
 					// Check for Target change, where the path leads to, could need a new direction
 						Vector2Int newGoal = Dungeon_Control.Pos2Tile(AI.targetPosition);
 						// update my path ;)
-						if (AI.state == eEnemyState.goAgressive && newGoal != movement.oldTargetTile && AI.lineOfSightToTarget == true) {
+						if (AI.state == eEnemyState.rush && newGoal != movement.oldTargetTile && AI.lineOfSightToTarget == true) {
 							movement.oldTargetTile = newGoal;
 							List<Vector2Int> path = GetNewPath(newGoal);
 							if (path.Count > 0) {
@@ -1297,7 +1297,7 @@ public class Enemy_Control : MonoBehaviour {
 					if (Random.value < state[(int)eEnemyState.freeze].chance) {
 						freezeMesh.SetActive(true);
 						dotActive[(int)eDamageType.ice] = true;
-						AddModOverTime(eEnemyMod.attackSpeed, -30, dam.duration);
+						AddModOverTime(eEnemyMod.attackSpeed, 0.3f, dam.duration);
 						AddModOverTime(eEnemyMod.speed, -0.3f, dam.duration);
 						AI.frozen = true;
 					}
@@ -1339,10 +1339,10 @@ public class Enemy_Control : MonoBehaviour {
 			saveSmallDamage = 0;
 			if (remote.playerControl.AI.attackMode == eAttackMode.ranged) {
 				remote.gameControl.arcade.damTotalRanged += Mathf.Clamp(finalDam,0,life);
-				remote.gameControl.dungeon.stats.damageOutRanged += remote.gameControl.arcade.damTotalRanged;
+				remote.gameControl.dungeon.stats.damageOutRanged += Mathf.Clamp(finalDam,0,life);
 			} else {
 				remote.gameControl.arcade.damTotalMelee += Mathf.Clamp(finalDam,0,life);
-				remote.gameControl.dungeon.stats.damageOutMelee += remote.gameControl.arcade.damTotalMelee;
+				remote.gameControl.dungeon.stats.damageOutMelee += Mathf.Clamp(finalDam,0,life);
 			}
 			remote.gameControl.InitDamageMessage(transform.position,new DamageClass(damage.type,finalDam,0,0), crit);
 			life -= finalDam;
@@ -1488,7 +1488,7 @@ public class Enemy_Control : MonoBehaviour {
 			attack.damMagic = init.damMagic * modifier[(int)eEnemyMod.damMagic];
 		}
 		attack.rating = (int)(init.attackRating * modifier[(int)eEnemyMod.attackRating]);
-		attack.speed = (int)(init.attackSpeed * modifier[(int)eEnemyMod.attackSpeed]);
+		attack.speed = init.attackSpeed * modifier[(int)eEnemyMod.attackSpeed];
 		if (attack.speed < 0.2f) {
 			attack.speed = 0.2f;
 		}

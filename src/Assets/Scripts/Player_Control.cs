@@ -1898,7 +1898,7 @@ public class Player_Control : MonoBehaviour
                         for (int i = 0; i < remote.spawnControl.enemies[(int) eFaction.bad].Count; i++) {
                             if (remote.spawnControl.enemies[(int) eFaction.bad][i] != enemyToAttack && Vector3.Distance(enemyToAttack.transform.position,remote.spawnControl.enemies[(int) eFaction.bad][i].transform.position) <= newUserAttack.range) {
                                 if (newUserAttack.activeSkill == ePlayerSkillType.iceBolt) {
-                                    remote.spawnControl.enemies[(int) eFaction.bad][i].AddModOverTime(eEnemyMod.attackSpeed,-50f,3f,eAuraType.none);
+                                    remote.spawnControl.enemies[(int) eFaction.bad][i].AddModOverTime(eEnemyMod.attackSpeed,0.5f,3f,eAuraType.none);
                                     remote.spawnControl.enemies[(int) eFaction.bad][i].AddModOverTime(eEnemyMod.speed,-0.5f,3f,eAuraType.none);
                                 } else {
                                     listAttack.Add(remote.spawnControl.enemies[(int) eFaction.bad][i]);
