@@ -146,6 +146,8 @@ public static class FileIO                                  //file io methods...
 
     public static bool DeleteGameSettings()
     {
+        if (File.Exists(Application.persistentDataPath + "/settings.bak"))
+            File.Delete(Application.persistentDataPath + "/settings.bak");
         if (File.Exists(Application.persistentDataPath + "/settings.igd"))
         {
             File.Delete(Application.persistentDataPath + "/settings.igd");
@@ -234,6 +236,8 @@ public static class FileIO                                  //file io methods...
 
     public static bool DeleteStash()
     {
+        if (File.Exists(Application.persistentDataPath + "/Stash.bak"))
+            File.Delete(Application.persistentDataPath + "/Stash.bak");
         if (File.Exists(Application.persistentDataPath + "/Stash.igd"))
         {
             File.Delete(Application.persistentDataPath + "/Stash.igd");
@@ -340,6 +344,8 @@ public static class FileIO                                  //file io methods...
 
     public static bool DeleteArcadeGame(string name)
     {
+        if (File.Exists(Application.persistentDataPath + "/" + name + ".bak"))
+            File.Delete(Application.persistentDataPath + "/" + name + ".bak");
         if (File.Exists(Application.persistentDataPath + "/" + name + ".agd"))
         {
             File.Delete(Application.persistentDataPath + "/" + name + ".agd");
