@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The hero and combat (issue 6): moving, fighting, enemies, skills, potion, level-up and stats, death.
+// The hero and combat: moving, fighting, enemies, skills, potion, level-up and stats, death.
 public class HeroTests
 {
 	static Vector3 Screen(Vector3 world) { return GameObject.Find("GameCam").GetComponent<Camera>().WorldToScreenPoint(world); }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 7, continued: the healer and the identifier, met in the hub.
+// The healer and the identifier, met in the hub.
 public class MerchantsTests
 {
 	// The first bag slot, the potion slot and the store's last slot on the screen (origin bottom left), as GUI_Inventory and GUI_merchant lay them out.

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 8, continued: doors, auto-open, the monster shrine, quest triggers, the crafter, the hellgate, exits and trigger visuals.
+// Doors, auto-open, the monster shrine, quest triggers, the crafter, the hellgate, exits and trigger visuals.
 public class TriggerJobsTests
 {
 	static bool Playing(string clip) { return Play.Game().GetComponentsInChildren<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == clip); }
