@@ -205,7 +205,7 @@ namespace UnityEngine
 				if (pair.Key is Component c && !(c is Transform)) Serializer.CopyFields(c, pair.Value, map);
 			place?.Invoke(clone);
 			if (clone.activeInHierarchy) ActiveChanged(clone, true);
-			return original is GameObject ? (Object)clone : map[original];
+			return original is GameObject ? clone : map[original];
 		}
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
 		{
