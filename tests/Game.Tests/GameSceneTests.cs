@@ -26,11 +26,11 @@ public class GameSceneTests
 		Assert.Equal(eWeaponType.bow, body[(int)eInvBodyItem.ranged].wType);
 		Assert.Equal(eWeaponType.mace, body[(int)eInvBodyItem.melee].wType);
 		Assert.NotNull(body[(int)eInvBodyItem.potion]);
-		// their models in the hero's hand and holster slots (0: one hand, 3: bow)
+		// their models in the hero's hand and holster slots
 		Player_Control hero = Play.Hero();
 		Assert.DoesNotContain(play.log, l => l.Contains("no GameObject found"));
 		Assert.Equal("equip.melee_mace_01 holster.melee_mace_01 equip.ranged_bow_01 holster.ranged_bow_01", string.Join(" ",
-			new[] { hero.handWeapon[0], hero.holsterWeapon[0], hero.handWeapon[3], hero.holsterWeapon[3] }.SelectMany(slot => slot.transform.Cast<Transform>()).Select(t => t.name)));
+			new[] { hero.handWeapon[(int)eEquipType.oneHand], hero.holsterWeapon[(int)eEquipType.oneHand], hero.handWeapon[(int)eEquipType.bow], hero.holsterWeapon[(int)eEquipType.bow] }.SelectMany(slot => slot.transform.Cast<Transform>()).Select(t => t.name)));
 		Dungeon_Control dungeon = Object.FindObjectOfType<Dungeon_Control>();
 		Assert.Contains(dungeon.Sector, s => s != null);
 		Assert.True(Object.FindObjectsOfType<Enemy_Control>().Length > 0);

@@ -5,12 +5,12 @@ using Xunit;
 public class ItemsTests
 {
 	// Screen points (origin bottom left) of the inventory's bag slots and body slots, as GUI_Inventory lays them out.
-	static string Bag(int slot) { return (875 + slot % 5 * 90) + " " + (720 - (495 + slot / 5 * 90)); }
+	static string Bag(int slot) { return (875 + slot % 5 * 90) + " " + (Screen.height - (495 + slot / 5 * 90)); }
 	static string Body(eInvBodyItem part)
 	{
 		Rect r = new Rect[] { new(18, 18, 90, 90), new(342, 18, 90, 90), new(180, 18, 90, 90), new(18, 126, 90, 90), new(18, 234, 90, 180), new(342, 234, 90, 180),
 			new(180, 126, 90, 144), new(342, 126, 90, 90), new(90, 225, 72, 72), new(90, 306, 72, 72), new(180, 288, 90, 90), new(279, 306, 72, 72) }[(int)part];
-		return (int)(830 + r.x + r.width / 2) + " " + (int)(720 - r.y - r.height / 2);
+		return (int)(830 + r.x + r.width / 2) + " " + (int)(Screen.height - r.y - r.height / 2);
 	}
 	// The inventory opened from the HUD with the items given in its bag.
 	static Play OpenInventory(Play play, params ItemClass[] items)
@@ -70,7 +70,7 @@ public class ItemsTests
 		return store.bag[m.bagNumber].ToList();
 	}
 	// A merchant's slot on the screen (origin bottom left), as GUI_merchant lays out its 30 slots.
-	static string Store(int slot) { return (45 + slot % 5 * 90) + " " + (720 - (225 + slot / 5 * 90)); }
+	static string Store(int slot) { return (45 + slot % 5 * 90) + " " + (Screen.height - (225 + slot / 5 * 90)); }
 
 	[Fact]
 	public void TheBlacksmithSellsBuysAndRepairs()
@@ -147,7 +147,7 @@ public class ItemsTests
 		Play play = Play.Continue();
 		item_control items = Play.Items();
 		ItemClass worn = items.GetItem(eItemType.helm, eItemQuality.normalQ, 1);
-		ItemClass found = Enumerable.Range(0, 50).SelectMany(_ => items.ItemDrop(items.treasureType[10][0], 1)).First(i => !i.identified && i.type == eItemType.helm);
+		ItemClass found = Enumerable.Range(0, 50).SelectMany(_ => items.ItemDrop(items.treasureType[(int)eLootType.rareHelm][0], 1)).First(i => !i.identified && i.type == eItemType.helm);
 		OpenInventory(play, worn, found);
 		play.Run("drag " + Bag(0) + " " + Body(eInvBodyItem.helm), "tap " + Bag(1), "frames 2");
 		Assert.True(play.Shows("Inventory"));

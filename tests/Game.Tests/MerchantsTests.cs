@@ -36,7 +36,7 @@ public class MerchantsTests
 	{
 		Play play = Play.Continue(Play.Edit(s => s.gold = 15));
 		item_control items = Play.Items();
-		ItemClass[] found = Enumerable.Range(0, 50).SelectMany(_ => items.ItemDrop(items.treasureType[10][0], 1)).Where(i => !i.identified && !i.invBig).Take(2).ToArray();
+		ItemClass[] found = Enumerable.Range(0, 50).SelectMany(_ => items.ItemDrop(items.treasureType[(int)eLootType.rareHelm][0], 1)).Where(i => !i.identified && !i.invBig).Take(2).ToArray();
 		ItemClass first = found[0], second = found[1];
 		Play.Inventory().Drop2Bag(first);
 		Play.Inventory().Drop2Bag(second);

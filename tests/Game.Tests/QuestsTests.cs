@@ -22,7 +22,7 @@ public class QuestsTests
 		// two skeletons slain: the gold of that frame, and the follow-up
 		Play.Fight(play, () => Ids(eQuestList.open).Contains("q_champion") || (gold = Play.Inventory().gold) < 0);
 		Assert.Equal(gold + 50, Play.Inventory().gold);
-		Assert.Equal("Champion of Bones", Quests().questList[0][1].title);
+		Assert.Equal("Champion of Bones", Quests().questList[(int)eQuestList.open][1].title);
 
 		Play.Spawn("Skeleton", eEnemyQualityType.champion);
 		Play.Fight(play, () => Ids(eQuestList.closed).Contains("q_champion") || (skillPoints = hero.skillPointsAvaliable) + (statPoints = hero.statPoints.avaliable) + (lvl = hero.lvl) < 0);
