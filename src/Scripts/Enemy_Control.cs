@@ -233,19 +233,19 @@ public class Enemy_Control : MonoBehaviour {
 					corpseDownStart = Time.time;
 					if (remote.spawnControl.enemies[(int)eEnemyList.active].Count > 0) {
 						// search for the closest active enemy in sight. If he has "listenOtherDies=true" inform him about my dying
-						int selfIndex = 0; bool found = false; float closest = 5f;
+						int listenerIndex = 0; bool found = false; float closest = 5f;
 						for (int i = 0; i < remote.spawnControl.enemies[(int)eEnemyList.active].Count; i ++) {
 							float distance = Vector3.Distance(remote.spawnControl.enemies[(int)eEnemyList.active][i].transform.position, transform.position);
 							if (remote.spawnControl.enemies[(int)eEnemyList.active][i].AI.listenToOtherDied == true &&
 							    remote.spawnControl.enemies[(int)eEnemyList.active][i].CheckLineOfSight(transform.position) &&
 							    distance < closest) {
-								selfIndex = i;
+								listenerIndex = i;
 								closest = distance;
 								found = true;
 							}
 						}
 						if (found == true) {
-							remote.spawnControl.enemies[(int)eEnemyList.active][selfIndex].OtherEnemyDied(this);
+							remote.spawnControl.enemies[(int)eEnemyList.active][listenerIndex].OtherEnemyDied(this);
 						}
 					}
 				}
@@ -340,8 +340,7 @@ public class Enemy_Control : MonoBehaviour {
 
 		// Check for new goal or baitor
 		if (remote.dungeonControl.bait.active == true) {
-			bool lostisth = CheckLineOfSight(remote.dungeonControl.bait.pos);
-			if (lostisth == true) {
+			if (CheckLineOfSight(remote.dungeonControl.bait.pos) == true) {
 				AI.lineOfSightToTarget = true;
 				float dBait = Vector3.Distance(transform.position, remote.dungeonControl.bait.pos);
 				if (AI.lineOfSightToPlayer == true) {

@@ -3440,24 +3440,15 @@ public class Player_Control : MonoBehaviour
     }
 
 	public void sortAiDistance(List<Enemy_Control> aiList) {
-		System.Comparison<Enemy_Control> nameDescending = (arg1, arg2) => {
-			return Enemy_Control.CompareAIDistHP(arg1,arg2);
-		};
-		aiList.Sort(nameDescending);
+		aiList.Sort(Enemy_Control.CompareAIDistHP);
 	}
 
 	public void sortAiLowLife(List<Enemy_Control> aiList) {
-		System.Comparison<Enemy_Control> nameDescending = (arg1, arg2) => {
-			return Enemy_Control.CompareAILife(arg1,arg2);
-		};
-		aiList.Sort(nameDescending);
+		aiList.Sort(Enemy_Control.CompareAILife);
 	}
 
 	public void sortAiWeight(List<Enemy_Control> aiList) {
-		System.Comparison<Enemy_Control> nameDescending = (arg1, arg2) => {
- 			return Enemy_Control.CompareWeight(arg1,arg2);
-		};
-		aiList.Sort(nameDescending);
+		aiList.Sort(Enemy_Control.CompareWeight);
 	}
     #endregion
 }

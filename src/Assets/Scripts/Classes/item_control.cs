@@ -485,7 +485,7 @@ public class item_control : MonoBehaviour {
 	#region GET COMPONENT-LIST FOR ITEM
 	private List<ItemComponent> GetComponents(BaseItemClass item)
 	{
-		List<ItemComponent> files = new List<ItemComponent>();
+		List<ItemComponent> components = new List<ItemComponent>();
 
 		// Setup component-list - also to catch failed property connections
 		switch(item.type) {
@@ -493,38 +493,38 @@ public class item_control : MonoBehaviour {
 		case eItemType.helm:
 		case eItemType.gloves:
 		case eItemType.boots:
-			files.Add (new ItemComponent(eItemCompType.Item_durability	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_defAdd		,0));
-			files.Add (new ItemComponent(eItemCompType.Item_defProc		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_durability	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_defAdd		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_defProc		,0));
 			break;
 		case eItemType.shield:
-			files.Add (new ItemComponent(eItemCompType.Item_durability	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_defAdd		,0));
-			files.Add (new ItemComponent(eItemCompType.Item_defProc		,0));
-			files.Add (new ItemComponent(eItemCompType.Item_blockChance	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_blockRate	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_durability	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_defAdd		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_defProc		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_blockChance	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_blockRate	,0));
 			break;
 		case eItemType.potion:
-			files.Add (new ItemComponent(eItemCompType.Item_potionMax	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_PotionReg	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_PotionPort	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_potionMax	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_PotionReg	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_PotionPort	,0));
 			break;
 		case eItemType.melee:
 		case eItemType.ranged:
-			files.Add (new ItemComponent(eItemCompType.Item_durability	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_damMinAdd	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_damMaxAdd	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_damAdd		,0));
-			files.Add (new ItemComponent(eItemCompType.Item_damProc		,0));
-			files.Add (new ItemComponent(eItemCompType.Item_aSpeed		,0));
-			files.Add (new ItemComponent(eItemCompType.Item_damFire		,0));
-			files.Add (new ItemComponent(eItemCompType.Item_DamPoison	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_bleedChance	,0));
-			files.Add (new ItemComponent(eItemCompType.Item_damIce		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_durability	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_damMinAdd	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_damMaxAdd	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_damAdd		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_damProc		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_aSpeed		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_damFire		,0));
+			components.Add (new ItemComponent(eItemCompType.Item_DamPoison	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_bleedChance	,0));
+			components.Add (new ItemComponent(eItemCompType.Item_damIce		,0));
 			break;
 		}
 
-		return files;
+		return components;
 	}
 	#endregion
 	

@@ -711,7 +711,7 @@ public class GUI_merchant : MonoBehaviour {
 
 	public void RepairOne(ItemClass itemToRepair) {
 		bool okRepair = false;
-		bool noMoney = false;
+		bool fullyRepaired = false;
 		int repairCostPerDurability = GetRepairCostPerDurability(itemToRepair);
 		int counter = (int)(itemToRepair.maxDurability-itemToRepair.durability);
 		if (counter == 0) {
@@ -726,7 +726,7 @@ public class GUI_merchant : MonoBehaviour {
 				}
 				okRepair = true;
 				if (i == counter-1) {
-					noMoney = true;
+					fullyRepaired = true;
 				}
 			} else {
 				break;
@@ -735,7 +735,7 @@ public class GUI_merchant : MonoBehaviour {
 		if(okRepair) {
 			gameControl.SfxPlay(eUIsoundType.repair, eUIspeakerType.ambient);
 		}
-		if (noMoney) {
+		if (fullyRepaired) {
 			itemToRepair.durability = itemToRepair.maxDurability;
 		}
 	}

@@ -318,21 +318,21 @@ public class Quest_Manager : MonoBehaviour {
         questsToExecute.Clear();
         for (int i = 0; i < questList[(int)eQuestList.open].Count; i++) {
             if (questList[(int)eQuestList.open][i].questEvent.eventID == newEvent.eventID) {
-                bool questFinished = true;
+                bool noMatch = true;
                 switch (newEvent.eventID) {
                     case eEventID.dungeonLoaded:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonExitUsed:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonEntryUsed:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonEntityTriggered:
@@ -340,57 +340,57 @@ public class Quest_Manager : MonoBehaviour {
                             if (questList[(int)eQuestList.open][i].actionCount > 0) {
                                 questList[(int)eQuestList.open][i].counter++;
                                 if (questList[(int)eQuestList.open][i].counter >= questList[(int)eQuestList.open][i].actionCount) {
-                                    questFinished = false;
+                                    noMatch = false;
                                 }
                             }
                             else {
-                                questFinished = false;
+                                noMatch = false;
                             }
                         }
                         break;
                     case eEventID.dungeonEntitySpawned:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon && questList[(int)eQuestList.open][i].questEvent.entityID == newEvent.entityID) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonEntityFound:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon && questList[(int)eQuestList.open][i].questEvent.entityID == newEvent.entityID) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonEntityAttacked:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon && questList[(int)eQuestList.open][i].questEvent.entityID == newEvent.entityID) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonEntityKilled:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon && questList[(int)eQuestList.open][i].questEvent.entityID == newEvent.entityID) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonNPCTriggered:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon && questList[(int)eQuestList.open][i].questEvent.npc == newEvent.npc) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonKilledAllEnemies:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonOpenedAllChest:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonFloorNoLootOnUnload:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.dungeonExploreAll:
                         if (questList[(int)eQuestList.open][i].questEvent.dungeon == newEvent.dungeon) {
-                            questFinished = false;
+                            noMatch = false;
                         }
                         break;
                     case eEventID.triggerTriggered:
@@ -400,16 +400,16 @@ public class Quest_Manager : MonoBehaviour {
                                     if (questList[(int)eQuestList.open][i].actionCount > 0) {
                                         questList[(int)eQuestList.open][i].counter++;
                                         if (questList[(int)eQuestList.open][i].counter >= questList[(int)eQuestList.open][i].actionCount) {
-                                            questFinished = false;
+                                            noMatch = false;
                                         }
                                     }
                                     else {
-                                        questFinished = false;
+                                        noMatch = false;
                                     }
                                 }
                             }
                             else {
-                                questFinished = false;
+                                noMatch = false;
                             }
                         }
                         break;
@@ -418,11 +418,11 @@ public class Quest_Manager : MonoBehaviour {
                             if (questList[(int)eQuestList.open][i].actionCount > 0) {
                                 questList[(int)eQuestList.open][i].counter++;
                                 if (questList[(int)eQuestList.open][i].counter >= questList[(int)eQuestList.open][i].actionCount) {
-                                    questFinished = false;
+                                    noMatch = false;
                                 }
                             }
                             else {
-                                questFinished = false;
+                                noMatch = false;
                             }
                         }
                         break;
@@ -431,11 +431,11 @@ public class Quest_Manager : MonoBehaviour {
                             if (questList[(int)eQuestList.open][i].actionCount > 0) {
                                 questList[(int)eQuestList.open][i].counter++;
                                 if (questList[(int)eQuestList.open][i].counter >= questList[(int)eQuestList.open][i].actionCount) {
-                                    questFinished = false;
+                                    noMatch = false;
                                 }
                             }
                             else {
-                                questFinished = false;
+                                noMatch = false;
                             }
                         }
                         break;
@@ -444,11 +444,11 @@ public class Quest_Manager : MonoBehaviour {
                             if (questList[(int)eQuestList.open][i].actionCount > 0) {
                                 questList[(int)eQuestList.open][i].counter++;
                                 if (questList[(int)eQuestList.open][i].counter >= questList[(int)eQuestList.open][i].actionCount) {
-                                    questFinished = false;
+                                    noMatch = false;
                                 }
                             }
                             else {
-                                questFinished = false;
+                                noMatch = false;
                             }
                         }
                         break;
@@ -457,16 +457,16 @@ public class Quest_Manager : MonoBehaviour {
                             if (questList[(int)eQuestList.open][i].actionCount > 0) {
                                 questList[(int)eQuestList.open][i].counter++;
                                 if (questList[(int)eQuestList.open][i].counter >= questList[(int)eQuestList.open][i].actionCount) {
-                                    questFinished = false;
+                                    noMatch = false;
                                 }
                             }
                             else {
-                                questFinished = false;
+                                noMatch = false;
                             }
                         }
                         break;
                 }
-                if (!questFinished) {
+                if (!noMatch) {
                     questsToExecute.Add(questList[(int)eQuestList.open][i]);
                 }
             }
@@ -1039,11 +1039,11 @@ public class Quest_Manager : MonoBehaviour {
     }
 
     void DropLoot(TreasureClass TC, int lvl, Vector3 pos) {
-        List<ItemClass> gold = new List<ItemClass>();
-        gold = remote.itemControl.ItemDrop(TC, lvl, false, false);
+        List<ItemClass> dropList = new List<ItemClass>();
+        dropList = remote.itemControl.ItemDrop(TC, lvl, false, false);
 
-        if (gold.Count > 0) {
-            foreach (ItemClass item in gold) {
+        if (dropList.Count > 0) {
+            foreach (ItemClass item in dropList) {
                 remote.lootControl.addToFloor(item, new Vector3(Random.Range(0.25f, 1f) + pos.x, 0.01f, Random.Range(-1f, -0.25f) + pos.z));
             }
         }

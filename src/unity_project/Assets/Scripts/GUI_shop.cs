@@ -1027,11 +1027,11 @@ public class GUI_shop : MonoBehaviour {
                         GUI.Label(shopItem[i].rectPrice, " \nwatch Ad", "bold_center");
                     }
                     else { // cooldown, show remaning Time
-                        System.TimeSpan big = gameSettings.showAdLastTime[(int)shopItem[i].showAdType].AddSeconds(showAdDelay[(int)shopItem[i].showAdType]).Subtract(System.DateTime.Now);
+                        System.TimeSpan timeLeft = gameSettings.showAdLastTime[(int)shopItem[i].showAdType].AddSeconds(showAdDelay[(int)shopItem[i].showAdType]).Subtract(System.DateTime.Now);
                         GUI.color = Color.black;
-                        GUI.Label(shopItem[i].rectPriceShadow, String.Format("avaliable\nin {0}:{1:00}", big.Minutes,big.Seconds), "bold_center");
+                        GUI.Label(shopItem[i].rectPriceShadow, String.Format("avaliable\nin {0}:{1:00}", timeLeft.Minutes,timeLeft.Seconds), "bold_center");
                         GUI.color = colorShopPrice;
-                        GUI.Label(shopItem[i].rectPrice, String.Format("avaliable\nin {0}:{1:00}", big.Minutes,big.Seconds), "bold_center");
+                        GUI.Label(shopItem[i].rectPrice, String.Format("avaliable\nin {0}:{1:00}", timeLeft.Minutes,timeLeft.Seconds), "bold_center");
                     }
                 }
                 else {
