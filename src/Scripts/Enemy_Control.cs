@@ -1631,7 +1631,7 @@ public class Enemy_Control : MonoBehaviour {
 		goBuff = new GameObject[remote.spawnControl.buffFX.Length];
 		buffFX = new ParticleSystem[remote.spawnControl.buffFX.Length];
 		for (int i = 0; i < remote.spawnControl.buffFX.Length; i ++) {
-			goBuff[i] = Instantiate(remote.spawnControl.buffFX[i]) as GameObject;
+			goBuff[i] = Instantiate(remote.spawnControl.buffFX[i]);
 			goBuff[i].transform.parent = goBuffFX.transform;
 			goBuff[i].transform.localPosition = Vector3.zero;
 			buffFX[i] = goBuff[i].transform.GetComponent<ParticleSystem>();
@@ -1658,8 +1658,8 @@ public class Enemy_Control : MonoBehaviour {
 		if (string.IsNullOrEmpty(nameID)) {
 			nameID = monClass.NameID;
 		}
-		xp = (int)((float)xp * monClass.experience);
-		xp = (int)((float)xp * qualityScale.experience);
+		xp = (int)(xp * monClass.experience);
+		xp = (int)(xp * qualityScale.experience);
 		lifeMax *= Random.Range(monClass.lifeMin, monClass.lifeMax);
 		lifeMax *= qualityScale.life;
 		life = lifeMax;

@@ -165,9 +165,7 @@ public class playerStats : MonoBehaviour
     }
     Vector2 MousePosGUI()
     {
-        Vector2 vec = new Vector2( Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-
-        return vec;
+        return new Vector2( Input.mousePosition.x, Screen.height - Input.mousePosition.y);
     }
 
 

@@ -572,7 +572,7 @@ public class GUI_GameSettings : MonoBehaviour
 		thisAudio[(int)mixer].outputAudioMixerGroup.audioMixer.SetFloat(mixerName[(int)mixer],  (audioVolume[(int)mixer]*100f)-80f);
 		if (audioVolume[(int)mixer]>0)
 		{
-			if ((int)mixer==(int)eAudioMixerType.Master)
+			if (mixer==eAudioMixerType.Master)
 			{
 				for (int i=1; i<5; i++)
 				{

@@ -697,8 +697,7 @@ public class GUI_Inventory : MonoBehaviour {
 	}
 	
 	Vector2 Bag2Pos(int bagPos){
-		Vector2 tempPos = new Vector2(Screen.width - (5-bagPos%5)*boxSide, 5*boxSide + (int)(bagPos/5)*boxSide );
-		return tempPos;
+		return new Vector2(Screen.width - (5-bagPos%5)*boxSide, 5*boxSide + (bagPos/5)*boxSide );
 	}
 
 	public void DropBagToFloor(int bagIndex){

@@ -353,8 +353,7 @@ public class GUI_crafting : MonoBehaviour
     }
 
     public Vector2 Bag2Pos(int bagPos) {
-        Vector2 pos = new Vector2(Screen.width - ((5 - bagPos % 5) * boxSide), 5 * boxSide + (bagPos / 5) * boxSide);
-        return pos;
+        return new Vector2(Screen.width - ((5 - bagPos % 5) * boxSide), 5 * boxSide + (bagPos / 5) * boxSide);
     }
 
     public void EnableGUI() {

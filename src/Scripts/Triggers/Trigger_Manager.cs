@@ -669,7 +669,7 @@ public class Trigger_Manager : MonoBehaviour
 
                     TreasureClass[] useTC = itemControl.treasureType[(int) lootType];
                     int TCPick = Mathf.Clamp(
-                        Mathf.FloorToInt((float) trigger.spawnLvl / 40f * useTC.Length), 0,
+                        Mathf.FloorToInt(trigger.spawnLvl / 40f * useTC.Length), 0,
                         useTC.Length - 1);
                     trigger.TC[0] = useTC[TCPick];
 
@@ -747,7 +747,7 @@ public class Trigger_Manager : MonoBehaviour
 
                     TreasureClass[] useTC = itemControl.treasureType[(int) lootType];
                     int TCPick = Mathf.Clamp(
-                        Mathf.FloorToInt((float) trigger.spawnLvl / 40f * useTC.Length), 0,
+                        Mathf.FloorToInt(trigger.spawnLvl / 40f * useTC.Length), 0,
                         useTC.Length - 1);
                     trigger.TC[0] = useTC[TCPick];
 

@@ -731,7 +731,7 @@ public class GUI_DungeonReward : MonoBehaviour {
 				
 				// Time
 				dungeonRatingList[0].count = 0.0f;
-				dungeonRatingList[0].value = (float) gameControl.dungeon.stats.playtime;
+				dungeonRatingList[0].value = gameControl.dungeon.stats.playtime;
 				dungeonRatingList[0].countSpeed = dungeonRatingList[0].value;
 				dungeonRatingList[0].maxValue = gameControl.dungeon.stats.averagePlayTime;
 				dungeonRatingList[0].rating = (Mathf.Clamp((dungeonRatingList[0].maxValue / dungeonRatingList[0].value), 0.01f, 1.99f) / 2) * tierUpWeight[0].weight;
@@ -785,7 +785,7 @@ public class GUI_DungeonReward : MonoBehaviour {
 				dungeonRatingList[5].count = 0.0f;
 				
 				float damStatA = gameControl.dungeon.stats.attackMelee  + gameControl.dungeon.stats.attackRanged + 1;
-				float damStatB = 0.5f + ((float) gameControl.dungeon.stats.attackRanged / damStatA / 2);
+				float damStatB = 0.5f + (gameControl.dungeon.stats.attackRanged / damStatA / 2);
 				
 				int damStatD = 1;
 				damStatD += gameControl.dungeon.stats.killedEnemies[0];

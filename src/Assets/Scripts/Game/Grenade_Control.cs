@@ -136,7 +136,7 @@ public class Grenade_Control : MonoBehaviour
             float damage    = grenadeList[i].damage;      // is in percent !!!  normally enemy set it up as attack value * damageMul
             float life      = grenadeList[i].life;
             float duration  = grenadeList[i].duration;    // damage for tileEffect
-            int   range     = (int)grenadeList[i].range;
+            int   range     = grenadeList[i].range;
 
             switch (grenadeList[i].type)
             {
@@ -295,8 +295,7 @@ public class Grenade_Control : MonoBehaviour
   {
     Vector2 a2 = new Vector2(a.x, a.z);
     Vector2 b2 = new Vector2(b.x, b.z);
-    Vector2 c = b2 - a2;
-    return c.normalized;
+    return (b2 - a2).normalized;
   }
 
   private void   EnlargeGrenadeStack(eGrenadeType type)

@@ -112,8 +112,7 @@ public class Spawn_Control : MonoBehaviour {
   }
 
   private void sortAiDistance(List<Enemy_Control> aiList) {
-    Comparison<Enemy_Control> sortcode = new Comparison<Enemy_Control>(Enemy_Control.CompareAIDist);
-    aiList.Sort(sortcode);
+    aiList.Sort(Enemy_Control.CompareAIDist);
   }
 
   public void AddToEnemyList(eEnemyList type, Enemy_Control enemy) {
@@ -327,12 +326,12 @@ public class Spawn_Control : MonoBehaviour {
       c.lvl = spawn.lvl;
       c.auraType = spawn.auraType;
 
-      c.xp = enemyStatTable.experience[(int)spawn.lvl];
-      c.lifeMax = enemyStatTable.life[(int)spawn.lvl] * enemyHpBonusOnDiff[(int)gameControl.arcade.difficulty];
-      c.init.damMin = enemyStatTable.damage[(int)spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
-      c.init.damMax = enemyStatTable.damage[(int)spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
-      c.init.attackRating = (int)(enemyStatTable.attackRating[(int)spawn.lvl] * enemyAttackBonusOnDiff[(int)gameControl.arcade.difficulty]);
-      c.init.defense = (int)(enemyStatTable.defense[(int)spawn.lvl] * enemyDefenseBonusOnDiff[(int)gameControl.arcade.difficulty]);
+      c.xp = enemyStatTable.experience[spawn.lvl];
+      c.lifeMax = enemyStatTable.life[spawn.lvl] * enemyHpBonusOnDiff[(int)gameControl.arcade.difficulty];
+      c.init.damMin = enemyStatTable.damage[spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
+      c.init.damMax = enemyStatTable.damage[spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
+      c.init.attackRating = (int)(enemyStatTable.attackRating[spawn.lvl] * enemyAttackBonusOnDiff[(int)gameControl.arcade.difficulty]);
+      c.init.defense = (int)(enemyStatTable.defense[spawn.lvl] * enemyDefenseBonusOnDiff[(int)gameControl.arcade.difficulty]);
 
       c.resurrected = true;
       c.Initialize(playerControl, missControl, enemyQuality[(int)c.quality]);
@@ -374,12 +373,12 @@ public class Spawn_Control : MonoBehaviour {
         e.lvl = spawn.lvl;
         e.auraType = spawn.auraType;
 
-        e.xp = enemyStatTable.experience[(int)spawn.lvl];
-        e.lifeMax = enemyStatTable.life[(int)spawn.lvl] * enemyHpBonusOnDiff[(int)gameControl.arcade.difficulty];
-        e.init.damMin = enemyStatTable.damage[(int)spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
-        e.init.damMax = enemyStatTable.damage[(int)spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
-        e.init.attackRating = (int)(enemyStatTable.attackRating[(int)spawn.lvl] * enemyAttackBonusOnDiff[(int)gameControl.arcade.difficulty]);
-        e.init.defense = (int)(enemyStatTable.defense[(int)spawn.lvl] * enemyDefenseBonusOnDiff[(int)gameControl.arcade.difficulty]);
+        e.xp = enemyStatTable.experience[spawn.lvl];
+        e.lifeMax = enemyStatTable.life[spawn.lvl] * enemyHpBonusOnDiff[(int)gameControl.arcade.difficulty];
+        e.init.damMin = enemyStatTable.damage[spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
+        e.init.damMax = enemyStatTable.damage[spawn.lvl] * enemyDamBonusOnDiff[(int)gameControl.arcade.difficulty];
+        e.init.attackRating = (int)(enemyStatTable.attackRating[spawn.lvl] * enemyAttackBonusOnDiff[(int)gameControl.arcade.difficulty]);
+        e.init.defense = (int)(enemyStatTable.defense[spawn.lvl] * enemyDefenseBonusOnDiff[(int)gameControl.arcade.difficulty]);
 
         e.Initialize(playerControl, missControl, enemyQuality[(int)e.quality]);
 
@@ -401,7 +400,7 @@ public class Spawn_Control : MonoBehaviour {
   private Enemy_Control AdjustSpecialEnemy(Enemy_Control enemy) {
     Enemy_Control newEnemy = enemy;
 
-    if ((int)newEnemy.quality == (int)eEnemyQualityType.normal) {
+    if (newEnemy.quality == eEnemyQualityType.normal) {
       return newEnemy;
     }
 

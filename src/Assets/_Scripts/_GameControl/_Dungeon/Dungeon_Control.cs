@@ -534,7 +534,7 @@ public class Dungeon_Control : MonoBehaviour
             }
             floorLoot.transform.parent = Sector[Pos2Sector(floorLoot.transform.position)].VIS.transform;
             floorLoot.GetComponentInChildren<Renderer>().material.mainTexture = floorLootControl.floorItems[i].Item.icon;
-            floorLoot.transform.localScale = new Vector3((float)floorLootControl.floorItems[i].Item.icon.width * floorLootControl.floorItems[i].Item.iconSize / 150f, 1f, (float)floorLootControl.floorItems[i].Item.icon.height * floorLootControl.floorItems[i].Item.iconSize / 150f);
+            floorLoot.transform.localScale = new Vector3(floorLootControl.floorItems[i].Item.icon.width * floorLootControl.floorItems[i].Item.iconSize / 150f, 1f, floorLootControl.floorItems[i].Item.icon.height * floorLootControl.floorItems[i].Item.iconSize / 150f);
             floorLootControl.floorItems[i].body = floorLoot;
             floorLootControl.floorItems[i].body.SetActive(gameControl.gameSettings.showFloorLoot);
 
@@ -1485,7 +1485,7 @@ public class Dungeon_Control : MonoBehaviour
                 }
                 else
                 {
-                    gameControl.dungeon.enemyGroup[e].percent = 1f / (float)gameControl.dungeon.enemyGroup.Length;
+                    gameControl.dungeon.enemyGroup[e].percent = 1f / gameControl.dungeon.enemyGroup.Length;
                 }
             }
             int rareCount = 0;
@@ -2013,8 +2013,7 @@ public class Dungeon_Control : MonoBehaviour
             {
                 newStuff.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
             }
-            Vector3 newPos = Tile2Pos(new Vector2Int(pos.x, pos.y), true);
-            newStuff.transform.position = newPos;
+            newStuff.transform.position = Tile2Pos(pos, true);
             newStuff.transform.parent = Sector[tileMap[pos.x, pos.y].sector].VIS.transform;
         }
     }
@@ -2495,8 +2494,7 @@ public class Dungeon_Control : MonoBehaviour
 
     public void sortNodeF(List<NodeClass> nodeList)
     {
-        System.Comparison<NodeClass> compareNode = new System.Comparison<NodeClass>(NodeClass.CompareNodeF);
-        nodeList.Sort(compareNode);
+        nodeList.Sort(NodeClass.CompareNodeF);
     }
     #endregion
 }
