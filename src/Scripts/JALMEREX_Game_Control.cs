@@ -320,7 +320,7 @@ public class Game_Control : MonoBehaviour
         {
             guiInfo[i].mode = (eGuiMode)i;
         }
-        guiInfo[0].on = true;
+        guiInfo[(int)eGuiMode.none].on = true;
 
         remote.shopControl = InstanceFinder.Find<GUI_shop>();
         remote.lootControl = InstanceFinder.Find<floorLoot>();
@@ -394,7 +394,7 @@ public class Game_Control : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (guiInfo[0].on && LevelLoadingEvent.dungeonIsReadyToPlay && !remote.shopControl.guiActive)
+        if (guiInfo[(int)eGuiMode.none].on && LevelLoadingEvent.dungeonIsReadyToPlay && !remote.shopControl.guiActive)
         {
             if (!infoActive)
             {
@@ -417,7 +417,7 @@ public class Game_Control : MonoBehaviour
             }
         }
 
-        if (gameSettings.showFps || guiInfo[6].on)
+        if (gameSettings.showFps || guiInfo[(int)eGuiMode.options].on)
         {
             fpsCount++;
             if (Time.realtimeSinceStartup - fpsLastTime >= 0.2f)
@@ -501,7 +501,7 @@ public class Game_Control : MonoBehaviour
             GUI.DrawTexture(new Rect(rectLoadingBarFill.xMin, rectLoadingBarFill.yMin, rectLoadingBarFill.width * loadingBarScale, rectLoadingBarFill.height), texLoadingBarFill, ScaleMode.StretchToFill, true);
             GUI.DrawTexture(rectLoadingBar, texLoadingBarFrame, ScaleMode.StretchToFill, true);
         }        
-        else if (LevelLoadingEvent.dungeonIsReadyToPlay && guiInfo[0].on && !remote.shopControl.guiActive)
+        else if (LevelLoadingEvent.dungeonIsReadyToPlay && guiInfo[(int)eGuiMode.none].on && !remote.shopControl.guiActive)
         {
             if (Event.current.type == EventType.repaint)
             {

@@ -368,7 +368,7 @@ public class GUI_stash : MonoBehaviour {
 			GUI.depth=5;
 			
 		//randfällige Bugs beheben:
-			if(gameControl.guiInfo[1].on==false) { //if stash is open, have to open inv, too.
+			if(gameControl.guiInfo[(int)eGuiMode.inventory].on==false) { //if stash is open, have to open inv, too.
 				gameControl.setGUI(eGuiMode.inventory,true); //objects have to be activated, if opened as child not from the original object -> bad to cascade
 			}
 

@@ -93,7 +93,7 @@ public class GUI_target : MonoBehaviour {
 	}
 
 	void Update() {
-		if(gameControl.allEnemiesSleep || gameControl.guiInfo[4].on || gameControl.guiInfo[6].on) {return;}
+		if(gameControl.allEnemiesSleep || gameControl.guiInfo[(int)eGuiMode.skills].on || gameControl.guiInfo[(int)eGuiMode.options].on) {return;}
 
 		if(enemy!=null) {
 			if(enemy!=lastEnemy  || enemy.life!=oldLife) {
@@ -113,7 +113,7 @@ public class GUI_target : MonoBehaviour {
 	}
 
 	void OnGUI() {
-		if(Event.current.type!=EventType.Repaint || gameControl.allEnemiesSleep || gameControl.guiInfo[4].on || gameControl.guiInfo[6].on) {return;}
+		if(Event.current.type!=EventType.Repaint || gameControl.allEnemiesSleep || gameControl.guiInfo[(int)eGuiMode.skills].on || gameControl.guiInfo[(int)eGuiMode.options].on) {return;}
 
 		if(enemy!=null) {
 			GUI.skin=guiSkinIblis;

@@ -955,14 +955,14 @@ public class Player_Control : MonoBehaviour
         newEvent.npc = AI.targetNPC;
         newEvent.dungeon = remote.gameControl.dungeon;
         remote.questControl.EventListener(newEvent);
-        if (remote.gameControl.guiInfo[0].on && AI.targetNPC.npcFunction == eNPCFunction.merchant) {
+        if (remote.gameControl.guiInfo[(int)eGuiMode.none].on && AI.targetNPC.npcFunction == eNPCFunction.merchant) {
             AI.targetNPC.animator.SetTrigger("idle");
             AI.targetNPC.AI.state = eNPCState.talkWithPlayer;
             AI.targetNPC.AI.idleStart = Time.time;
             remote.merchantControl.OpenStore(AI.targetNPC,lvl);
             remote.merchantControl.waitMouseUp = true;
 			remote.gameControl.setGUI(eGuiMode.merchant,true);
-        } else if (remote.gameControl.guiInfo[0].on && AI.targetNPC.npcFunction == eNPCFunction.crafter) {
+        } else if (remote.gameControl.guiInfo[(int)eGuiMode.none].on && AI.targetNPC.npcFunction == eNPCFunction.crafter) {
 			remote.gameControl.setGUI(eGuiMode.crafting,true);
             remote.gameControl.setGUI(eGuiMode.inventory,true);
         }

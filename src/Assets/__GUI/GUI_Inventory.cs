@@ -279,7 +279,7 @@ public class GUI_Inventory : MonoBehaviour {
 								waitForMouseDownInfo = false;
 								waitForMouseDownCompare = true;
 
-								if(gameControl.guiInfo[8].on && merchantControl.merchantType == eMerchantType.blacksmith){
+								if(gameControl.guiInfo[(int)eGuiMode.merchant].on && merchantControl.merchantType == eMerchantType.blacksmith){
 									merchantControl.repair1Cost = (tempMouseItem.maxDurability - (int)tempMouseItem.durability) * merchantControl.GetRepairCostPerDurability(tempMouseItem);
 								}
 
@@ -295,7 +295,7 @@ public class GUI_Inventory : MonoBehaviour {
 
 								if(repairMode && tempMouseItem.durability < tempMouseItem.maxDurability){
 									merchantControl.RepairOne(tempMouseItem);
-									if(gameControl.guiInfo[8].on  && merchantControl.merchantType == eMerchantType.blacksmith){
+									if(gameControl.guiInfo[(int)eGuiMode.merchant].on  && merchantControl.merchantType == eMerchantType.blacksmith){
 										merchantControl.repair1Cost = 0;
 									}
 
@@ -306,13 +306,13 @@ public class GUI_Inventory : MonoBehaviour {
 								}
 								else{
 									if(identifyMode && !tempMouseItem.identified){
-										if(gameControl.guiInfo[8].on && merchantControl.identifyMode && gold >= merchantControl.identifyCostOne){
+										if(gameControl.guiInfo[(int)eGuiMode.merchant].on && merchantControl.identifyMode && gold >= merchantControl.identifyCostOne){
 											tempMouseItem = itemControl.IdentifyItem(tempMouseItem);
 											gameControl.SfxPlay(eUIsoundType.identifyItem, eUIspeakerType.ambient);
 											gold -= merchantControl.identifyCostOne;
 											if(GetCountIdentify() == 0){
 												identifyMode = false;
-												if(gameControl.guiInfo[8].on && merchantControl.identifyMode){
+												if(gameControl.guiInfo[(int)eGuiMode.merchant].on && merchantControl.identifyMode){
 													merchantControl.identifyMode = false;
 												}
 											}
@@ -340,7 +340,7 @@ public class GUI_Inventory : MonoBehaviour {
 							}
 							
 							if(Vector2.Distance(initMousePos, mousePosGUI()) > boxSide/5){
-								if(gameControl.guiInfo[8].on && merchantControl.merchantType == eMerchantType.blacksmith){
+								if(gameControl.guiInfo[(int)eGuiMode.merchant].on && merchantControl.merchantType == eMerchantType.blacksmith){
 									merchantControl.repair1Cost = 0;
 								}
 
@@ -363,7 +363,7 @@ public class GUI_Inventory : MonoBehaviour {
 						}
 
 						if(Input.GetMouseButtonUp(0)){
-							if(gameControl.guiInfo[8].on && merchantControl.merchantType == eMerchantType.blacksmith){
+							if(gameControl.guiInfo[(int)eGuiMode.merchant].on && merchantControl.merchantType == eMerchantType.blacksmith){
 								merchantControl.repair1Cost = 0;
 							}
 
@@ -460,7 +460,7 @@ public class GUI_Inventory : MonoBehaviour {
 										}
 									}
 									else{
-										if(gameControl.guiInfo[7].on && stashControl.rectWindow.Contains(mousePosGUI())){
+										if(gameControl.guiInfo[(int)eGuiMode.stash].on && stashControl.rectWindow.Contains(mousePosGUI())){
 											if(!stashControl.Drop2Bag(tempMouseItem, mousePosGUI())){
 												if(mouseFromBody){
 													Drop2Body(tempMouseItem);
@@ -472,7 +472,7 @@ public class GUI_Inventory : MonoBehaviour {
 												gameControl.SfxPlay(eUIsoundType.cannotCarry, eUIspeakerType.ambient);
 											}
 										} else {
-											if(gameControl.guiInfo[8].on && merchantControl.rectWinBag.Contains(mousePosGUI())){
+											if(gameControl.guiInfo[(int)eGuiMode.merchant].on && merchantControl.rectWinBag.Contains(mousePosGUI())){
 												tempMouseItem.priceBuy = tempMouseItem.priceSell;
 												tempMouseItem.priceGambler = tempMouseItem.priceSell;
 												tempMouseItem.resold = true;
@@ -481,13 +481,13 @@ public class GUI_Inventory : MonoBehaviour {
 												gameControl.SfxPlay(eUIsoundType.tradeSell, eUIspeakerType.ambient);
 											}
 											else{
-												if(gameControl.guiInfo[10].on && craftingControl.rectWinBag.Contains(mousePosGUI())){
+												if(gameControl.guiInfo[(int)eGuiMode.crafting].on && craftingControl.rectWinBag.Contains(mousePosGUI())){
 													if(!craftingControl.drop2Bag(tempMouseItem, mousePosGUI())){
 														ReturnDraggedItem();
 													}
 												}
 												else{
-													if(gameControl.guiInfo[10].on && craftingControl.rectWindow.Contains(mousePosGUI())){
+													if(gameControl.guiInfo[(int)eGuiMode.crafting].on && craftingControl.rectWindow.Contains(mousePosGUI())){
 														if(!craftingControl.drop2Bag(tempMouseItem, Vector2.zero)){
 															ReturnDraggedItem();
 														}
@@ -509,7 +509,7 @@ public class GUI_Inventory : MonoBehaviour {
 								tempMouseItem = null;
 							} else {
 								if(tempMouseItem != null){
-									if(gameControl.guiInfo[8].on  && merchantControl.merchantType == eMerchantType.blacksmith){
+									if(gameControl.guiInfo[(int)eGuiMode.merchant].on  && merchantControl.merchantType == eMerchantType.blacksmith){
 										merchantControl.repair1Cost = (tempMouseItem.maxDurability - (int)tempMouseItem.durability) * merchantControl.GetRepairCostPerDurability(tempMouseItem);
 									}
 									if(mouseFromBody)
@@ -807,7 +807,7 @@ public class GUI_Inventory : MonoBehaviour {
 	void OnGUI(){
 
 		if(gameControl.LevelLoadingEvent.dungeonIsReadyToPlay 
-		   && gameControl.guiInfo[0].on
+		   && gameControl.guiInfo[(int)eGuiMode.none].on
 		   && Event.current.type.Equals(EventType.Repaint)){
 			GUI.skin = guiSkinIblis;
 			GUI.depth = 5;
@@ -891,7 +891,7 @@ public class GUI_Inventory : MonoBehaviour {
 
 							GUI.color = Color.white;
 						
-						if(gameControl.guiInfo[8].on){
+						if(gameControl.guiInfo[(int)eGuiMode.merchant].on){
 							  texInteractAll = texSellAll;
 							if(GUI.Button(rectInteractAll, texInteractAll, "button")){
 								for (int ii = 0; ii < bag.Count; ii++) {
@@ -916,9 +916,9 @@ public class GUI_Inventory : MonoBehaviour {
 							}
 						}
 						
-						if(!gameControl.guiInfo[8].on
-						   && !gameControl.guiInfo[10].on 
-						   && !gameControl.guiInfo[7].on){
+						if(!gameControl.guiInfo[(int)eGuiMode.merchant].on
+						   && !gameControl.guiInfo[(int)eGuiMode.crafting].on 
+						   && !gameControl.guiInfo[(int)eGuiMode.stash].on){
 							  texInteractAll = texDropAll;
 							if(GUI.Button(rectInteractAll, texInteractAll, "button")){
 								for (int ii = 0; ii < bag.Count; ii++) {
@@ -935,7 +935,7 @@ public class GUI_Inventory : MonoBehaviour {
 							}
 						}
 						
-						if(gameControl.guiInfo[7].on){
+						if(gameControl.guiInfo[(int)eGuiMode.stash].on){
 							  texInteractAll = texShiftAll;
 							if(GUI.Button(rectInteractAll, texInteractAll, "button")){
 								for (int ii = 0; ii < bag.Count; ii++) {
@@ -952,7 +952,7 @@ public class GUI_Inventory : MonoBehaviour {
 						}
 						
 						texInteractAll = texCraftAll;
-						if(gameControl.guiInfo[10].on){
+						if(gameControl.guiInfo[(int)eGuiMode.crafting].on){
 							if(GUI.Button(rectInteractAll, texInteractAll, "button")){
 								for (int ii = 0; ii < bag.Count; ii++) {
 									for (int i = 0; i < bag[ii].Length; i++) {

@@ -358,7 +358,7 @@ public class GUI_crafting : MonoBehaviour
 
     public void EnableGUI() {
         gameControl.setGUI(eGuiMode.crafting, true);
-        if (!gameControl.guiInfo[1].on) {
+        if (!gameControl.guiInfo[(int)eGuiMode.inventory].on) {
             gameControl.setGUI(eGuiMode.inventory, true);
         }
     }

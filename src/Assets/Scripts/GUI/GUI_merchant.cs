@@ -415,7 +415,7 @@ public class GUI_merchant : MonoBehaviour {
 
 			GUI.depth = 5;
 
-			if (!gameControl.guiInfo[1].on) {
+			if (!gameControl.guiInfo[(int)eGuiMode.inventory].on) {
 				gameControl.setGUI(eGuiMode.inventory,true);
 			}
 			

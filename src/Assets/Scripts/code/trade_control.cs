@@ -387,7 +387,7 @@ public class trade_control : MonoBehaviour {
         
         FillBag();
         
-        if(!gameControl.guiInfo[1].on){
+        if(!gameControl.guiInfo[(int)eGuiMode.inventory].on){
              gameControl.setGUI(eGuiMode.inventory, true); //dont set when item window is on
         }
         

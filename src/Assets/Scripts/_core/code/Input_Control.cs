@@ -209,7 +209,7 @@ public class Input_Control : MonoBehaviour {
 			}
 			
 			// check GUIs
-			if (this.gameControl.guiInfo[0].on && !this.shopControl.guiActive) {
+			if (this.gameControl.guiInfo[(int)eGuiMode.none].on && !this.shopControl.guiActive) {
 				if (!this.gameControl.isTouchScreen) {
 					foreach (KeyCode t in this.scanKey) {
 						if (Input.GetKeyDown(t)) {
