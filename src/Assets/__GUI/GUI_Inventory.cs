@@ -216,8 +216,8 @@ public class GUI_Inventory : MonoBehaviour {
 			}
 		}
 		else{
-			int index = 5;
-			if(attackMode == eAttackMode.ranged) index = 4;
+			int index = (int)eInvBodyItem.melee;
+			if(attackMode == eAttackMode.ranged) index = (int)eInvBodyItem.ranged;
 			if(body[index] != null && body[index].maxDurability > 0){
 				body[index].durability -= makeDamDurFactor;
 				if(body[index].durability < 1){

@@ -533,13 +533,13 @@ public class Trigger_Manager : MonoBehaviour
             case eShrineType.repair:
                 text.Add("Celebrate endings, for they precede new beginnings");
                 List<ItemClass> repairs = new List<ItemClass>();
-                repairs.Add(inventoryControl.body[5]);
-                repairs.Add(inventoryControl.body[4]);
-                repairs.Add(inventoryControl.body[10]);
-                repairs.Add(inventoryControl.body[8]);
-                repairs.Add(inventoryControl.body[2]);
-                repairs.Add(inventoryControl.body[7]);
-                repairs.Add(inventoryControl.body[6]);
+                repairs.Add(inventoryControl.body[(int)eInvBodyItem.melee]);
+                repairs.Add(inventoryControl.body[(int)eInvBodyItem.ranged]);
+                repairs.Add(inventoryControl.body[(int)eInvBodyItem.boots]);
+                repairs.Add(inventoryControl.body[(int)eInvBodyItem.gloves]);
+                repairs.Add(inventoryControl.body[(int)eInvBodyItem.helm]);
+                repairs.Add(inventoryControl.body[(int)eInvBodyItem.shield]);
+                repairs.Add(inventoryControl.body[(int)eInvBodyItem.armor]);
 
                 for (int j = 0; j < repairs.Count; j++)
                 {

@@ -663,7 +663,7 @@ public class GUI_merchant : MonoBehaviour {
 	private int GetCostFillPotion() {
 		int potionCost = 0;
 		if (playerControl.potion.equiped && playerControl.potion.life < playerControl.potion.lifeMax) {
-			ItemClass item = inventoryControl.body[3];
+			ItemClass item = inventoryControl.body[(int)eInvBodyItem.potion];
 			int pricePerSip = GetPotionFillCostPerSip(item);
 			//how many sips to fill:
 			int counter = (int)((playerControl.potion.lifeMax - playerControl.potion.life)/(playerControl.potion.lifeMax/playerControl.potion.pullSize))+1;
@@ -677,7 +677,7 @@ public class GUI_merchant : MonoBehaviour {
 		bool okFill = false;
 		bool noMoney = false;
 		if (playerControl.potion.equiped && playerControl.potion.life < playerControl.potion.lifeMax) {
-			ItemClass item = inventoryControl.body[3];
+			ItemClass item = inventoryControl.body[(int)eInvBodyItem.potion];
 			int pricePerSip = GetPotionFillCostPerSip(item);
 			//how many sips to fill:
 			int counter = (int)((playerControl.potion.lifeMax - playerControl.potion.life)/(playerControl.potion.lifeMax/playerControl.potion.pullSize))+1;
@@ -745,13 +745,13 @@ public class GUI_merchant : MonoBehaviour {
 		int allCost = 0;
 		//first equiped wearable:
 		List<int> typeGroup = new List<int>();
-		typeGroup.Add(5);	//body
-		typeGroup.Add(4);	//arms
-		typeGroup.Add(10);	//gloves
-		typeGroup.Add(8);	//feet
-		typeGroup.Add(2);	//belt
-		typeGroup.Add(7);	//back
-		typeGroup.Add(6);	//head
+		typeGroup.Add((int)eInvBodyItem.melee);
+		typeGroup.Add((int)eInvBodyItem.ranged);
+		typeGroup.Add((int)eInvBodyItem.boots);
+		typeGroup.Add((int)eInvBodyItem.gloves);
+		typeGroup.Add((int)eInvBodyItem.helm);
+		typeGroup.Add((int)eInvBodyItem.shield);
+		typeGroup.Add((int)eInvBodyItem.armor);
 
 
 		for (int i = 0; i < typeGroup.Count; i++) {
@@ -771,13 +771,13 @@ public class GUI_merchant : MonoBehaviour {
 		bool noMoney = false;
 		//1. charactrer
 		List<ItemClass> itemList = new List<ItemClass>();
-		itemList.Add(inventoryControl.body[5]);
-		itemList.Add(inventoryControl.body[4]);
-		itemList.Add(inventoryControl.body[10]);
-		itemList.Add(inventoryControl.body[8]);
-		itemList.Add(inventoryControl.body[2]);
-		itemList.Add(inventoryControl.body[7]);
-		itemList.Add(inventoryControl.body[6]);
+		itemList.Add(inventoryControl.body[(int)eInvBodyItem.melee]);
+		itemList.Add(inventoryControl.body[(int)eInvBodyItem.ranged]);
+		itemList.Add(inventoryControl.body[(int)eInvBodyItem.boots]);
+		itemList.Add(inventoryControl.body[(int)eInvBodyItem.gloves]);
+		itemList.Add(inventoryControl.body[(int)eInvBodyItem.helm]);
+		itemList.Add(inventoryControl.body[(int)eInvBodyItem.shield]);
+		itemList.Add(inventoryControl.body[(int)eInvBodyItem.armor]);
 
 		for (int i = 0; i < itemList.Count; i++) {
 			if (itemList[i] != null) {
