@@ -111,27 +111,27 @@ public class Skillbutton_Control : MonoBehaviour {
 							skillButton[i].usable = true;
 							if (skillButton[i].skill.attackMode == eAttackMode.melee){
 								skillButton[i].disabledObject.GetComponent<Renderer>().material.mainTexture = noMelee;
-								if (!playerControl.attEquip[1].weapon || 
-										(skillButton[i].skill.locked1Hand && !playerControl.attEquip[1].twoHand) ||
-										(skillButton[i].skill.locked2Hand && playerControl.attEquip[1].twoHand) ||
-										(skillButton[i].skill.lockedAxe && playerControl.attEquip[1].weaponType == eWeaponType.axe) ||
-										(skillButton[i].skill.lockedBlunt && playerControl.attEquip[1].weaponType == eWeaponType.mace) ||
-										(skillButton[i].skill.lockedSword && playerControl.attEquip[1].weaponType == eWeaponType.sword) ||
-										(skillButton[i].skill.lockedSpear && playerControl.attEquip[1].weaponType == eWeaponType.spear)) {
+								if (!playerControl.attEquip[(int)eAttackMode.melee].weapon || 
+										(skillButton[i].skill.locked1Hand && !playerControl.attEquip[(int)eAttackMode.melee].twoHand) ||
+										(skillButton[i].skill.locked2Hand && playerControl.attEquip[(int)eAttackMode.melee].twoHand) ||
+										(skillButton[i].skill.lockedAxe && playerControl.attEquip[(int)eAttackMode.melee].weaponType == eWeaponType.axe) ||
+										(skillButton[i].skill.lockedBlunt && playerControl.attEquip[(int)eAttackMode.melee].weaponType == eWeaponType.mace) ||
+										(skillButton[i].skill.lockedSword && playerControl.attEquip[(int)eAttackMode.melee].weaponType == eWeaponType.sword) ||
+										(skillButton[i].skill.lockedSpear && playerControl.attEquip[(int)eAttackMode.melee].weaponType == eWeaponType.spear)) {
 									skillButton[i].usable = false;
 								}
 							} else if (skillButton[i].skill.attackMode == eAttackMode.ranged){
 								skillButton[i].disabledObject.GetComponent<Renderer>().material.mainTexture = noRanged;
-											if (!playerControl.attEquip[2].weapon ||
-												(skillButton[i].skill.lockedBow&&playerControl.attEquip[2].weaponType==eWeaponType.bow) ||
-												(skillButton[i].skill.lockedXBow&&playerControl.attEquip[2].weaponType==eWeaponType.xbow)) {
+											if (!playerControl.attEquip[(int)eAttackMode.ranged].weapon ||
+												(skillButton[i].skill.lockedBow&&playerControl.attEquip[(int)eAttackMode.ranged].weaponType==eWeaponType.bow) ||
+												(skillButton[i].skill.lockedXBow&&playerControl.attEquip[(int)eAttackMode.ranged].weaponType==eWeaponType.xbow)) {
 													skillButton[i].usable = false;
 												}
 							}
 									
 							if (skillButton[i].skill.needShield){
 								skillButton[i].disabledObject.GetComponent<Renderer>().material.mainTexture = noShield;
-								if (!playerControl.AI.hasShield || (playerControl.attEquip[1].weapon && playerControl.attEquip[1].twoHand)) {
+								if (!playerControl.AI.hasShield || (playerControl.attEquip[(int)eAttackMode.melee].weapon && playerControl.attEquip[(int)eAttackMode.melee].twoHand)) {
 									skillButton[i].usable = false;
 								}
 							}
@@ -168,7 +168,7 @@ public class Skillbutton_Control : MonoBehaviour {
 				Destroy(Instantiate(skill.particleFX[1], playerPos, Quaternion.identity), 1);
 			}
 			if (skill.soundClip[1] != null) {
-				playerControl.soundClip[9].clip[0] = skill.soundClip[1];
+				playerControl.soundClip[(int)ePlayerSoundType.skill].clip[0] = skill.soundClip[1];
 				playerControl.sfxPlay(ePlayerSoundType.skill);
 			}
 
@@ -405,7 +405,7 @@ public class Skillbutton_Control : MonoBehaviour {
 						break;
 					case (ePlayerSkillType.assault):
 						if (playerControl.AI.targetEnemy == null) {
-							playerControl.soundClip[9].clip[0] = sfxSkillFail;
+							playerControl.soundClip[(int)ePlayerSoundType.skill].clip[0] = sfxSkillFail;
 							playerControl.sfxPlay(ePlayerSoundType.skill);
 							skillButton[skillID].cooldownMax = playerControl.attack[(int)userAttack.attackMode].speed * 1;
 							skillButton[skillID].cooldownON = true;
@@ -483,7 +483,7 @@ public class Skillbutton_Control : MonoBehaviour {
 			case (eSkillParamType.Special3):
 				return 0f;
 			case (eSkillParamType.Range):
-				return playerControl.attack[1].range;
+				return playerControl.attack[(int)eAttackMode.melee].range;
 			case (eSkillParamType.TargetCount):
 				return 1f;
 		}
@@ -506,7 +506,7 @@ public class Skillbutton_Control : MonoBehaviour {
 			}
 
 			if (skillButton[skillID].skill.soundClip[0] != null && skillButton[skillID].skill.effect != eSkillEffect.AttackEffect) {
-				playerControl.soundClip[9].clip[0] = skillButton[skillID].skill.soundClip[0];
+				playerControl.soundClip[(int)ePlayerSoundType.skill].clip[0] = skillButton[skillID].skill.soundClip[0];
 				playerControl.sfxPlay(ePlayerSoundType.skill);
 			}
 

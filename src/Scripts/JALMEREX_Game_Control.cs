@@ -2329,11 +2329,11 @@ public class Game_Control : MonoBehaviour
                 {
                     if (remote.playerControl.AI.attackMode == eAttackMode.auto || remote.playerControl.AI.attackMode == eAttackMode.none)
                     {
-                        if (remote.playerControl.attEquip[1].weapon)
+                        if (remote.playerControl.attEquip[(int)eAttackMode.melee].weapon)
                         {
                             remote.playerControl.AI.attackMode = eAttackMode.melee;
                         }
-                        else if (remote.playerControl.attEquip[2].weapon)
+                        else if (remote.playerControl.attEquip[(int)eAttackMode.ranged].weapon)
                         {
                             remote.playerControl.AI.attackMode = eAttackMode.ranged;
                         }

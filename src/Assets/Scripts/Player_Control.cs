@@ -611,7 +611,7 @@ public class Player_Control : MonoBehaviour
         #region ranged
 		case ePlayerState.rangedAttack:
 			if (AI.attackStarted) {
-                if (Time.time - attack[2].startTime > attack[2].speed * 0.66f) {
+                if (Time.time - attack[(int) eAttackMode.ranged].startTime > attack[(int) eAttackMode.ranged].speed * 0.66f) {
                     AI.attackStarted = false;
                     AI.attackEnding = true;
 
@@ -623,7 +623,7 @@ public class Player_Control : MonoBehaviour
                 }
                 
             } else {
-                if (AI.attackEnding && Time.time - attack[2].startTime > attack[2].speed) {
+                if (AI.attackEnding && Time.time - attack[(int) eAttackMode.ranged].startTime > attack[(int) eAttackMode.ranged].speed) {
                     AI.state = ePlayerState.finishedAttack;
                     AI.attackEnding = false;
 					if (remote.inputControl.waitForBackFromAttack) {
@@ -2357,7 +2357,7 @@ public class Player_Control : MonoBehaviour
             #region meleeRanged
             case eItemType.melee:
             case eItemType.ranged:
-    			int setType = 1;
+    			int setType = (int) eAttackMode.melee;
     			if (newItem.type == eItemType.ranged) {
     				setType = (int) eAttackMode.ranged;
     			}
@@ -2639,8 +2639,8 @@ public class Player_Control : MonoBehaviour
 	        handWeapon[i].SetActive(true);
 	        holsterWeapon[i].SetActive(false);
 		}
-        handWeapon[3].SetActive(false);
-        holsterWeapon[3].SetActive(true);
+        handWeapon[(int) eEquipType.bow].SetActive(false);
+        holsterWeapon[(int) eEquipType.bow].SetActive(true);
         if (!attEquip[(int) eAttackMode.melee].twoHand) {
             handShield.SetActive(true);
             holsterShield.SetActive(false);
@@ -2670,8 +2670,8 @@ public class Player_Control : MonoBehaviour
 	        handWeapon[i].SetActive(false);
 	        holsterWeapon[i].SetActive(true);
 		}
-        handWeapon[3].SetActive(true);
-        holsterWeapon[3].SetActive(false);
+        handWeapon[(int) eEquipType.bow].SetActive(true);
+        holsterWeapon[(int) eEquipType.bow].SetActive(false);
         handShield.SetActive(false);
         holsterShield.SetActive(true);
         animator.SetFloat("attackMode",4);
@@ -2748,11 +2748,11 @@ public class Player_Control : MonoBehaviour
                 break;
 
             case eEquipType.bow:
-				foreach (Transform child in handWeapon[3].transform) {
+				foreach (Transform child in handWeapon[(int) eEquipType.bow].transform) {
 				    Destroy(child.gameObject);
 				}
 				
-				foreach (Transform child in holsterWeapon[3].transform) {
+				foreach (Transform child in holsterWeapon[(int) eEquipType.bow].transform) {
 				    Destroy(child.gameObject);
 				}
                 break;
@@ -2782,7 +2782,7 @@ public class Player_Control : MonoBehaviour
             case eItemType.melee:
             case eItemType.ranged:
 
-				int setType = 1;
+				int setType = (int) eAttackMode.melee;
 				if (removedItem.type == eItemType.ranged) {
 					setType = (int) eAttackMode.ranged;
 				}
@@ -3005,27 +3005,27 @@ public class Player_Control : MonoBehaviour
 		AI.splinterCount = init.splinterCount + getComp(component, eCompType.splinterCount);
 		AI.splinterDamage = init.splinterDamage + getComp(component, eCompType.splinterDamage);
 
-        attack[0].damMin = 1f;
-        attack[0].damMin *= (str*0.75f + getComp(component, eCompType.damageTotal) + getComp(component, eCompType.damageMelee)) / 100f;
-		attack[0].damMax = 2f;
-		attack[0].damMax *= (str*0.75f + getComp(component, eCompType.damageTotal) + getComp(component, eCompType.damageMelee)) / 100f;
-		attack[0].rating = init.attackRating + dex * init.dexBonAttRating;
-        attack[0].rating *= (getComp(component, eCompType.attackTotal) + 100f) / 100f;
-		attack[0].range = attEquip[0].range;
-        if (attEquip[0].range == 0f) { attack[0].range = 1f; }
-        attack[0].speed = init.attackSpeedFist - init.attackSpeedFist * getComp(component, eCompType.aSpeedTotal) / 100f;
-        if (attack[0].speed < init.attackSpeedMeleeMax) { attack[0].speed = init.attackSpeedMeleeMax; }
+        attack[(int) eAttackMode.fist].damMin = 1f;
+        attack[(int) eAttackMode.fist].damMin *= (str*0.75f + getComp(component, eCompType.damageTotal) + getComp(component, eCompType.damageMelee)) / 100f;
+		attack[(int) eAttackMode.fist].damMax = 2f;
+		attack[(int) eAttackMode.fist].damMax *= (str*0.75f + getComp(component, eCompType.damageTotal) + getComp(component, eCompType.damageMelee)) / 100f;
+		attack[(int) eAttackMode.fist].rating = init.attackRating + dex * init.dexBonAttRating;
+        attack[(int) eAttackMode.fist].rating *= (getComp(component, eCompType.attackTotal) + 100f) / 100f;
+		attack[(int) eAttackMode.fist].range = attEquip[(int) eAttackMode.fist].range;
+        if (attEquip[(int) eAttackMode.fist].range == 0f) { attack[(int) eAttackMode.fist].range = 1f; }
+        attack[(int) eAttackMode.fist].speed = init.attackSpeedFist - init.attackSpeedFist * getComp(component, eCompType.aSpeedTotal) / 100f;
+        if (attack[(int) eAttackMode.fist].speed < init.attackSpeedMeleeMax) { attack[(int) eAttackMode.fist].speed = init.attackSpeedMeleeMax; }
 
-        attack[0].lifeDrain = getComp(component, eCompType.lDrainTotal);
-        attack[0].damFire = 0f;
-        attack[0].chanceBleeding = 0f;
-        attack[0].damPoison = 0f;
-        attack[0].knockBack = getComp(component, eCompType.knBackTotal);
-        if (attack[0].knockBack > init.knockBackChanceMax) { attack[0].knockBack = init.knockBackChanceMax; } 
-        attack[0].stunChance = getComp(component, eCompType.stunChTotal);
-        if (attack[0].stunChance > init.stunChanceMax) { attack[0].stunChance = init.stunChanceMax; }
-		attack[0].chanceToCrit = 0f;
-		attack[0].critDamageMod = 1f;
+        attack[(int) eAttackMode.fist].lifeDrain = getComp(component, eCompType.lDrainTotal);
+        attack[(int) eAttackMode.fist].damFire = 0f;
+        attack[(int) eAttackMode.fist].chanceBleeding = 0f;
+        attack[(int) eAttackMode.fist].damPoison = 0f;
+        attack[(int) eAttackMode.fist].knockBack = getComp(component, eCompType.knBackTotal);
+        if (attack[(int) eAttackMode.fist].knockBack > init.knockBackChanceMax) { attack[(int) eAttackMode.fist].knockBack = init.knockBackChanceMax; } 
+        attack[(int) eAttackMode.fist].stunChance = getComp(component, eCompType.stunChTotal);
+        if (attack[(int) eAttackMode.fist].stunChance > init.stunChanceMax) { attack[(int) eAttackMode.fist].stunChance = init.stunChanceMax; }
+		attack[(int) eAttackMode.fist].chanceToCrit = 0f;
+		attack[(int) eAttackMode.fist].critDamageMod = 1f;
 
 		float attAllModifier = getComp(component, eCompType.damageTotal) + getComp(component, eCompType.damageMelee) + tier1lvl * init.damMeleePerWarriorTier;
 		float attAllModifier2 = getComp(component, eCompType.attackTotal) + getComp(component, eCompType.attackMelee);
@@ -3354,9 +3354,9 @@ public class Player_Control : MonoBehaviour
 	        attEquip[i].sfxWeapon = new AudioClip[0];
 	        attEquip[i].sfxImpact = new AudioClip[0];
         }
-        attEquip[0].sfxBlock = init.sfxUnarmedBlock;
-        attEquip[0].sfxImpact = init.sfxUnarmedImpact;
-        attEquip[0].sfxWeapon = init.sfxUnarmedWeapon;
+        attEquip[(int) eAttackMode.fist].sfxBlock = init.sfxUnarmedBlock;
+        attEquip[(int) eAttackMode.fist].sfxImpact = init.sfxUnarmedImpact;
+        attEquip[(int) eAttackMode.fist].sfxWeapon = init.sfxUnarmedWeapon;
 
         if (startLvl > 0) {
             lvl = startLvl;
@@ -3375,9 +3375,9 @@ public class Player_Control : MonoBehaviour
 
         AI.splinterRange = init.splinterRange;
 
-        attack[0].speed = init.attackSpeedFist;
-        attack[0].range = AI.meleeRange;
-        animator.SetFloat("attSpeed",attack[0].speed);
+        attack[(int) eAttackMode.fist].speed = init.attackSpeedFist;
+        attack[(int) eAttackMode.fist].range = AI.meleeRange;
+        animator.SetFloat("attSpeed",attack[(int) eAttackMode.fist].speed);
         animator.SetFloat("attackMode",0); // FISTMODE
         animator.SetFloat("attackClip",0);
         animator.SetFloat("idleWalkFactor",0);

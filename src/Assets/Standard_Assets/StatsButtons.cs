@@ -394,7 +394,7 @@ public class playerStats : MonoBehaviour
             GUI.color = Color.white;
 
             int isWeapon = 0;
-            if (playerControl.attEquip[1].weapon)
+            if (playerControl.attEquip[(int)eAttackMode.melee].weapon)
             {
                 isWeapon = 1;
             }
@@ -452,62 +452,62 @@ public class playerStats : MonoBehaviour
             GUI.Label(rectPoisonDam, string.Format("{0:0}", playerControl.attack[isWeapon].damPoison), "bold_center");
             GUI.Label(rectIceDam, string.Format("{0:0}", playerControl.attack[isWeapon].damIce), "bold_center");
 
-            if (playerControl.attEquip[2].weapon)
+            if (playerControl.attEquip[(int)eAttackMode.ranged].weapon)
             {
-                GUI.Label(new Rect(rectDamPerSecond.x + rangedTab * boxSide, rectDamPerSecond.y, rectDamPerSecond.width, rectDamPerSecond.height), string.Format("{0:0} - {1:0}", playerControl.attack[2].damMin/ playerControl.attack[2].speed, playerControl.attack[2].damMax / playerControl.attack[2].speed), "bold_center");
+                GUI.Label(new Rect(rectDamPerSecond.x + rangedTab * boxSide, rectDamPerSecond.y, rectDamPerSecond.width, rectDamPerSecond.height), string.Format("{0:0} - {1:0}", playerControl.attack[(int)eAttackMode.ranged].damMin/ playerControl.attack[(int)eAttackMode.ranged].speed, playerControl.attack[(int)eAttackMode.ranged].damMax / playerControl.attack[(int)eAttackMode.ranged].speed), "bold_center");
 
-                if (playerControl.attack[2].speed == playerControl.init.attackSpeedRangedMax)
+                if (playerControl.attack[(int)eAttackMode.ranged].speed == playerControl.init.attackSpeedRangedMax)
                 {
-                    GUI.Label(new Rect(rectAttPerSecond.x + rangedTab * boxSide, rectAttPerSecond.y, rectAttPerSecond.width, rectAttPerSecond.height), string.Format("✠{0:0.0}", 1 / playerControl.attack[2].speed), "bold_center");
+                    GUI.Label(new Rect(rectAttPerSecond.x + rangedTab * boxSide, rectAttPerSecond.y, rectAttPerSecond.width, rectAttPerSecond.height), string.Format("✠{0:0.0}", 1 / playerControl.attack[(int)eAttackMode.ranged].speed), "bold_center");
                 }
                 else
                 {
-                    GUI.Label(new Rect(rectAttPerSecond.x + rangedTab * boxSide, rectAttPerSecond.y, rectAttPerSecond.width, rectAttPerSecond.height), string.Format("{0:0.0}", 1/playerControl.attack[2].speed), "bold_center");
+                    GUI.Label(new Rect(rectAttPerSecond.x + rangedTab * boxSide, rectAttPerSecond.y, rectAttPerSecond.width, rectAttPerSecond.height), string.Format("{0:0.0}", 1/playerControl.attack[(int)eAttackMode.ranged].speed), "bold_center");
                 }
                 
-                GUI.Label(new Rect(rectAttackrating.x + rangedTab * boxSide, rectAttackrating.y, rectAttackrating.width, rectAttackrating.height), string.Format("{0:0}", playerControl.attack[2].rating), "bold_center");
+                GUI.Label(new Rect(rectAttackrating.x + rangedTab * boxSide, rectAttackrating.y, rectAttackrating.width, rectAttackrating.height), string.Format("{0:0}", playerControl.attack[(int)eAttackMode.ranged].rating), "bold_center");
                 
-                if (playerControl.attack[2].chanceToCrit == playerControl.init.chanceToCritRangedMax)
+                if (playerControl.attack[(int)eAttackMode.ranged].chanceToCrit == playerControl.init.chanceToCritRangedMax)
                 {
-                    GUI.Label(new Rect(rectCritChance.x + rangedTab * boxSide, rectCritChance.y, rectCritChance.width, rectCritChance.height), string.Format("✠{0:0}%", playerControl.attack[2].chanceToCrit), "bold_center");
+                    GUI.Label(new Rect(rectCritChance.x + rangedTab * boxSide, rectCritChance.y, rectCritChance.width, rectCritChance.height), string.Format("✠{0:0}%", playerControl.attack[(int)eAttackMode.ranged].chanceToCrit), "bold_center");
                 }
                 else
                 {
-                    GUI.Label(new Rect(rectCritChance.x + rangedTab * boxSide, rectCritChance.y, rectCritChance.width, rectCritChance.height), string.Format("{0:0}%", playerControl.attack[2].chanceToCrit), "bold_center");
+                    GUI.Label(new Rect(rectCritChance.x + rangedTab * boxSide, rectCritChance.y, rectCritChance.width, rectCritChance.height), string.Format("{0:0}%", playerControl.attack[(int)eAttackMode.ranged].chanceToCrit), "bold_center");
                 }
                 
-                if (playerControl.attack[2].stunChance == playerControl.init.stunChanceMax)
+                if (playerControl.attack[(int)eAttackMode.ranged].stunChance == playerControl.init.stunChanceMax)
                 {
-                    GUI.Label(new Rect(rectStunChance.x + rangedTab * boxSide, rectStunChance.y, rectStunChance.width, rectStunChance.height), string.Format("✠{0:0}%", playerControl.attack[2].stunChance), "bold_center");
+                    GUI.Label(new Rect(rectStunChance.x + rangedTab * boxSide, rectStunChance.y, rectStunChance.width, rectStunChance.height), string.Format("✠{0:0}%", playerControl.attack[(int)eAttackMode.ranged].stunChance), "bold_center");
                 }
                 else
                 {
-                    GUI.Label(new Rect(rectStunChance.x + rangedTab * boxSide, rectStunChance.y, rectStunChance.width, rectStunChance.height), string.Format("{0:0}%", playerControl.attack[2].stunChance), "bold_center");
+                    GUI.Label(new Rect(rectStunChance.x + rangedTab * boxSide, rectStunChance.y, rectStunChance.width, rectStunChance.height), string.Format("{0:0}%", playerControl.attack[(int)eAttackMode.ranged].stunChance), "bold_center");
                 }
                 
-                if (playerControl.attack[2].knockBack == playerControl.init.knockBackChanceMax)
+                if (playerControl.attack[(int)eAttackMode.ranged].knockBack == playerControl.init.knockBackChanceMax)
                 {
-                    GUI.Label(new Rect(rectKnockChance.x + rangedTab * boxSide, rectKnockChance.y, rectKnockChance.width, rectKnockChance.height), string.Format("✠{0:0}%", playerControl.attack[2].knockBack), "bold_center");
+                    GUI.Label(new Rect(rectKnockChance.x + rangedTab * boxSide, rectKnockChance.y, rectKnockChance.width, rectKnockChance.height), string.Format("✠{0:0}%", playerControl.attack[(int)eAttackMode.ranged].knockBack), "bold_center");
                 }
                 else
                 {
-                    GUI.Label(new Rect(rectKnockChance.x + rangedTab * boxSide, rectKnockChance.y, rectKnockChance.width, rectKnockChance.height), string.Format("{0:0}%", playerControl.attack[2].knockBack), "bold_center");
+                    GUI.Label(new Rect(rectKnockChance.x + rangedTab * boxSide, rectKnockChance.y, rectKnockChance.width, rectKnockChance.height), string.Format("{0:0}%", playerControl.attack[(int)eAttackMode.ranged].knockBack), "bold_center");
                 }
                 
-                if (playerControl.attack[2].splinterChance == playerControl.init.splinterChanceMax)
+                if (playerControl.attack[(int)eAttackMode.ranged].splinterChance == playerControl.init.splinterChanceMax)
                 {
-                    GUI.Label(new Rect(rectSplintChance.x + rangedTab * boxSide, rectSplintChance.y, rectSplintChance.width, rectSplintChance.height), string.Format("✠{0:0}%", playerControl.attack[2].splinterChance), "bold_center");
+                    GUI.Label(new Rect(rectSplintChance.x + rangedTab * boxSide, rectSplintChance.y, rectSplintChance.width, rectSplintChance.height), string.Format("✠{0:0}%", playerControl.attack[(int)eAttackMode.ranged].splinterChance), "bold_center");
                 }
                 else
                 {
-                    GUI.Label(new Rect(rectSplintChance.x + rangedTab * boxSide, rectSplintChance.y, rectSplintChance.width, rectSplintChance.height), string.Format("{0:0}%", playerControl.attack[2].splinterChance), "bold_center");
+                    GUI.Label(new Rect(rectSplintChance.x + rangedTab * boxSide, rectSplintChance.y, rectSplintChance.width, rectSplintChance.height), string.Format("{0:0}%", playerControl.attack[(int)eAttackMode.ranged].splinterChance), "bold_center");
                 }
                 
-                GUI.Label(new Rect(rectFireDam.x + rangedTab * boxSide, rectFireDam.y, rectFireDam.width, rectFireDam.height), string.Format("{0:0}", playerControl.attack[2].damFire), "bold_center");
+                GUI.Label(new Rect(rectFireDam.x + rangedTab * boxSide, rectFireDam.y, rectFireDam.width, rectFireDam.height), string.Format("{0:0}", playerControl.attack[(int)eAttackMode.ranged].damFire), "bold_center");
                 
-                GUI.Label(new Rect(rectPoisonDam.x + rangedTab * boxSide, rectPoisonDam.y, rectPoisonDam.width, rectPoisonDam.height), string.Format("{0:0}", playerControl.attack[2].damPoison), "bold_center");
+                GUI.Label(new Rect(rectPoisonDam.x + rangedTab * boxSide, rectPoisonDam.y, rectPoisonDam.width, rectPoisonDam.height), string.Format("{0:0}", playerControl.attack[(int)eAttackMode.ranged].damPoison), "bold_center");
                 
-                GUI.Label(new Rect(rectIceDam.x + rangedTab * boxSide, rectIceDam.y, rectIceDam.width, rectIceDam.height), string.Format("{0:0}", playerControl.attack[2].damIce), "bold_center");
+                GUI.Label(new Rect(rectIceDam.x + rangedTab * boxSide, rectIceDam.y, rectIceDam.width, rectIceDam.height), string.Format("{0:0}", playerControl.attack[(int)eAttackMode.ranged].damIce), "bold_center");
                 
             }
             else
