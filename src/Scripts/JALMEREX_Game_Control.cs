@@ -793,7 +793,7 @@ public class Game_Control : MonoBehaviour
                                         remote.playerControl.DoT.Clear();
                                         remote.playerControl.AI.sleep = true;
 
-                                        SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[1]);
+                                        SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[(int)eDungeonEventSound.heroDeath]);
 
                                         LevelLoadingEvent.dungeonIsReadyToPlay = false;
 
@@ -813,7 +813,7 @@ public class Game_Control : MonoBehaviour
 
                                         LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerHellgate;
                                         LevelLoadingEvent.stage = eLoadLevelStage.save_dungeon;
-                                        SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[1]);
+                                        SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[(int)eDungeonEventSound.heroDeath]);
                                         InitLoadDungeon(eLevelType.hub);
                                     }
                                     else
@@ -851,7 +851,7 @@ public class Game_Control : MonoBehaviour
 
                                 LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerEntry;
                                 LevelLoadingEvent.stage = eLoadLevelStage.clean_dungeon;
-                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[2]);
+                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[(int)eDungeonEventSound.door]);
                                 InitLoadDungeon(eLevelType.standard);
                             }
                             if (GUI.Button(message.rectButtonRight, message.texBtCancel, "button"))
@@ -896,7 +896,7 @@ public class Game_Control : MonoBehaviour
                                 remote.playerControl.DoT.Clear();
                                 remote.playerControl.AI.sleep = true;
 
-                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[1]);
+                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[(int)eDungeonEventSound.heroDeath]);
 
                                 LevelLoadingEvent.dungeonIsReadyToPlay = false;
 
@@ -935,7 +935,7 @@ public class Game_Control : MonoBehaviour
 
                                 LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerEntry;
                                 LevelLoadingEvent.stage = eLoadLevelStage.save_dungeon;
-                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[2]);
+                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[(int)eDungeonEventSound.door]);
                                 InitLoadDungeon(eLevelType.hell);
                             }
                             if (GUI.Button(message.rectButtonRight, message.texBtCancel, "button"))
@@ -969,7 +969,7 @@ public class Game_Control : MonoBehaviour
 
                                 LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerHellgate;
                                 LevelLoadingEvent.stage = eLoadLevelStage.save_dungeon;
-                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[2]);
+                                SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[(int)eDungeonEventSound.door]);
                                 InitLoadDungeon(eLevelType.hub);
                             }
                             if (GUI.Button(message.rectButtonRight, message.texBtCancel, "button"))
@@ -2435,7 +2435,7 @@ public class Game_Control : MonoBehaviour
                         dungeon.stats.startTime = Time.time;
                         arcade.timeStart = Time.time;
                         arcade.timeDurationDungeon = dungeon.stats.averagePlayTime;
-                        SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[4]);
+                        SfxPlay(eUIsoundType.user, eUIspeakerType.select, sfxDungeonEvent[(int)eDungeonEventSound.portal]);
                     }
                     ShowHUD(true);
 

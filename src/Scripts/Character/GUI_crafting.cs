@@ -521,7 +521,7 @@ public class GUI_crafting : MonoBehaviour
                         doBossMagicFind = true;
                         gameControl.arcade.sgOpen = true;
                         InstanceFinder.Find<SwitchObjects>().EnableSwitch(true, true);
-                        gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[0]);
+                        gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[(int)eDungeonEventSound.killCount]);
                     }
 
                     drop2Bag(craftedItem.item, new Vector2(2.5f * boxSide, 3.5f * boxSide));

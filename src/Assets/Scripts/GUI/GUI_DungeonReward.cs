@@ -617,7 +617,7 @@ public class GUI_DungeonReward : MonoBehaviour {
 										gameControl.ResetDungeonStats(false);
 										gameControl.LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerEntry;
 										gameControl.LevelLoadingEvent.stage = eLoadLevelStage.clean_dungeon;
-										gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[2]);
+										gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[(int)eDungeonEventSound.door]);
 										gameControl.InitLoadDungeon(eLevelType.hub);
 									
 								}
@@ -642,7 +642,7 @@ public class GUI_DungeonReward : MonoBehaviour {
 												gameControl.ResetDungeonStats(false);
 												gameControl.LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerEntry;
 												gameControl.LevelLoadingEvent.stage = eLoadLevelStage.clean_dungeon;
-												gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[2]);
+												gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[(int)eDungeonEventSound.door]);
 												gameControl.InitLoadDungeon(eLevelType.hub);
 										}
 								} 
@@ -720,7 +720,7 @@ public class GUI_DungeonReward : MonoBehaviour {
 
 		public void StartRewardCount() {
 				Chartboost.cacheInterstitial(CBLocation.Default);
-				gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[1]);
+				gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[(int)eDungeonEventSound.heroDeath]);
 				showGUI = true;
 				tierupCountActive = true;
 		}

@@ -560,7 +560,7 @@ public class Spawn_Control : MonoBehaviour {
       message.Add("Dungeon Cleared (" + gameControl.dungeon.stats.clearedText + ")\ntake your loot and exit dungeon");
       gameControl.InitOnScreenMessage(eMessageType.center, message, eMessagePos.up, 5f);
 
-      gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[0]);
+      gameControl.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gameControl.sfxDungeonEvent[(int)eDungeonEventSound.killCount]);
 
       newEvent = new EventClass();
       newEvent.eventID = eEventID.dungeonKilledAllEnemies;

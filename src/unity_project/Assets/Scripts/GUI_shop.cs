@@ -1137,7 +1137,7 @@ public class GUI_shop : MonoBehaviour {
                                     gc.LevelLoadingEvent.spawnTypeToLoad = eSpawnType.playerEntry;
                                 }
                                 gc.LevelLoadingEvent.stage = eLoadLevelStage.clean_dungeon;
-                                gc.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gc.sfxDungeonEvent[1]);
+                                gc.SfxPlay(eUIsoundType.user, eUIspeakerType.select, gc.sfxDungeonEvent[(int)eDungeonEventSound.heroDeath]);
                                 gc.InitLoadDungeon(eLevelType.hub);
                                 break;
                             case eShopFrom.reward:
