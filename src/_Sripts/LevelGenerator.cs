@@ -74,11 +74,11 @@ public class LevelGenerator : MonoBehaviour
                     {
                         if (LevelMap[x,z].sectorFunction == eSectorFunction.exitToHub)
                         {
-                            variations = dungeon.sectorDir.functions[1].types[(int)LevelMap[x, z].type - 2].variations;
+                            variations = dungeon.sectorDir.functions[(int)eSectorFunction.start].types[(int)LevelMap[x, z].type - 2].variations;
                         }
                         else
                         {
-                            variations = dungeon.sectorDir.functions[0].types[(int)LevelMap[x, z].type - 2].variations;
+                            variations = dungeon.sectorDir.functions[(int)eSectorFunction.standard].types[(int)LevelMap[x, z].type - 2].variations;
                         }
                     }
 

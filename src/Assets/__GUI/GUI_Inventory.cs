@@ -256,7 +256,7 @@ public class GUI_Inventory : MonoBehaviour {
 	public bool identifyFromSkill;
 	void Update(){
 		if(guiActive){
-			bagNumberMax = Mathf.Clamp(1+playerControl.component[127].value, 1, 3);
+			bagNumberMax = Mathf.Clamp(1+playerControl.component[(int)eCompType.inventoryGrow].value, 1, 3);
 
 			if(!identifySkillReady && Time.time - identifySkillLastTime > playerControl.cooldownIdentify){
 				identifySkillReady = true;

@@ -127,8 +127,8 @@ public class Spawn_Control : MonoBehaviour {
       enemy.SetDebugSphere(type, true);
     }
     else if (type == eEnemyList.inFight && enemies[(int)eEnemyList.targetable].Contains(enemy)) {
-      if (!enemies[2].Contains(enemy)) {
-        enemies[2].Add(enemy);
+      if (!enemies[(int)eEnemyList.inFight].Contains(enemy)) {
+        enemies[(int)eEnemyList.inFight].Add(enemy);
       }
       enemy.SetDebugSphere(type, true);
     }
@@ -498,11 +498,11 @@ public class Spawn_Control : MonoBehaviour {
       }
       switch (newEnemy.quality) {
         case eEnemyQualityType.champion:
-          prefix += enemyQuality[1].monPrefix[UnityEngine.Random.Range(0, enemyQuality[1].monPrefix.Length)];
+          prefix += enemyQuality[(int)eEnemyQualityType.champion].monPrefix[UnityEngine.Random.Range(0, enemyQuality[(int)eEnemyQualityType.champion].monPrefix.Length)];
           newEnemy.TCtype = eLootType.monChampion;
           break;
         case eEnemyQualityType.rare:
-          prefix += enemyQuality[2].monPrefix[UnityEngine.Random.Range(0, enemyQuality[2].monPrefix.Length)];
+          prefix += enemyQuality[(int)eEnemyQualityType.rare].monPrefix[UnityEngine.Random.Range(0, enemyQuality[(int)eEnemyQualityType.rare].monPrefix.Length)];
           newEnemy.TCtype = eLootType.monRare;
           break;
         default:

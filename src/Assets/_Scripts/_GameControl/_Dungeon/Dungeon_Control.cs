@@ -109,12 +109,12 @@ public class Dungeon_Control : MonoBehaviour
             if (bait.damage > 0f)
             {
                 Destroy(Instantiate(baitExplosionParticle, bait.pos, Quaternion.identity), 1f);
-                if (spawnControl.enemies[0].Count > 0)
+                if (spawnControl.enemies[(int)eEnemyList.active].Count > 0)
                 {
                     List<DamageClass> baitExplosion = new List<DamageClass>();
                     baitExplosion.Add(new DamageClass(eDamageType.fire, bait.damage));
                     List<Enemy_Control> hitEnemies = new List<Enemy_Control>();
-                    foreach (Enemy_Control enemy in spawnControl.enemies[0])
+                    foreach (Enemy_Control enemy in spawnControl.enemies[(int)eEnemyList.active])
                     {
                         if (Vector3.Distance(bait.pos, enemy.transform.position) < bait.range)
                         {
@@ -419,7 +419,7 @@ public class Dungeon_Control : MonoBehaviour
                                         // if quest not complete set to active
                                         bool isCompleted = false;
                                         bool isCurrent = false;
-                                        foreach (QuestClass q in questControl.questList[1])
+                                        foreach (QuestClass q in questControl.questList[(int)eQuestList.closed])
                                         {
                                             if (q.questID == obj.trigger.questLinked)
                                             {
@@ -428,7 +428,7 @@ public class Dungeon_Control : MonoBehaviour
                                         }
                                         if (!isCompleted)
                                         {
-                                            foreach (QuestClass q in questControl.questList[0])
+                                            foreach (QuestClass q in questControl.questList[(int)eQuestList.open])
                                             {
                                                 if (q.questID == obj.trigger.questLinked)
                                                 {
@@ -1846,7 +1846,7 @@ public class Dungeon_Control : MonoBehaviour
                 {
                     bool isCompleted = false;
                     bool isCurrent = false;
-                    foreach (QuestClass q in questControl.questList[1])
+                    foreach (QuestClass q in questControl.questList[(int)eQuestList.closed])
                     {
                         if (q.questID == triggers[t].questLinked)
                         {
@@ -1855,7 +1855,7 @@ public class Dungeon_Control : MonoBehaviour
                     }
                     if (!isCompleted)
                     {
-                        foreach (QuestClass q in questControl.questList[0])
+                        foreach (QuestClass q in questControl.questList[(int)eQuestList.open])
                         {
                             if (q.questID == triggers[t].questLinked)
                             {
