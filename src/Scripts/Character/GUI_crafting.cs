@@ -418,7 +418,7 @@ public class GUI_crafting : MonoBehaviour
             }
 
             // Quality calculation
-            for (int q = Enum.GetNames(typeof(eItemQuality)).Length - 1; q >= 3; q--) {
+            for (int q = Enum.GetNames(typeof(eItemQuality)).Length - 1; q >= (int)eItemQuality.rare; q--) {
                 if (qualityScale >= craftScale[q].qualityTable) {
                     thisRecipe.quality = (eItemQuality)q;
                 } else {
