@@ -462,14 +462,7 @@ public class GUI_Inventory : MonoBehaviour {
 									else{
 										if(gameControl.guiInfo[(int)eGuiMode.stash].on && stashControl.rectWindow.Contains(mousePosGUI())){
 											if(!stashControl.Drop2Bag(tempMouseItem, mousePosGUI())){
-												if(mouseFromBody){
-													Drop2Body(tempMouseItem);
-													playerControl.AddItem(tempMouseItem, true);
-												}
-												else{
-													Drop2Bag(tempMouseItem);
-												}
-												gameControl.SfxPlay(eUIsoundType.cannotCarry, eUIspeakerType.ambient);
+												ReturnDraggedItem();
 											}
 										} else {
 											if(gameControl.guiInfo[(int)eGuiMode.merchant].on && merchantControl.rectWinBag.Contains(mousePosGUI())){
