@@ -135,6 +135,12 @@ public class ItemsTests
 		play.Run("tap 640 360", "frames 2");
 		Assert.False(play.Shows("texBtCraft"));
 		Assert.Same(made, inv.body[(int)eInvBodyItem.helm]);
+		// two items of no quality give no recipe, and both go into the crafting bag
+		for (int i = 0; i < 2; i++) inv.Drop2Bag(Play.Items().GetItem(eItemType.ring, eItemQuality.none, 1));
+		play.TalkTo(Play.Npc("Crafter")).Run("press texCraftAll", "frames 2");
+		Assert.DoesNotContain(inv.bag[0], i => i != null);
+		Assert.False(play.Shows("texBtCraft"));
+		play.Run("tap 640 360", "frames 2");
 		// fifteen rings fill the crafting bag; the helm dragged onto it from the body finds no room and goes back on
 		for (int i = 0; i < 15; i++) inv.Drop2Bag(Play.Items().GetItem(eItemType.ring, eItemQuality.normalQ, 1));
 		play.TalkTo(Play.Npc("Crafter")).Run("press texCraftAll", "drag " + Body(eInvBodyItem.helm) + " 225 600", "frames 2");

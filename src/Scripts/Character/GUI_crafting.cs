@@ -405,6 +405,10 @@ public class GUI_crafting : MonoBehaviour
                 thisRecipe.qLvl += item.qLvl;
                 thisRecipe.goldRefund += (int)(item.priceSell * 0.1f);
             }
+            if (bagItemsCount == 0) {
+                craftedItem = new structRecipe();
+                return null;
+            }
             thisRecipe.qLvl /= bagItemsCount;
             thisRecipe.qLvl = (int)(thisRecipe.qLvl * (1f + (bagItemsCount * 0.05f)));
             thisRecipe.qLvl += lvlBonus;
